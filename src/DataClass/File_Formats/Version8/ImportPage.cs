@@ -1,0 +1,471 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using Newtonsoft.Json;
+using Simulator.DataClasses;
+using Simulator.DataClasses.File_Formats;
+using Simulator.Properties;
+using Simulator.Repos;
+using Simulator.ServiceClasses;
+
+namespace Simulator.DataClass.File_Formats.Version8
+{
+	public class ImportPage : FileFormatBase
+	{
+		/// <summary>
+		/// The codes are negative so they never clash with the 0–100 percentages sent through the
+		/// same ReportProgress channel.
+		/// </summary>
+		private enum ProgressCode
+		{
+			Start = -100,
+			Finish = -200,
+			ChangeStep = -300,
+			UnknownError = -400,
+			NoMemory = -500
+		}
+		
+		
+		/// <summary>
+		/// Runs the import on a BackgroundWorker. The result or failure comes back through
+		/// Worker_RunWorkerCompleted on the UI thread.
+		/// </summary>
+		public void StartImport()
+		{
+			BackgroundWorker worker = new BackgroundWorker();
+			worker.DoWork += Worker_DoWork;
+			worker.ProgressChanged += Worker_ProgressChanged;
+			worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
+
+			// ReportProgress throws InvalidOperationException unless WorkerReportsProgress is
+			// true, and DoWork calls it on every record.
+			worker.WorkerReportsProgress = worker.WorkerSupportsCancellation = true;
+
+
+			worker.RunWorkerAsync(FilePath);
+		}
+        private void Worker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            System.ComponentModel.BackgroundWorker worker = sender as BackgroundWorker;
+            ExamDocumentV8 wrapper = new ExamDocumentV8();
+            Exam file_container = new Exam();
+            List<ImageAsset> mediaFiles = new List<ImageAsset>();
+
+            ImageStore.clear();
+
+            App app = (App)Application.Current;
+            wrapper.Service.Initialize(ActiveBook.RecordId);
+
+            int writingProcess = 0;
+            int db = 0;
+
+            using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+            {
+                // The whole file stays locked while it is read. Both readers start the header at
+                // the same fixed offset 951.
+                fs.Lock(0, fs.Length);
+                fs.Seek(951, SeekOrigin.Begin);
+
+                string lengthDBText = BinaryFileHelper.ReadPrefixedString(fs);
+                string versionInfo = BinaryFileHelper.ReadPrefixedString(fs);
+                string timestampText = BinaryFileHelper.ReadPrefixedString(fs);
+                string checksumText = BinaryFileHelper.ReadPrefixedString(fs);
+
+                int DbStartPos = ValueConverter.StringToInt(timestampText);
+                int DbStartPos2 = ValueConverter.StringToInt(checksumText);
+
+                string userOptionsString = BinaryFileHelper.ReadPrefixedString(fs);
+                string filesString = BinaryFileHelper.ReadPrefixedString(fs);
+                string fileRelationsString = BinaryFileHelper.ReadPrefixedString(fs);
+
+                wrapper.TestInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ValueConverter.Base64ToUtf8(userOptionsString));
+                wrapper.Exams = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ExamDto>>(ValueConverter.Base64ToUtf8(filesString));
+                wrapper.Sections = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SectionDto>>(ValueConverter.Base64ToUtf8(fileRelationsString));
+
+
+                ActiveBook.Sequence = wrapper.Exams.Count;
+                ActiveBook.Version = DbStartPos;
+                
+                Simulator.DataClasses.KeyPair GlobalSettingsDataBase = null;
+
+                #region One
+                if (ExamViewModel.Instance.RefreshLicense())
+                {
+                    if (StringHelpers.DecryptAes("57Vp6TTyYWGVmmB8QTDgPH==") != lengthDBText)
+                    {
+                        // Blocks on the async load, since DoWork already runs off the UI thread.
+                        GlobalSettingsDataBase = ExamFileLoader.LoadExamAsync(lengthDBText, versionInfo, true).Result;
+                        if (GlobalSettingsDataBase == null)
+                        {
+                            // Cancelling here makes RunWorkerCompleted see Cancelled, which shows
+                            // the load-failed message.
+                            e.Cancel = DialogService.ConfirmDemoCancel(worker);
+
+                            if (e.Cancel)
+                            {
+                                worker.ReportProgress((int)(ProgressCode.Finish));
+                                return;
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+                if(GlobalSettingsDataBase != null)
+                {
+                    file_container.SecondaryApiKey.PublicKey = GlobalSettingsDataBase.PublicKey;
+                    file_container.SecondaryApiKey.PrivateKey = GlobalSettingsDataBase.PrivateKey;
+                }
+                else
+                {
+                    file_container.SecondaryApiKey.PublicKey = StringHelpers.DecryptAes("57Vp6TTyYWGVmmB8QTDgPH==");
+                    file_container.SecondaryApiKey.PrivateKey = StringHelpers.DecryptAes("57Vp6TTyYWGVmmB8QTDgPH==");
+                }
+
+                // Progress total counts two ticks per question (one while reading, one while
+                // building exams) plus one per image. For example, 50 questions and 10 images give
+                // 110 steps.
+                writingProcess += DbStartPos * 2;
+                writingProcess += DbStartPos2;
+                for (int i = 0; i < DbStartPos; ++i)
+                {
+                    worker.ReportProgress(DocumentLoader.ComputePercent(writingProcess, db++));
+                    string json = BinaryFileHelper.ReadPrefixedString(fs);
+                    string output = "";
+                    bool er = false;
+                    try
+                    {
+                        output = ValueConverter.Base64ToUtf8(json);
+                    }
+                    catch
+                    {
+                        er = true;
+                    }
+
+                    if (er)
+                    {
+                        try
+                        {
+                            // Fallback for records that are not plain Base64: they are transformed
+                            // with the key's private part, then decoded. Any failure here,
+                            // including having no key, skips the record.
+                            string convertedJSON = StringHelpers.AbsDiffCharCodes(GlobalSettingsDataBase.PrivateKey, json);
+                            output = ValueConverter.Base64ToUtf8(convertedJSON);
+                        }
+                        catch
+                        {
+                            continue;
+                        }
+                    }
+                    
+                    QuestionDto decomp = null;
+                    try
+                    {
+                        decomp = Newtonsoft.Json.JsonConvert.DeserializeObject<QuestionDto>(output);
+                        // A record that fails to deserialize or validate is skipped, not fatal.
+                        // Skipped records still used a progress tick.
+                        decomp.Validate();
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                        
+                    if (decomp == null)
+                    {
+                        continue;
+                    }
+                    else
+                    {
+                        // Replaces the deserialized section with the shared instance from the
+                        // section list, so all questions in a section point to one object. If the
+                        // id matches no entry, the original is kept.
+                        if(decomp.Section != null)
+                        {
+                            Int32 ggg = decomp.Section.SectionId;
+                            foreach(SectionDto _fcc in wrapper.Sections)
+                            {
+                                if(_fcc.SectionId == ggg)
+                                {
+                                    decomp.Section = _fcc;
+                                    break;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            // A question with no section falls back to the first section, if there
+                            // is one.
+                            if(wrapper.Sections != null && 0 < wrapper.Sections.Count)
+                                decomp.Section = wrapper.Sections.First();
+                        }
+                    }
+                    wrapper.Items.Add(decomp);
+                }
+                int ig = 0;
+                while (ig < DbStartPos2)
+                {
+                    try
+                    {
+                        string line1 = BinaryFileHelper.ReadPrefixedString(fs);
+                        ImageAsset mf = new ImageAsset() { Key = line1 };
+                        object obj = new object();
+                        // Invoke is synchronous. The image is read from the stream on the UI
+                        // thread before the next key is read, so the stream position stays in
+                        // step. The BitmapImage is also created on the thread that will display
+                        // it.
+                        System.Windows.Application.Current.Dispatcher.Invoke((System.Delegate)new System.Action<object>((object res) =>
+                        {
+                            BitmapImage bitmap = BinaryFileHelper.ReadImage(fs);
+                            mf.ImageId = ImageStore.AddImage(bitmap);
+                            mediaFiles.Add(mf);
+                        }), new object[] { obj });
+                        // Keys of the form "QST:<id>" attach the image to that question. A key
+                        // shorter than four characters throws here. The empty catch then skips the
+                        // progress tick, but the image has already been stored.
+                        if(mf.Key.Substring(0, 4) == "QST:")
+                        {
+                            int IdemX = ValueConverter.StringToInt(mf.Key.Replace("QST:", ""));
+                            QuestionDto cap = wrapper.Items.FirstOrDefault(x => x.QuestionId == IdemX);
+                            if(cap != null)
+                            {
+                                cap.ImageIds.Add(mf.ImageId);
+                            }
+                        }
+
+                        worker.ReportProgress(DocumentLoader.ComputePercent(writingProcess, db++));
+                    }
+                    catch
+                    {}
+                    ig++;
+                }
+            }
+            // Placeholders can only be rewritten once every image has an id. For example, key
+            // "QST:12" stored as image 3 turns "[@_QST:12_@]" into "[@_img_3_@]".
+            foreach (ImageAsset mi in mediaFiles)
+            {
+                wrapper.TestInfo.Description = wrapper.TestInfo.Description.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+            }
+
+            file_container = wrapper.ToTestInfoModel();
+
+            file_container.Attachments = wrapper.BuildPageList(wrapper.Service);
+
+            // An exception in this loop is swallowed. Exams already added stay in the container,
+            // and the import still completes as a success.
+            try
+            {
+                foreach (ExamDto fc in wrapper.Exams)
+                {
+                    foreach (ImageAsset mi in mediaFiles)
+                    {
+                        fc.CaseStudy = fc.CaseStudy.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                    }
+                    Simulator.DataClasses.Assessment fileJI = fc.ToAssessment(wrapper.Service);
+                    object fileJI2 = null;
+                    // A testlet is built when the exam has a case study with visible text once
+                    // HTML is stripped, or when any of its questions has a case title.
+                    if (!String.IsNullOrEmpty(StringHelpers.StripHtml(fc.CaseStudy).Trim()) || 
+                        wrapper.Items.Where(x => x.ExamId == fc.Id &&
+                                                 !String.IsNullOrEmpty(x.CaseTitle)).Count() != 0)
+                    {
+                        ContentGroup pc = new ContentGroup()
+                        {
+                            Id = Guid.NewGuid(),
+                            Title = "Testlet " + (fileJI.Items.Count + 1).ToString(),
+                            Content = fc.CaseStudy,
+                            Weight = 20
+                        };
+
+                        foreach (ImageAsset mi in mediaFiles)
+                        {
+                            pc.Content = pc.Content.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                        }
+
+                        foreach (Int32 pmi in fc.QuestionIds)
+                        {
+                            QuestionDto _pri2 = wrapper.Items.Where(x => x.QuestionId == pmi).FirstOrDefault();
+                            if (_pri2 != null)
+                            {
+                                foreach (ImageAsset mi in mediaFiles)
+                                {
+                                    _pri2.CaseText = _pri2.CaseText.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                                }
+                                if (!String.IsNullOrEmpty(_pri2.CaseTitle))
+                                {
+                                    ContentNode pfc = new ContentNode()
+                                    {
+                                        Content = _pri2.CaseText,
+                                        Level = pc.Items.Count,
+                                        Title = _pri2.Name,
+                                        Kind = ContentNode.CaseType.Page
+                                    };
+                                    pc.Items.Add(pfc);
+                                }
+                            }
+                        }
+                            
+                            
+                        fileJI2 = pc;
+                    }
+                    else
+                        fileJI2 = fileJI;
+
+                    // Second pass over the same ids. Questions go into the testlet if one was
+                    // built, otherwise straight into the assessment. Ids with no loaded question
+                    // still advance progress.
+                    foreach (Int32 pmi in fc.QuestionIds)
+                    {
+                        QuestionDto _pri2 = wrapper.Items.Where(x => x.QuestionId == pmi).FirstOrDefault();
+                        if (_pri2 != null)
+                        {
+                            #region Замена параметров
+                            foreach (ImageAsset mi in mediaFiles)
+                            {
+                                _pri2.Explanation = _pri2.Explanation.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                                _pri2.QuestionHtml = _pri2.QuestionHtml.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                                _pri2.CaseText = _pri2.CaseText.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+
+                                foreach (Answer pcr in _pri2.Answers)
+                                {
+                                    pcr.AnswerText = pcr.AnswerText.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                                }
+                            }
+
+                            Question2 pfcx = _pri2.ToQuestion(wrapper.Service);
+                            pfcx.ExamId = fileJI.Id;
+                            if (fileJI2 is ContentGroup) pfcx.TestletId = (fileJI2 as ContentGroup).Id;
+
+                            // If the question's section is not in the section list, the question
+                            // keeps no section.
+                            SectionDto pns = wrapper.Sections.FirstOrDefault(x => x.SectionId == _pri2.Section.SectionId);
+                            if (pns != null) pfcx.Section = pns.ToSection();
+
+                            #endregion
+
+                            if (fileJI2 is ContentGroup) (fileJI2 as ContentGroup).Questions.Add(pfcx);
+                            else if (fileJI2 is Assessment) (fileJI2 as Assessment).Questions.Add(pfcx);
+                        }
+                        worker.ReportProgress(DocumentLoader.ComputePercent(writingProcess, db++));
+                    }
+                    // The testlet is attached only after all its questions are added.
+                    if (fileJI2 is ContentGroup) fileJI.Items.Add(fileJI2 as ContentGroup);
+                    file_container.Questions.Add(fileJI);
+
+                }
+            }
+            catch{}
+            //--- Setting: Last opening: date
+            ActiveBook.UpdatedAt = DateTime.Now;
+
+
+            ActiveBook.Group = wrapper.TestInfo.Number;
+
+            ActiveBook.Notes = wrapper.TestInfo.Name;
+
+
+            // Insert-or-update of the session record, keyed by owner. Both calls block the worker
+            // thread.
+            ServiceRecord ti = ProjectRepository.FindByOwner(ActiveBook.Owner).Result;
+            if (ti == null)
+            {
+                ProjectRepository.Add2(ActiveBook).Wait();
+            }
+            else
+            {
+                ProjectRepository.Update(ActiveBook).Wait();
+            }
+
+
+
+            Simulator.ServiceClasses.PlaceholderData.SaveSessions(wrapper.Service.Sessions);
+
+            // The Finish code is ignored by the progress handler, so the bar keeps its last width.
+            worker.ReportProgress((int)ProgressCode.Finish);
+            e.Result = file_container;
+        }
+        /// <summary>
+        /// Reads only the header and exam list for a short summary, then deletes the file. Any
+        /// exception during reading leaves the file in place.
+        /// </summary>
+        internal ScoreEntry ReadSummary()
+		{//--- Var
+			ScoreEntry ll_hf = null;
+			App app = (App)Application.Current;
+			//--- File Opening
+			using (FileStream fs00 = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+			{
+				//--- Блокируем файл для того, чтобы избежать случайного доступа во время чтения
+				fs00.Lock(0, fs00.Length);
+
+				//--- Позиционируемся на ранее записанное смещение начала данных
+				fs00.Seek(951, SeekOrigin.Begin);
+
+				//--- Голова файла
+				string miLength = BinaryFileHelper.ReadPrefixedString(fs00);
+				string miCompatitble = BinaryFileHelper.ReadPrefixedString(fs00);
+				string miCheckSum = BinaryFileHelper.ReadPrefixedString(fs00);
+				string miCheckSumReal = BinaryFileHelper.ReadPrefixedString(fs00);
+				string miUserConfig = BinaryFileHelper.ReadPrefixedString(fs00);
+				string miFileList = BinaryFileHelper.ReadPrefixedString(fs00);
+				string miFileRelations = BinaryFileHelper.ReadPrefixedString(fs00);
+
+				ExamInfo f00 = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ValueConverter.Base64ToUtf8(miUserConfig));
+				System.Collections.Generic.List<ExamDto> g00 = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<ExamDto>>(ValueConverter.Base64ToUtf8(miFileList));
+
+
+				Int32 miCheckSum00 = ValueConverter.StringToInt(miCheckSum);
+				Int32 miCheckSumReal00 = ValueConverter.StringToInt(miCheckSumReal);
+                ll_hf = new Simulator.DataClasses.ScoreEntry();
+                ll_hf.Label = f00.Number;
+                ll_hf.Name = f00.Name;
+                // Score takes the fourth header field, the same field DoWork uses as the image
+                // count. Rank is the number of exams.
+                ll_hf.Score = miCheckSum00;
+                ll_hf.Rank = g00.Count();
+            }
+
+            //--- Deleting file
+            System.IO.File.Delete(FilePath);
+
+
+			return ll_hf;
+		}
+        private void Worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            // Start resets the bar. Other values are treated as a percentage of the track width,
+            // for example 50 on a 200-pixel track gives 100.
+            if ((int)ProgressCode.Start == e.ProgressPercentage)
+                ImportPanel.LoadingBar.Indicator.Width = 0;
+            else if ((int)(ProgressCode.Finish) == e.ProgressPercentage)
+                return;
+            else
+                ImportPanel.LoadingBar.Indicator.Width = ((ImportPanel.LoadingBar.Track).ActualWidth * e.ProgressPercentage / 100.0);
+        }
+        private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            App app = (App)Application.Current;
+
+            // Both cancellation from the licence prompt and any unhandled exception in DoWork end
+            // here with the same message.
+            if (e.Cancelled || e.Error != null)
+            {
+                MessageBox.Show(Resources.TextFailedToLoadFile + ExamViewModel.Instance.Title, Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
+                ImportPanel.Clear();
+            }
+            else
+            {
+                // The property is cleared first, so it is reset before the new exam is assigned.
+                ExamViewModel.Instance.SelectedCourse = null;
+                ExamViewModel.Instance.SelectedCourse = e.Result as Exam;
+
+                ExamViewModel.Instance.Config = new ExamFile(System.IO.Path.GetFileName(ExamViewModel.Instance.Subtitle));
+                ImportPanel.OpenExam();
+            }
+        }
+	}
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.ObjectModel;
+using Simulator.ServiceClasses;
+
+namespace Simulator.DataClasses
+{
+	public class QuestionGroup
+	{
+		public Guid Id { get; set; }
+
+		public bool IsShown { get; set; }
+
+		public int Weight { get; set; }
+
+		public string Title { get; set; }
+
+		public System.Collections.ObjectModel.ObservableCollection<Question2> Answers { get; set; } = new System.Collections.ObjectModel.ObservableCollection<Question2>();
+
+		public QuestionGroup()
+		{
+			Title = "";
+			Weight = 20;
+			IsShown = true;
+			Answers = new System.Collections.ObjectModel.ObservableCollection<Question2>();
+		}
+
+		/// <summary>
+		/// The copy keeps Id and settings but starts with an empty Answers collection.
+		/// </summary>
+		public QuestionGroup Copy()
+		{
+			return new QuestionGroup()
+			{
+				Id = Id,
+				Title = Title,
+				Weight = Weight,
+				IsShown = IsShown,
+				Answers = new ObservableCollection<Question2>(),
+			};
+		}
+		public void Reset()
+		{
+			foreach (var answ in Answers)
+				answ.ReleaseAnswers();
+			Answers.Clear();
+			// After Reset, Answers is null, so Reset, ClearAnswers and ShuffleAnswers throw until
+			// it is reassigned.
+			Answers = null;
+		}
+
+		public void ClearAnswers()
+		{
+			// Keeps the answers themselves and resets only the user's input, feedback, dirty flag
+			// and score.
+			foreach (var answ in Answers)
+			{
+				answ.UserAnswer = "";
+				answ.Feedback = "";
+				answ.IsDirty = false;
+				answ.Score = 0d;
+			}
+		}
+
+		public void ShuffleAnswers()
+		{
+			// Shuffles the Answers collection in place.
+			ListExtensions.Shuffle<Question2>(this.Answers);
+		}
+	}
+
+
+}

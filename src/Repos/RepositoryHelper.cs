@@ -1,0 +1,6 @@
+namespace Simulator.Repos
+{
+    class RepositoryHelper
+    {
+    }
+}

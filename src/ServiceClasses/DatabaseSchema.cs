@@ -1,0 +1,21 @@
+using Simulator.Properties;
+
+namespace Simulator.ServiceClasses
+{
+    public class DatabaseSchema
+    {
+        public static void CreateTables()
+        {
+            //Crear la tabla de archivos
+            SqliteDatabase.sqlite.ExecuteAsync(@"CREATE TABLE `files` (`id` VARCHAR (50) PRIMARY KEY, `name` TEXT, `path` TEXT, `hash` VARCHAR (32), `exam_name` TEXT, `exam_number` TEXT, `exam_qst` INTEGER DEFAULT (0), `exam_exm` INTEGER DEFAULT (0), `accessed_at` INTEGER DEFAULT (0), `added_at` INTEGER DEFAULT (0), `score` INTEGER DEFAULT (0));");
+            SqliteDatabase.sqlite.ExecuteAsync(@"CREATE TABLE `sessions` (`id` VARCHAR (50) PRIMARY KEY, `date_time` INTEGER, `file_id` VARCHAR (50), `file_hash` VARCHAR (32), `score` INTEGER, `delta_time` REAL, `time` REAL, `type` INTEGER (1) DEFAULT (0), `candidate` TEXT, `params` TETX, `result` INTEGER, `mode` INTEGER (1) DEFAULT (0));");
+            SqliteDatabase.sqlite.ExecuteAsync(@"CREATE TABLE `session_items` (`id` VARCHAR (50) PRIMARY KEY, `session_id` VARCHAR (50), `question_id` VARCHAR (50), `answer` TEXT, `score` INTEGER, `marked` INTEGER (1)  DEFAULT (0));");
+            SqliteDatabase.sqlite.ExecuteAsync(@"CREATE TABLE `solsano` (`var` TEXT, `val` TEXT);");
+            SqliteDatabase.sqlite.ExecuteAsync(@"INSERT INTO `solsano` (`var`, `val`) VALUES ('VERSION', '1');"); //Registra la versión del esquema
+        }
+
+        public static void Upgrade()
+        {
+        }
+    }
+}

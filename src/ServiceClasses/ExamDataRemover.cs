@@ -1,0 +1,20 @@
+using Simulator.DataClasses;
+using Simulator.Repos;
+
+
+namespace Simulator.ServiceClasses {
+    public class ExamDataRemover {
+
+        public static bool DeleteExam(ServiceRecord ActiveBook) {
+            FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(ActiveBook.Owner));
+
+            FileSystemHelper.DeleteFileSafely(AppPaths.ConfFilePath(ActiveBook.ConfigFileName));
+
+            SessionItemRepository.DeleteByFileIdAsync(ActiveBook.RecordId).Wait();
+            SessionRepository.DeleteByFileIdAsync(ActiveBook.RecordId).Wait();
+            ProjectRepository.DeleteByIdAsync(ActiveBook.RecordId).Wait();
+            return true;
+        }
+
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Windows.Media.Imaging;
+using Simulator.DataClasses;
+
+namespace Simulator.ServiceClasses
+{
+    public class ImageCollection
+    {
+        //GUID de cada imagen registrada en el almacén de imágenes
+        public List<System.Guid> ImageIds { get; set; } = new List<System.Guid>();
+
+        public void AddImage(BitmapImage image)
+        {
+			//Registrar la imagen en el almacén
+			System.Guid guid = ImageStore.StoreImage(image);
+			ImageIds.Add(guid); //Insertar el GUID de la imagen
+		}
+		
+        public BitmapImage GetImage(int index)
+		{
+			//Fuera de rango no hay imagen
+			if (index < 0 || index >= ImageIds.Count) return null;
+			//Obtener la imagen dado el índice
+            return ImageStore.GetBitmap(ImageIds[index]);
+		}
+
+		public int ImageCount
+		{
+			get { return ImageIds.Count; }
+		}
+		
+        public void RemoveImageAt(int index)
+		{
+            ImageIds.RemoveAt(index);
+		}
+
+        public void ClearImages()
+        {
+            ImageIds.Clear();
+        }
+
+        internal List<BitmapImage> ToBitmapList()
+        {
+            List<BitmapImage> treflist = new List<BitmapImage>();
+
+            //Recorre la colección de GUID
+            foreach(var refguid in ImageIds)
+            {
+                var asset = ImageStore.GetImageAsset(refguid); //Obtiene la imagen registrada
+                if (asset != null)
+                    treflist.Add(asset.Picture); //Agrega a la colección
+            }
+
+            return treflist;
+        }
+    }
+}

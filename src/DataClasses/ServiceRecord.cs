@@ -9,6 +9,7 @@ namespace Simulator.DataClasses
     public class ServiceRecord : ObservableBase
     {
         public Guid RecordId { get; set; }
+        public string Name { get; set; }
         public string Code { get; set; }
 
         /// <summary>

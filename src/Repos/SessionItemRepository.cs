@@ -1,5 +1,6 @@
 using Simulator.DataClasses;
 using Simulator.ServiceClasses;
+using DataRowExtensions = Simulator.ServiceClasses.DataRowExtensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -1,5 +1,6 @@
 using Simulator.DataClasses;
 using Simulator.ServiceClasses;
+using DataRowExtensions = Simulator.ServiceClasses.DataRowExtensions;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -104,7 +105,7 @@ namespace Simulator.Repos {
 					{ "@id", session.ExamId.ToString () },
 					{ "@date_time", UnixTime.DateTimeToUnix (session.StartedAt).ToString() },
 					{ "@file_id", session.SessionId.ToString () },
-					{ "@file_hash", session.Setup?.Hash ?? "" },
+					{ "@file_hash", session.Setup?.Owner ?? "" },
 					{ "@score", session.Priority.ToString () },
 					{ "@delta_time", session.Percentage.ToString () },
 					{ "@time", session.Weight.ToString () },
@@ -126,7 +127,7 @@ namespace Simulator.Repos {
 					{ "@id", session.ExamId.ToString () },
 					{ "@date_time", UnixTime.DateTimeToUnix (session.StartedAt).ToString() },
 					{ "@file_id", session.SessionId.ToString () },
-					{ "@file_hash", session.Setup?.Hash ?? "" },
+					{ "@file_hash", session.Setup?.Owner ?? "" },
 					{ "@score", session.Priority.ToString () },
 					{ "@delta_time", session.Percentage.ToString () },
 					{ "@time", session.Weight.ToString () },

@@ -8,11 +8,11 @@ namespace Simulator.ServiceClasses {
         public static bool DeleteExam(ServiceRecord ActiveBook) {
             FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(ActiveBook.Owner));
 
-            FileSystemHelper.DeleteFileSafely(AppPaths.ConfFilePath(ActiveBook.ConfigFileName));
+            FileSystemHelper.DeleteFileSafely(AppPaths.ConfFilePath(ActiveBook.Owner));
 
             SessionItemRepository.DeleteByFileIdAsync(ActiveBook.RecordId).Wait();
             SessionRepository.DeleteByFileIdAsync(ActiveBook.RecordId).Wait();
-            ProjectRepository.DeleteByIdAsync(ActiveBook.RecordId).Wait();
+            ProjectRepository.DeleteAsync(ActiveBook.RecordId).Wait();
             return true;
         }
 

@@ -1,0 +1,126 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Simulator.DataClasses;
+using Simulator.Repos;
+using Simulator.ServiceClasses;
+using Xunit;
+
+namespace Simulator.Tests
+{
+    public class DatabaseTests
+    {
+        [Fact]
+        public void FirstStartCreatesTablesAndVersionRow()
+        {
+            using (TestDatabase.Open())
+            {
+                DataTable version = SqliteDatabase.sqlite.QueryAsync("SELECT `val` FROM `solsano` WHERE `var`='VERSION'").Result;
+                Assert.Equal("1", version.Rows[0][0].ToString());
+                foreach (string table in new[] { "files", "sessions", "session_items", "bindings" })
+                    Assert.NotNull(SqliteDatabase.sqlite.QueryAsync("SELECT * FROM `" + table + "`").Result);
+            }
+        }
+
+        [Fact]
+        public void ExamRecordIsStoredFoundAndListed()
+        {
+            using (TestDatabase.Open())
+            {
+                ServiceRecord record = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "exam.vcex", Owner = "0123abcd", Notes = "Exam", Version = 12 };
+                Assert.True(ProjectRepository.InsertAsync(record).Result);
+
+                Assert.Equal(12, ProjectRepository.GetByHashAsync("0123abcd").Result.Version);
+                Assert.Equal(record.RecordId, ProjectRepository.GetByNameAsync("exam.vcex").Result.RecordId);
+                Assert.Equal("exam.vcex", ProjectRepository.GetAllAsync().Result.Single().Name);
+                Assert.Null(ProjectRepository.GetByNameAsync("other.vcex").Result);
+            }
+        }
+
+        internal static ExamSession AddSession(ServiceRecord exam, ExamSession.SessionState state, params Guid[] questions)
+        {
+            ExamSession session = new ExamSession { ExamId = Guid.NewGuid(), SessionId = exam.RecordId, Setup = exam, State = state, StartedAt = DateTime.Now, Title = "Candidate", Owner = "{}" };
+            Assert.True(SessionRepository.InsertAsync(session).Result);
+            foreach (Guid question in questions)
+                Assert.True(SessionItemRepository.InsertAsync(new ExamAttempt { Id = Guid.NewGuid(), SessionId = session.ExamId, ParticipantId = question }).Result);
+            return session;
+        }
+
+        [Fact]
+        public void SessionsListByStateAndDeleteWithTheirAttempts()
+        {
+            using (TestDatabase.Open())
+            {
+                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "hash" };
+                ExamSession saved = AddSession(exam, ExamSession.SessionState.SavedSession, Guid.NewGuid());
+                ExamSession finished = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid(), Guid.NewGuid());
+                ExamSession other = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid());
+
+                Assert.Equal(saved.ExamId, SessionRepository.GetByTypeAsync(ExamSession.SessionState.SavedSession).Result.Single().ExamId);
+                Assert.Equal(2, SessionRepository.GetByTypeAsync(ExamSession.SessionState.FinishedSession).Result.Count);
+
+                Assert.True(SessionRepository.DeleteByIdAsync(finished.ExamId).Result);
+                Assert.Null(SessionRepository.GetByIdAsync(finished.ExamId).Result);
+                Assert.Empty(SessionItemRepository.GetBySessionAsync(finished.ExamId).Result);
+                Assert.Single(SessionItemRepository.GetBySessionAsync(other.ExamId).Result);
+
+                Assert.True(SessionRepository.DeleteByTypeAsync(ExamSession.SessionState.SavedSession).Result);
+                Assert.Empty(SessionRepository.GetByTypeAsync(ExamSession.SessionState.SavedSession).Result);
+                Assert.Empty(SessionItemRepository.GetBySessionAsync(saved.ExamId).Result);
+                Assert.NotNull(SessionRepository.GetByIdAsync(other.ExamId).Result);
+            }
+        }
+
+        [Fact]
+        public void DeletingAnExamRemovesItsRecordSessionsAttemptsAndFiles()
+        {
+            using (TestDatabase.Open())
+            {
+                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "a.vcex", Owner = Guid.NewGuid().ToString("N") };
+                ServiceRecord kept = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "b.vcex", Owner = Guid.NewGuid().ToString("N") };
+                ProjectRepository.InsertAsync(exam).Wait();
+                ProjectRepository.InsertAsync(kept).Wait();
+                ExamSession session = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid());
+                ExamSession keptSession = AddSession(kept, ExamSession.SessionState.FinishedSession, Guid.NewGuid());
+                File.WriteAllText(AppPaths.DataFilePath(exam.Owner), "data");
+                File.WriteAllText(AppPaths.ConfFilePath(exam.Owner), "{}");
+
+                Assert.True(ExamDataRemover.DeleteExam(exam));
+
+                Assert.Null(ProjectRepository.GetByIdAsync(exam.RecordId).Result);
+                Assert.Null(SessionRepository.GetByIdAsync(session.ExamId).Result);
+                Assert.Empty(SessionItemRepository.GetBySessionAsync(session.ExamId).Result);
+                Assert.False(File.Exists(AppPaths.DataFilePath(exam.Owner)));
+                Assert.False(File.Exists(AppPaths.ConfFilePath(exam.Owner)));
+                Assert.NotNull(ProjectRepository.GetByIdAsync(kept.RecordId).Result);
+                Assert.Single(SessionItemRepository.GetBySessionAsync(keptSession.ExamId).Result);
+            }
+        }
+
+        [Fact]
+        public void IdBindingsSurviveAReload()
+        {
+            using (TestDatabase.Open())
+            {
+                Guid file = Guid.NewGuid();
+                GuidRegistry first = new GuidRegistry();
+                first.Initialize(file);
+                Guid question = first.GetQuestionId(3);
+                Guid section = first.GetSectionId(3);
+                Assert.NotEqual(question, section);
+                Assert.Equal(question, first.GetQuestionId(3));
+                PlaceholderData.SaveSessions(first.Records);
+
+                GuidRegistry reloaded = new GuidRegistry();
+                reloaded.Initialize(file);
+                Assert.Equal(question, reloaded.GetQuestionId(3));
+                Assert.Equal(section, reloaded.GetSectionId(3));
+
+                GuidRegistry otherFile = new GuidRegistry();
+                otherFile.Initialize(Guid.NewGuid());
+                Assert.NotEqual(question, otherFile.GetQuestionId(3));
+            }
+        }
+    }
+}

@@ -10,6 +10,7 @@ namespace Simulator
     public partial class App : Application
     {
         public string CommandLineArgs = "";
+        public DataClasses.UserWorker user = null;
 
 		void Application_Startup(object sender, StartupEventArgs e)
 		{

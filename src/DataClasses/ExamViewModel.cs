@@ -1,7 +1,5 @@
-using Simulator.IndependentModules.StarterModule;
 using Simulator.Repos;
 using Simulator.ServiceClasses;
-using Simulator.ViewModels.Windows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -97,10 +95,10 @@ namespace Simulator.DataClasses
             Warnings = new ObservableCollection<string>();
         }
         /// <summary>
-        /// async void: Exams is replaced after the query finishes, sorted ascending by Group or
+        /// Exams is replaced after the query finishes, sorted ascending by Group or
         /// with the most recently updated first.
         /// </summary>
-        public async void SortExams(AppSettings.FileSort sort)
+        public async Task SortExams(AppSettings.FileSort sort)
         {
             var records = await ProjectRepository.GetAllAsync();
             if (sort == AppSettings.FileSort.EXAM_NUMBER) Exams = new ObservableCollection<ServiceRecord>(records.OrderBy(x => x.Group));
@@ -206,10 +204,10 @@ namespace Simulator.DataClasses
             return null;
         }
         /// <summary>
-        /// async void, so callers cannot await it; FinishedSessions and SavedSessions are replaced
+        /// FinishedSessions and SavedSessions are replaced
         /// only after both queries finish, each limited to 30 rows.
         /// </summary>
-        internal async void LoadSessions()
+        internal async Task LoadSessions()
         {
             FinishedSessions = new ObservableCollection<ExamSession>(await SessionRepository.GetByTypeAsync(ExamSession.SessionState.FinishedSession, 30));
             SavedSessions = new ObservableCollection<ExamSession>(await SessionRepository.GetByTypeAsync(ExamSession.SessionState.SavedSession, 30));
@@ -237,7 +235,7 @@ namespace Simulator.DataClasses
         /// </summary>
         public void StartSession(ServiceRecord record, Exam exam, List<Guid> itemNumbers, string title, ExamSession.ExamMode mode, ExamSnapshot snapshot)
         {
-            var project = ProjectRepository.GetByIdAsync(record.Owner).Result;
+            var project = ProjectRepository.GetByHashAsync(record.Owner).Result;
             var examId = Guid.NewGuid();
             if (SessionRepository.InsertAsync(new ExamSession()
             {

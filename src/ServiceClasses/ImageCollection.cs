@@ -12,7 +12,7 @@ namespace Simulator.ServiceClasses
         public void AddImage(BitmapImage image)
         {
 			//Registrar la imagen en el almacén
-			System.Guid guid = ImageStore.StoreImage(image);
+			System.Guid guid = ImageStore.Add(image);
 			ImageIds.Add(guid); //Insertar el GUID de la imagen
 		}
 		
@@ -46,7 +46,7 @@ namespace Simulator.ServiceClasses
             //Recorre la colección de GUID
             foreach(var refguid in ImageIds)
             {
-                var asset = ImageStore.GetImageAsset(refguid); //Obtiene la imagen registrada
+                var asset = ImageStore.GetImage(refguid); //Obtiene la imagen registrada
                 if (asset != null)
                     treflist.Add(asset.Picture); //Agrega a la colección
             }

@@ -26,12 +26,12 @@ namespace Simulator.ServiceClasses
                         {
                             // Throws on a malformed or missing version string; the empty catch
                             // turns that into null.
-                            Version oVersion = new Version(oResp.Response.NewVersionNumber);
+                            Version oVersion = new Version(oResp.Data.versionNumber);
                             // Any difference counts, so an older server version is also reported
                             // as new.
                             if (oVersion != SourceVersion) 
                             {
-                                return oResp.Response;
+                                return oResp.Data;
                             }
                         }
                     }

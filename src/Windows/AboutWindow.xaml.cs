@@ -31,7 +31,7 @@ namespace Simulator.Windows {
             // RefreshLicense decides which state is shown. Only on true is CurrentActivation read,
             // so its License and Owner are dereferenced only when a licence is active.
             if (ExamViewModel.Instance.RefreshLicense()) {
-                this.licenseText.Text = ActivationManager.GetInstance().CurrentActivation.License.Owner.Name;
+                this.licenseText.Text = ActivationManager.GetInstance().CurrentActivation.Activation.Owner.Name;
                 this.deactivateButton.Visibility = System.Windows.Visibility.Visible;
             }
             else {
@@ -51,7 +51,7 @@ namespace Simulator.Windows {
                 if (System.Windows.MessageBox.Show(Simulator.Properties.Resources.Question_DeactivateLicense, Simulator.Properties.Resources.AppName, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question, System.Windows.MessageBoxResult.Yes) == global::System.Windows.MessageBoxResult.Yes) {
                     // .Result blocks the UI thread until the validation task finishes, so the
                     // dialog stays unresponsive for the whole round trip.
-                    bool? server_ok = Simulator.DataClasses.ActivationManager.ValidateActivationAsync(Simulator.DataClasses.ActivationManager.GetInstance().GetActivationId(), Simulator.DataClasses.ActivationManager.GetInstance().CurrentActivation.License).Result;
+                    bool? server_ok = Simulator.DataClasses.ActivationManager.ValidateActivationAsync(Simulator.DataClasses.ActivationManager.GetInstance().GetActivationId(), Simulator.DataClasses.ActivationManager.GetInstance().CurrentActivation.Activation).Result;
                     if (server_ok.HasValue && server_ok.Value) {
                         // The label and button are switched before Deactivate runs. If Deactivate
                         // throws, the empty catch hides the error, but the dialog already shows

@@ -96,7 +96,7 @@ namespace Simulator.Windows
                 // Deactivation runs only when validating the current activation returns a value.
                 // Otherwise the license page stays as it is.
                 if (ActivationManager.ValidateActivationAsync(ActivationManager.GetInstance().GetActivationId(),
-                    ActivationManager.GetInstance().CurrentActivation.License).Result.HasValue)
+                    ActivationManager.GetInstance().CurrentActivation.Activation).Result.HasValue)
                 {
                     ActivationManager.GetInstance().Deactivate();
                     ViewModel.LoadLicenseInfo();
@@ -234,19 +234,19 @@ namespace Simulator.Windows
                 if(DataClasses.ExamViewModel.Instance.RefreshLicense())
                 {
                     LicenseState = 1;
-                    ProductInfo = ActivationManager.GetInstance().CurrentActivation.License.Product.Name + " (" + ActivationManager.GetInstance().CurrentActivation.License.Product.Version + ")";
+                    ProductInfo = ActivationManager.GetInstance().CurrentActivation.Activation.Product.Name + " (" + ActivationManager.GetInstance().CurrentActivation.Activation.Product.Version + ")";
                     // The license type is compared with two decrypted values, one for lifetime and
                     // one for dated licenses. If neither matches, ExpirationText keeps its
                     // previous value.
-                    if (StringHelpers.DecryptAes("/tB1ZLbhw+R0FoI+uHeWlA==") == DataClasses.ActivationManager.GetInstance().CurrentActivation.License.LicenseType)
+                    if (StringHelpers.DecryptAes("/tB1ZLbhw+R0FoI+uHeWlA==") == DataClasses.ActivationManager.GetInstance().CurrentActivation.Activation.LicenseType)
                     {
                         ExpirationText = Properties.Resources.Text_ExpirationDateLifetime;
                     }
-                    else if (StringHelpers.DecryptAes("+/q9pCeRq96e5sP9wJb1vw==") == DataClasses.ActivationManager.GetInstance().CurrentActivation.License.LicenseType)
+                    else if (StringHelpers.DecryptAes("+/q9pCeRq96e5sP9wJb1vw==") == DataClasses.ActivationManager.GetInstance().CurrentActivation.Activation.LicenseType)
                     {
                         // ExpirationTime is in Unix milliseconds. For example, 86400000 is 2
                         // January 1970 UTC, shown here as a long date in local time.
-                        ExpirationText = DateTimeOffset.FromUnixTimeMilliseconds(ActivationManager.GetInstance().CurrentActivation.License.ExpirationTime).LocalDateTime.ToLongDateString();
+                        ExpirationText = DateTimeOffset.FromUnixTimeMilliseconds(ActivationManager.GetInstance().CurrentActivation.Activation.ExpirationTime).LocalDateTime.ToLongDateString();
                     }
                 }
                 else

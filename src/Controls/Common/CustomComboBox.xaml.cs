@@ -105,9 +105,9 @@ namespace Simulator.Controls.Common
         {
             if (DataContext != null)
             {
-                if (!ExamViewModel.Instance.SelectedCourse.Assessments.Contains(SelectedItem as Assessment))
+                if (!ExamViewModel.Instance.SelectedCourse.Questions.Contains(SelectedItem as Assessment))
                 {
-                    SelectedItem = ExamViewModel.Instance.SelectedCourse.Assessments[0];
+                    SelectedItem = ExamViewModel.Instance.SelectedCourse.Questions[0];
                 }
             }
         }

@@ -15,7 +15,7 @@ namespace Simulator.Controls.Common
         private void TimerDisplay_Loaded(object sender, RoutedEventArgs e)
         {
             // The handler runs for every TimeUpdated raised by the shared Progress object.
-            ExamViewModel.Instance.Progress.TimeUpdated += new System.EventHandler<System.TimeSpan>(Progress_TimeUpdated);
+            ExamViewModel.Instance.Progress.Ticked += new System.EventHandler<System.TimeSpan>(Progress_TimeUpdated);
         }
 
         /// <summary>

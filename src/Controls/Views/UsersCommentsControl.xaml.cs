@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using SketchmanStudio;
 using Simulator.DataClasses;
 using Simulator.DataClasses.ServiceDatas;
-using Simulator.FlowPanels;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -29,7 +28,7 @@ namespace Simulator.Controls.Views
         {
             // Without a QuestionManager as DataContext nothing is requested and the list is left
             // unchanged.
-            QuestionManager questionManager = this.DataContext as QuestionManager;
+            Question2 questionManager = this.DataContext as Question2;
             if (questionManager == null)
                 return;
 

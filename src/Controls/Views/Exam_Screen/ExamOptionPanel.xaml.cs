@@ -50,7 +50,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         private void OnFlag_Changed(object sender, RoutedEventArgs e)
         {
-            ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.GetBySessionAndQuestionAsync(ExamViewModel.Instance.SelectedQuestion.Id);
+            ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(ExamViewModel.Instance.SelectedQuestion.Id);
             // Without a matching attempt the toggle is not stored.
             if (sessionItem != null)
             {

@@ -112,19 +112,19 @@ namespace Simulator.Controls.Views.Exam_Screen {
                 var question = this.DataContext as Question2;
                 if (question == null) return;
                 OverlayPanel.Visibility = Visibility.Visible;
-                OverlayPanel.Refresh();
+                OverlayPanel.RefreshHint();
                 if (ExamViewModel.Instance.IsLocked) {
-                    OverlayPanel.CorrectAnswerPanel.Visibility = Visibility.Visible;
-                    OverlayPanel.AnswerLabel.Visibility = Visibility.Visible;
-                    OverlayPanel.ExplanationText.Visibility = Visibility.Visible;
+                    OverlayPanel.ResultHeader.Visibility = Visibility.Visible;
+                    OverlayPanel.CorrectAnswer.Visibility = Visibility.Visible;
+                    OverlayPanel.Explanation.Visibility = Visibility.Visible;
+                    OverlayPanel.ExplanationHeader.Visibility = Visibility.Visible;
                     OverlayPanel.CommentPanel.Visibility = Visibility.Visible;
-                    OverlayPanel.ScorePanel.Visibility = Visibility.Visible;
                 } else {
-                    OverlayPanel.ScorePanel.Visibility = Visibility.Collapsed;
-                    OverlayPanel.CorrectAnswerPanel.Visibility = Visibility.Collapsed;
-                    OverlayPanel.AnswerLabel.Visibility = Visibility.Collapsed;
-                    OverlayPanel.ExplanationText.Visibility = Visibility.Collapsed;
                     OverlayPanel.CommentPanel.Visibility = Visibility.Collapsed;
+                    OverlayPanel.ResultHeader.Visibility = Visibility.Collapsed;
+                    OverlayPanel.CorrectAnswer.Visibility = Visibility.Collapsed;
+                    OverlayPanel.Explanation.Visibility = Visibility.Collapsed;
+                    OverlayPanel.ExplanationHeader.Visibility = Visibility.Collapsed;
                 }
             } else {
                 // Under saved sessions the overlay is never hidden here.
@@ -143,7 +143,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
             if (question != null) {
                 readNewUserAnswer();
                 if (OverlayPanel.Visibility == Visibility.Visible) {
-                    OverlayPanel.Refresh();
+                    OverlayPanel.RefreshHint();
                 }
             }
         }
@@ -177,7 +177,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
                 readNewUserAnswer();
                 updateSessionItem();
                 if (OverlayPanel.Visibility == Visibility.Visible) {
-                    OverlayPanel.Refresh();
+                    OverlayPanel.RefreshHint();
                 }
             }
         }
@@ -185,7 +185,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
         private void updateSessionItem() {
             var question = this.DataContext as Question2;
             if (question != null) {
-                ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindByQuestion(question.Id);
+                ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(question.Id);
                 if (sessionItem != null) {
                     // The session record's StudentName receives the answer text.
                     sessionItem.StudentName = question.UserAnswer;

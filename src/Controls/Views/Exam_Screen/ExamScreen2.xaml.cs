@@ -141,7 +141,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 if (od == null) return;
 
                 ResponsePanel.Visibility = Visibility.Visible;
-                ResponsePanel.Refresh();
+                ResponsePanel.RefreshHint();
 
                 // The result, correct answer, explanation and attachments appear only once the
                 // exam is locked.
@@ -151,11 +151,11 @@ namespace Simulator.Controls.Views.Exam_Screen
                     ResponsePanel.CorrectAnswer.Visibility = Visibility.Visible;
                     ResponsePanel.Explanation.Visibility = Visibility.Visible;
                     ResponsePanel.ExplanationHeader.Visibility = Visibility.Visible;
-                    ResponsePanel.Attachments.Visibility = Visibility.Visible;
+                    ResponsePanel.CommentPanel.Visibility = Visibility.Visible;
                 }
                 else 
                 {
-                    ResponsePanel.Attachments.Visibility = Visibility.Collapsed;
+                    ResponsePanel.CommentPanel.Visibility = Visibility.Collapsed;
                     ResponsePanel.ResultHeader.Visibility = Visibility.Collapsed;
                     ResponsePanel.CorrectAnswer.Visibility = Visibility.Collapsed;
                     ResponsePanel.Explanation.Visibility = Visibility.Collapsed;
@@ -185,7 +185,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
                 if (ResponsePanel.Visibility == Visibility.Visible)
                 {
-                    ResponsePanel.Refresh();
+                    ResponsePanel.RefreshHint();
                 }
             }
         }
@@ -228,7 +228,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
                 if (ResponsePanel.Visibility == Visibility.Visible)
                 {
-                    ResponsePanel.Refresh();
+                    ResponsePanel.RefreshHint();
                 }
             }
         }
@@ -243,7 +243,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             {
                 // When no attempt matches the question id, the answer stays only on the Question2
                 // and nothing is stored.
-                ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.GetBySessionAndQuestionAsync(od.Id);
+                ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(od.Id);
                 if (sessionItem != null)
                 {
                     sessionItem.StudentName = od.UserAnswer;

@@ -132,7 +132,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // Feedback is refreshed only while the panel is visible.
                 if(AnswerPanel.Visibility == Visibility.Visible)
                 {
-                    AnswerPanel.UpdateFeedback();
+                    AnswerPanel.RefreshHint();
                 }
             }
         }
@@ -276,14 +276,14 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // Without a question, nothing is shown at all.
                 if (iQuestion == null) return;
                 AnswerPanel.Visibility = Visibility.Visible;
-                AnswerPanel.UpdateFeedback();
+                AnswerPanel.RefreshHint();
                 if (ExamViewModel.Instance.IsLocked)
                 {
-                    AnswerPanel.CheckBoxFeedback.Visibility = Visibility.Visible;
-                    AnswerPanel.CheckBoxFeedbackCorrect.Visibility = Visibility.Visible;
-                    AnswerPanel.CheckBoxFeedbackIncorrect.Visibility = Visibility.Visible;
-                    AnswerPanel.CheckBoxAnswerSummary.Visibility = Visibility.Visible;
-                    AnswerPanel.CheckBoxAnswerSummaryRow.Visibility = Visibility.Visible;
+                    AnswerPanel.ResultHeader.Visibility = Visibility.Visible;
+                    AnswerPanel.CorrectAnswer.Visibility = Visibility.Visible;
+                    AnswerPanel.Explanation.Visibility = Visibility.Visible;
+                    AnswerPanel.ExplanationHeader.Visibility = Visibility.Visible;
+                    AnswerPanel.CommentPanel.Visibility = Visibility.Visible;
                     // Loop through the answers and mark the correct one
                     foreach (ExamRadioView item in AnswerList.Children)
                     {
@@ -302,11 +302,11 @@ namespace Simulator.Controls.Views.Exam_Screen
                 }
                 else
                 {
-                    AnswerPanel.CheckBoxFeedback.Visibility = Visibility.Collapsed;
-                    AnswerPanel.CheckBoxFeedbackCorrect.Visibility = Visibility.Collapsed;
-                    AnswerPanel.CheckBoxFeedbackIncorrect.Visibility = Visibility.Collapsed;
-                    AnswerPanel.CheckBoxAnswerSummary.Visibility = Visibility.Collapsed;
-                    AnswerPanel.CheckBoxAnswerSummaryRow.Visibility = Visibility.Collapsed;
+                    AnswerPanel.ResultHeader.Visibility = Visibility.Collapsed;
+                    AnswerPanel.CorrectAnswer.Visibility = Visibility.Collapsed;
+                    AnswerPanel.Explanation.Visibility = Visibility.Collapsed;
+                    AnswerPanel.ExplanationHeader.Visibility = Visibility.Collapsed;
+                    AnswerPanel.CommentPanel.Visibility = Visibility.Collapsed;
                 }
             }
             else
@@ -348,7 +348,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                         // holds only while AnswerList keeps the order built in
                         // IQuestion_DataContextChanged.
                         iQuestion.UserAnswer = ExamViewModel.Instance.HeaderText[AnswerList.Children.IndexOf(item)].ToString();
-                        iQuestion.Comment = iQuestion.Answers[AnswerList.Children.IndexOf(item)].Text;
+                        iQuestion.Comment = iQuestion.Answers[AnswerList.Children.IndexOf(item)].Note;
                     }
                 }
 
@@ -373,7 +373,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 updateSessionItem();
                 if (AnswerPanel.Visibility == Visibility.Visible)
                 {
-                    AnswerPanel.UpdateFeedback();
+                    AnswerPanel.RefreshHint();
                 }
             }
         }
@@ -383,7 +383,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             Question2 iQuestion = DataContext as Question2;
             if (iQuestion != null)
             {
-                ExamAttempt esi = ExamViewModel.Instance.CurrentSession.GetSessionItem(iQuestion.Id);
+                ExamAttempt esi = ExamViewModel.Instance.CurrentSession.FindAttempt(iQuestion.Id);
                 if (esi != null)
                 {
                     // The chosen label is stored in StudentName. If the session has no item for

@@ -192,7 +192,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 readNewUserAnswer();
                 if (ResultPanel.Visibility == Visibility.Visible)
                 {
-                    ResultPanel.ReevaluateRibbonEnableStateBaseOnUserAnswers();
+                    ResultPanel.RefreshHint();
                 }
             }
         }
@@ -210,24 +210,24 @@ namespace Simulator.Controls.Views.Exam_Screen
                     return;
 
                 ResultPanel.Visibility = Visibility.Visible;
-                ResultPanel.ReevaluateRibbonEnableStateBaseOnUserAnswers();
+                ResultPanel.RefreshHint();
                 // In a locked exam the panel's interactive parts are shown; otherwise only the
                 // panel itself is visible.
                 if (ExamViewModel.Instance.IsLocked)
                 {
-                    ResultPanel.PaletteItemsWrapPanel.Visibility = Visibility.Visible;
-                    ResultPanel.RubberbandCanvasHeader.Visibility = Visibility.Visible;
-                    ResultPanel.DraggingRubberbandsLoadedCanvas.Visibility = Visibility.Visible;
-                    ResultPanel.ExamInteractContainerGrid.Visibility = Visibility.Visible;
-                    ResultPanel.RubberbandCanvasFooter.Visibility = Visibility.Visible;
+                    ResultPanel.ResultHeader.Visibility = Visibility.Visible;
+                    ResultPanel.CorrectAnswer.Visibility = Visibility.Visible;
+                    ResultPanel.Explanation.Visibility = Visibility.Visible;
+                    ResultPanel.ExplanationHeader.Visibility = Visibility.Visible;
+                    ResultPanel.CommentPanel.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    ResultPanel.PaletteItemsWrapPanel.Visibility = Visibility.Collapsed;
-                    ResultPanel.RubberbandCanvasHeader.Visibility = Visibility.Collapsed;
-                    ResultPanel.DraggingRubberbandsLoadedCanvas.Visibility = Visibility.Collapsed;
-                    ResultPanel.ExamInteractContainerGrid.Visibility = Visibility.Collapsed;
-                    ResultPanel.RubberbandCanvasFooter.Visibility = Visibility.Collapsed;
+                    ResultPanel.ResultHeader.Visibility = Visibility.Collapsed;
+                    ResultPanel.CorrectAnswer.Visibility = Visibility.Collapsed;
+                    ResultPanel.Explanation.Visibility = Visibility.Collapsed;
+                    ResultPanel.ExplanationHeader.Visibility = Visibility.Collapsed;
+                    ResultPanel.CommentPanel.Visibility = Visibility.Collapsed;
                 }
 
             }
@@ -290,7 +290,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 updateSessionItem();
                 if (ResultPanel.Visibility == Visibility.Visible)
                 {
-                    ResultPanel.ReevaluateRibbonEnableStateBaseOnUserAnswers();
+                    ResultPanel.RefreshHint();
                 }
             }
         }
@@ -301,7 +301,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             {
                 // If no session item exists for this question, the pick is kept on the question
                 // but not persisted.
-                var sessionItemData = ExamViewModel.Instance.CurrentSession.GetBySessionAndQuestionAsync(session.Id);
+                var sessionItemData = ExamViewModel.Instance.CurrentSession.FindAttempt(session.Id);
                 if (sessionItemData != null)
                 {
                     sessionItemData.StudentName = session.UserAnswer;

@@ -129,7 +129,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
                 if (ActionPanel.Visibility == Visibility.Visible)
                 {
-                    ActionPanel.UpdateMessage();
+                    ActionPanel.RefreshHint();
                 }
             }
         }
@@ -280,14 +280,14 @@ namespace Simulator.Controls.Views.Exam_Screen
                 if (vm == null) return;
 
                 ActionPanel.Visibility = Visibility.Visible;
-                ActionPanel.UpdateMessage();
+                ActionPanel.RefreshHint();
 
                 //show the message
                 if (ExamViewModel.Instance.IsLocked)
                 {
-                    ActionPanel.ResultIcon.Visibility = Visibility.Visible;
-                    ActionPanel.ResultText.Visibility = Visibility.Visible;
-                    ActionPanel.ExplanationText.Visibility = Visibility.Visible;
+                    ActionPanel.ResultHeader.Visibility = Visibility.Visible;
+                    ActionPanel.CorrectAnswer.Visibility = Visibility.Visible;
+                    ActionPanel.Explanation.Visibility = Visibility.Visible;
                     ActionPanel.ExplanationHeader.Visibility = Visibility.Visible;
                     ActionPanel.CommentPanel.Visibility = Visibility.Visible;
                     foreach (ExamFlagView _ in AnswerStack.Children)
@@ -303,9 +303,9 @@ namespace Simulator.Controls.Views.Exam_Screen
                 else
                 {
                     ActionPanel.CommentPanel.Visibility = Visibility.Collapsed;
-                    ActionPanel.ResultIcon.Visibility = Visibility.Collapsed;
-                    ActionPanel.ResultText.Visibility = Visibility.Collapsed;
-                    ActionPanel.ExplanationText.Visibility = Visibility.Collapsed;
+                    ActionPanel.ResultHeader.Visibility = Visibility.Collapsed;
+                    ActionPanel.CorrectAnswer.Visibility = Visibility.Collapsed;
+                    ActionPanel.Explanation.Visibility = Visibility.Collapsed;
                     ActionPanel.ExplanationHeader.Visibility = Visibility.Collapsed;
                 }
             }
@@ -352,7 +352,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                         // vm.Answers. Checked options at positions 0 and 2 give "AC".
                         vm.UserAnswer += ExamViewModel.Instance.HeaderText[AnswerStack.Children.IndexOf(_)].ToString();
 
-                        vm.Comment += vm.Answers[AnswerStack.Children.IndexOf(_)].Comment;
+                        vm.Comment += vm.Answers[AnswerStack.Children.IndexOf(_)].Note;
                     }
                 }
 
@@ -383,7 +383,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 //update the message
                 if (ActionPanel.Visibility == Visibility.Visible)
                 {
-                    ActionPanel.UpdateMessage();
+                    ActionPanel.RefreshHint();
                 }
             }
         }
@@ -396,7 +396,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             {
                 // If the session has no item for this question, the picks stay only on the
                 // question object.
-                ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.GetBySessionAndQuestionAsync(vm.Id);
+                ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(vm.Id);
                 if (sessionItem != null)
                 {
                     sessionItem.StudentName = vm.UserAnswer;

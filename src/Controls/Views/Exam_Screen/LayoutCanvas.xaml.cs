@@ -481,24 +481,24 @@ namespace Simulator.Controls.Views.Exam_Screen
                 if (vm == null) return;
 
                 Toolbar.Visibility = Visibility.Visible;
-                Toolbar.refreshDataView();
+                Toolbar.RefreshHint();
 
                 // The delete and undo buttons and the splitter show only in locked sessions.
                 if (ExamViewModel.Instance.IsLocked)
                 {
-                    Toolbar.deleteImageBtn.Visibility = Visibility.Visible;
-                    Toolbar.undoDeleteImageBtn.Visibility = Visibility.Visible;
-                    Toolbar.unDeleteAllImagesButton.Visibility = Visibility.Visible;
-                    Toolbar.deleteAllImagesBtn.Visibility = Visibility.Visible;
-                    Toolbar.viewerGridSplitter.Visibility = Visibility.Visible;
+                    Toolbar.ResultHeader.Visibility = Visibility.Visible;
+                    Toolbar.CorrectAnswer.Visibility = Visibility.Visible;
+                    Toolbar.Explanation.Visibility = Visibility.Visible;
+                    Toolbar.ExplanationHeader.Visibility = Visibility.Visible;
+                    Toolbar.CommentPanel.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    Toolbar.deleteImageBtn.Visibility = Visibility.Collapsed;
-                    Toolbar.undoDeleteImageBtn.Visibility = Visibility.Collapsed;
-                    Toolbar.unDeleteAllImagesButton.Visibility = Visibility.Collapsed;
-                    Toolbar.deleteAllImagesBtn.Visibility = Visibility.Collapsed;
-                    Toolbar.viewerGridSplitter.Visibility = Visibility.Collapsed;
+                    Toolbar.ResultHeader.Visibility = Visibility.Collapsed;
+                    Toolbar.CorrectAnswer.Visibility = Visibility.Collapsed;
+                    Toolbar.Explanation.Visibility = Visibility.Collapsed;
+                    Toolbar.ExplanationHeader.Visibility = Visibility.Collapsed;
+                    Toolbar.CommentPanel.Visibility = Visibility.Collapsed;
                 }
             }
             else
@@ -519,7 +519,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 readNewUserAnswer();
                 if (Toolbar.Visibility == Visibility.Visible)
                 {
-                    Toolbar.refreshDataView();
+                    Toolbar.RefreshHint();
                 }
             }
         }
@@ -583,7 +583,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 updateSessionItem();
                 if (Toolbar.Visibility == Visibility.Visible)
                 {
-                    Toolbar.refreshDataView();
+                    Toolbar.RefreshHint();
                 }
             }
         }
@@ -593,7 +593,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             Question2 vm = DataContext as Question2;
             if (vm != null)
             {
-                ExamAttempt item = ExamViewModel.Instance.CurrentSession.GetByQId(vm.Id);
+                ExamAttempt item = ExamViewModel.Instance.CurrentSession.FindAttempt(vm.Id);
                 if (item != null)
                 {
                     // The session item keeps the answer JSON in StudentName.

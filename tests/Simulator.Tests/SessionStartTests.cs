@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Simulator.DataClasses;
+using Simulator.Repos;
+using Xunit;
+
+namespace Simulator.Tests
+{
+    public class SessionStartTests
+    {
+        /// <summary>
+        /// The view model without its constructor, whose exam timer needs WPF's dispatcher.
+        /// </summary>
+        internal static ExamViewModel NewViewModel(params ServiceRecord[] exams)
+        {
+            ExamViewModel viewModel = (ExamViewModel)RuntimeHelpers.GetUninitializedObject(typeof(ExamViewModel));
+            viewModel.Exams = new ObservableCollection<ServiceRecord>(exams);
+            return viewModel;
+        }
+
+        [Fact]
+        public void StartedSessionIsRecordedWithOneAttemptPerQuestionAndListed()
+        {
+            using (TestDatabase.Open())
+            {
+                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "a.vcex", Owner = "aaaa" };
+                ProjectRepository.InsertAsync(exam).Wait();
+                ExamViewModel viewModel = NewViewModel(exam);
+                List<Guid> questions = new List<Guid> { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+
+                viewModel.StartSession(exam, null, questions, "Candidate", ExamSession.ExamMode.VirtualExam, new ExamSnapshot());
+
+                Assert.Equal(exam.RecordId, viewModel.CurrentSession.SessionId);
+                Assert.Equal(questions.OrderBy(x => x), viewModel.CurrentSession.Attempts.Select(x => x.ParticipantId).OrderBy(x => x));
+                Assert.NotNull(viewModel.CurrentSession.FindAttempt(questions[1]));
+
+                viewModel.CurrentSession.State = ExamSession.SessionState.FinishedSession;
+                SessionRepository.UpdateAsync(viewModel.CurrentSession).Wait();
+                viewModel.LoadSessions().Wait();
+                Assert.Equal(viewModel.CurrentSession.ExamId, viewModel.FinishedSessions.Single().ExamId);
+                Assert.Same(exam, viewModel.FinishedSessions.Single().Setup);
+            }
+        }
+
+        [Fact]
+        public void SessionWhoseExamIsGoneIsDroppedFromTheLists()
+        {
+            using (TestDatabase.Open())
+            {
+                ServiceRecord kept = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "kept" };
+                ServiceRecord gone = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "gone" };
+                DatabaseTests.AddSession(kept, ExamSession.SessionState.SavedSession);
+                DatabaseTests.AddSession(gone, ExamSession.SessionState.SavedSession);
+                DatabaseTests.AddSession(gone, ExamSession.SessionState.FinishedSession);
+
+                ExamViewModel viewModel = NewViewModel(kept);
+                viewModel.LoadSessions().Wait();
+
+                Assert.Equal(kept.RecordId, viewModel.SavedSessions.Single().SessionId);
+                Assert.Empty(viewModel.FinishedSessions);
+            }
+        }
+    }
+}

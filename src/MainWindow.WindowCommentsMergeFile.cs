@@ -106,6 +106,10 @@ namespace Simulator
             {
                 MainWindow.LoadingOverlay.ProgressFill.Visibility = Visibility.Collapsed;
             }
+            else if (ProgressCode.NoMemory == (ProgressCode)e.ProgressPercentage)
+            {
+                // The failure was already reported; the bar is left as it is.
+            }
             else
             {
                 double trackWidth = MainWindow.LoadingOverlay.ProgressTrack.ActualWidth;
@@ -187,20 +191,20 @@ namespace Simulator
                         {
                             RecordId = Guid.NewGuid(),
                             Owner = fileHash,
-                            FileName = MakeUniqueFileName(Path.GetFileName(filePath)),
+                            Name = MakeUniqueFileName(Path.GetFileName(filePath)),
                             Code = filePath
                         };
                     }
                     else
                     {
-                        ServiceRecord storedRecord = Repos.ProjectRepository.GetByKeyAsync(fileHash).Result;
+                        ServiceRecord storedRecord = Repos.ProjectRepository.GetByHashAsync(fileHash).Result;
                         if (storedRecord == null)
                         {
                             record = new ServiceRecord
                             {
                                 RecordId = Guid.NewGuid(),
                                 Owner = fileHash,
-                                FileName = MakeUniqueFileName(Path.GetFileName(filePath)),
+                                Name = MakeUniqueFileName(Path.GetFileName(filePath)),
                                 Code = filePath
                             };
                         }
@@ -212,14 +216,14 @@ namespace Simulator
                 }
                 else
                 {
-                    ServiceRecord existingRecord = Repos.ProjectRepository.GetByKeyAsync(Path.GetFileName(filePath)).Result;
+                    ServiceRecord existingRecord = Repos.ProjectRepository.GetByHashAsync(Path.GetFileName(filePath)).Result;
                     if (existingRecord == null)
                     {
                         record = new ServiceRecord
                         {
                             RecordId = Guid.NewGuid(),
                             Owner = FileSystemHelper.md5OfFile(filePath),
-                            FileName = Path.GetFileName(filePath),
+                            Name = Path.GetFileName(filePath),
                             Code = filePath
                         };
                     }

@@ -358,6 +358,16 @@ namespace Simulator.DataClasses
             SessionRepository.UpdateAsync(this.CurrentSession).Wait();
         }
         /// <summary>
+        /// Stores the unfinished session as saved, with the seconds spent on it, so the welcome
+        /// screen lists it and resuming restores the time left.
+        /// </summary>
+        internal void KeepSession(double elapsedSeconds)
+        {
+            this.CurrentSession.State = ExamSession.SessionState.SavedSession;
+            this.CurrentSession.Percentage = elapsedSeconds;
+            SessionRepository.UpdateAsync(this.CurrentSession).Wait();
+        }
+        /// <summary>
         /// Runs the activation check off the calling thread. Any exception, including a failed
         /// network check, is swallowed and leaves the license state unchanged. The session is
         /// deactivated only when the check returns false.

@@ -95,7 +95,7 @@ namespace Simulator.Windows {
                         // was not recognised.
                         entry = ImportFileAsync(filePath).Result;
                         if (entry != null) {
-                            ProjectRepository.Add2(new ServiceRecord() { RecordId = Guid.NewGuid(), Owner = hash, FileName = DocumentLoader.MakeUniqueFileName(System.IO.Path.GetFileName(filePath)), Code = filePath, Version = entry.Score, Sequence = entry.Rank, Priority = 0, Group = entry.Label, Notes = entry.Name });
+                            ProjectRepository.InsertAsync(new ServiceRecord() { RecordId = Guid.NewGuid(), Owner = hash, Name = DocumentLoader.MakeUniqueFileName(System.IO.Path.GetFileName(filePath)), Code = filePath, Version = entry.Score, Sequence = entry.Rank, Priority = 0, Group = entry.Label, Notes = entry.Name }).Wait();
                         }
                     }
                 }
@@ -109,7 +109,7 @@ namespace Simulator.Windows {
         private Task<ScoreEntry> ImportFileAsync(string sourcePath) => Task.Run<ScoreEntry>(() => {
             try {
                 String cur_dir = Directory.GetCurrentDirectory();
-                ScoreEntry entry = new ScoreEntry();
+                ScoreEntry entry = null;
                 ServiceRecord scenario_file = null;
                 // Check File Format
                 // First Step
@@ -169,26 +169,25 @@ namespace Simulator.Windows {
                     String signature = BinaryFileHelper.ReadString(stream, 12);
                     stream.Unlock(0, stream.Length);
                     stream.Close();
-                    // If no signature matches, entry stays the empty ScoreEntry created above, not
-                    // null, so the caller still registers the file.
+                    // If no signature matches, entry stays null and the caller registers nothing.
                     if (-1 != signature.IndexOf(StringHelpers.DecryptAes("jD/TjhWNI2qtbss65JzCHQ=="))) {
-                        FileImporter v61 = new FileImporter() { DataFile = extractedFile, TempFile = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
+                        FileImporter v61 = new FileImporter() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
                         entry = v61.ReadSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("gFE6It0yBvPxyq1gVoWgZg=="))) {
-                        DocumentImporter v71 = new DocumentImporter() { DataFile = extractedFile, TempFile = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
+                        DocumentImporter v71 = new DocumentImporter() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
                         entry = v71.ReadFileSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("u5hSzXNhsYMDXFz76iTbsw=="))) {
-                        ImportPage v81 = new ImportPage() { DataFile = extractedFile, TempFile = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
+                        ImportPage v81 = new ImportPage() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
                         entry = v81.ReadSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("1OFSqYalZItHcM/J/DiKXQ=="))) {
-                        ProjectLoader v101 = new ProjectLoader() { DataFile = extractedFile, TempFile = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
+                        ProjectLoader v101 = new ProjectLoader() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
                         entry = v101.ReadProjectSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("FCuzH6/i8OIEdm8ywfTS1A=="))) {
-                        ProjectFileLoader v111 = new ProjectFileLoader() { DataFile = extractedFile, TempFile = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
+                        ProjectFileLoader v111 = new ProjectFileLoader() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
                         entry = v111.ReadProjectSummary();
                     }
                 }

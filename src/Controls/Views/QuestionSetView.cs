@@ -53,7 +53,7 @@ namespace Simulator.Controls.Views
                 DataClasses.ExamViewModel.Instance.CurrentSession.ExamId
             ).Result;
             List<Guid> used = usedFiles.Select(x => x.ParticipantId).ToList();
-            foreach (DataClasses.Assessment qset in DataClasses.ExamViewModel.Instance.SelectedCourse.Assessments)
+            foreach (DataClasses.Assessment qset in DataClasses.ExamViewModel.Instance.SelectedCourse.Questions)
             {
                 foreach (object objx in qset.Items)
                 {
@@ -122,7 +122,7 @@ namespace Simulator.Controls.Views
                 );
 
             // randomize answer order
-            if (DataClasses.ExamViewModel.Instance.Config.RandomizeAnswerOrder)
+            if (DataClasses.ExamViewModel.Instance.Config.IsLocked)
             {
                 // Every entry was built above as a QuestionGroup or ContentGroup. Here
                 // ShuffleAnswers reorders the questions held in the group's Answers.
@@ -133,7 +133,7 @@ namespace Simulator.Controls.Views
             }
 
             // randomize list
-            if (DataClasses.ExamViewModel.Instance.Config.RandomizeList)
+            if (DataClasses.ExamViewModel.Instance.Config.IsHidden)
             {
                 foreach (DataClasses.QuestionGroup group in DataClasses.ExamViewModel.Instance.ActiveGroups)
                 {
@@ -156,7 +156,7 @@ namespace Simulator.Controls.Views
                 }
             }
 
-            if (DataClasses.ExamViewModel.Instance.Config.IsTimed)
+            if (DataClasses.ExamViewModel.Instance.Config.IsEnabled)
             {
                 // Preparer exam question set timer
                 int time = DataClasses.ExamViewModel.Instance.Config.DurationMinutes;
@@ -164,8 +164,8 @@ namespace Simulator.Controls.Views
                 // example, 60 minutes with 900 stored leaves 45 minutes. A stored value above the
                 // duration gives a negative span.
                 TimeSpan timeElapsed = TimeSpan.FromMinutes(time) - TimeSpan.FromSeconds(DataClasses.ExamViewModel.Instance.CurrentSession.Percentage);
-                DataClasses.ExamViewModel.Instance.Progress.TimeLeft = timeElapsed;
-                DataClasses.ExamViewModel.Instance.Progress.Elapsed += (o, ea) =>
+                DataClasses.ExamViewModel.Instance.Progress.Remaining = timeElapsed;
+                DataClasses.ExamViewModel.Instance.Progress.Finished += (o, ea) =>
                 {
                     DataClasses.ExamViewModel.Instance.Window.EndExam();
                 };

@@ -47,12 +47,12 @@ namespace Simulator.DataClass.File_Formats
             {
                 // The Guid from the registry is stored on Key so that later conversion steps using
                 // the same registry resolve this section's integer id to the same Guid.
-                section.Key = guidRegistry.GetSectionId(section.Id);
+                section.MappedId = guidRegistry.GetSectionId(section.Id);
                 // Counter starts at zero; sections keep the order they have in the file.
                 sections.Add(
                     new Simulator.DataClasses.ExamSection
                     {
-                        Id = section.Key,
+                        Id = section.MappedId,
                         Counter = 0,
                         Name = section.Name
                     });
@@ -77,7 +77,7 @@ namespace Simulator.DataClass.File_Formats
                 TimeLimitMinutes = this.TestInfo.TimeLimitMinutes,
                 Author = this.TestInfo.Author,
                 Description = this.TestInfo.Description,
-                ExamDate = this.TestInfo.Date,
+                ExamDate = this.TestInfo.ExamDate,
                 Counter = this.TestInfo.PassingScore
             };
         }

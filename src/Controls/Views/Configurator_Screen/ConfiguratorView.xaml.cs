@@ -39,7 +39,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
             snapshot.LoadProgress(ExamViewModel.Instance.Config, ExamViewModel.Instance);
             // A positive course time limit always wins. Otherwise the saved duration is used if
             // positive, else 120 minutes.
-            if (0 >= ExamViewModel.Instance.SelectedCourse.TimeLimit)
+            if (0 >= ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes)
             {
                 if (0 >= snapshot.DurationMinutes)
                 {
@@ -52,16 +52,16 @@ namespace Simulator.Controls.Views.Configurator_Screen
             }
             else
             {
-                ExamViewModel.Instance.Config.DurationMinutes = ExamViewModel.Instance.SelectedCourse.TimeLimit;
+                ExamViewModel.Instance.Config.DurationMinutes = ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes;
             }
             // A null SelectedQuestion is how SaveSettings records all-questions mode, so the
             // screen reopens in that mode. The first assessment is still preselected for the set
             // list.
             if (ExamViewModel.Instance.Config.SelectedQuestion == null)
             {
-                if (0 < ExamViewModel.Instance.SelectedCourse.Assessments.Count)
+                if (0 < ExamViewModel.Instance.SelectedCourse.Questions.Count)
                 {
-                    ExamViewModel.Instance.Config.SelectedQuestion = ExamViewModel.Instance.SelectedCourse.Assessments[0];
+                    ExamViewModel.Instance.Config.SelectedQuestion = ExamViewModel.Instance.SelectedCourse.Questions[0];
                 }
                 AllQuestionsRadio.IsChecked = true;
             }
@@ -69,7 +69,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
             {
                 BySetRadio.IsChecked = true;
             }
-            int questionCount = ExamViewModel.Instance.SelectedCourse.CountQuestions();
+            int questionCount = ExamViewModel.Instance.SelectedCourse.CountPoints();
             AllQuestionsRadio.Content = "All questions from the entire file (" + questionCount + " questions)";
             // The start may go from 1 to count-1 and the end from 2 to count. With 50 questions
             // that is 1-49 and 2-50.
@@ -198,7 +198,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                                     // position counts.
                                     if (wholeRange)
                                     {
-                                        ExamSection section = viewModel.SelectedCourse.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
+                                        ExamSection section = viewModel.SelectedCourse.Attachments.FirstOrDefault(x => x.Id == question.Section.Id);
                                         if (section != null && section.IsSelected) contentGroup.Answers.Add(question);
                                     }
                                     else
@@ -225,7 +225,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                                 {
                                     if (wholeRange)
                                     {
-                                        ExamSection section = viewModel.SelectedCourse.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
+                                        ExamSection section = viewModel.SelectedCourse.Attachments.FirstOrDefault(x => x.Id == question.Section.Id);
                                         if (section != null && section.IsSelected) questionGroup.Answers.Add(question);
                                     }
                                     else
@@ -256,7 +256,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                         {
                             if (wholeRange)
                             {
-                                ExamSection section = viewModel.SelectedCourse.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
+                                ExamSection section = viewModel.SelectedCourse.Attachments.FirstOrDefault(x => x.Id == question.Section.Id);
                                 if (section != null && section.IsSelected) setGroup.Answers.Add(question);
                             }
                             else
@@ -277,7 +277,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
             }
             else
             {
-                foreach (Assessment assessment in viewModel.SelectedCourse.Assessments)
+                foreach (Assessment assessment in viewModel.SelectedCourse.Questions)
                 {
                     foreach (object item in assessment.Items)
                     {
@@ -291,7 +291,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                             {
                                 if (wholeRange)
                                 {
-                                    ExamSection section = viewModel.SelectedCourse.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
+                                    ExamSection section = viewModel.SelectedCourse.Attachments.FirstOrDefault(x => x.Id == question.Section.Id);
                                     if (section != null && section.IsSelected) groupCopy.Answers.Add(question);
                                 }
                                 else
@@ -315,7 +315,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                             {
                                 if (wholeRange)
                                 {
-                                    ExamSection section = viewModel.SelectedCourse.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
+                                    ExamSection section = viewModel.SelectedCourse.Attachments.FirstOrDefault(x => x.Id == question.Section.Id);
                                     if (section != null && section.IsSelected) groupCopy.Answers.Add(question);
                                 }
                                 else
@@ -341,13 +341,13 @@ namespace Simulator.Controls.Views.Configurator_Screen
                 {
                     Title = "Question Set"
                 };
-                foreach (Assessment assessment in viewModel.SelectedCourse.Assessments)
+                foreach (Assessment assessment in viewModel.SelectedCourse.Questions)
                 {
                     foreach (Question2 question in assessment.Questions)
                     {
                         if (wholeRange)
                         {
-                            ExamSection section = viewModel.SelectedCourse.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
+                            ExamSection section = viewModel.SelectedCourse.Attachments.FirstOrDefault(x => x.Id == question.Section.Id);
                             if (section != null && section.IsSelected) setGroup.Answers.Add(question);
                         }
                         else
@@ -410,9 +410,9 @@ namespace Simulator.Controls.Views.Configurator_Screen
                 // Any value under 5 becomes 5 minutes: "3" starts a 5-minute timer. The value is
                 // stored on the course, which OnDataContextChanged prefers the next time the
                 // screen opens.
-                ExamViewModel.Instance.SelectedCourse.TimeLimit = 5 > minutes ? 5 : minutes;
-                ExamViewModel.Instance.Progress.Remaining = TimeSpan.FromMinutes(ExamViewModel.Instance.SelectedCourse.TimeLimit);
-                ExamViewModel.Instance.Progress.TimerTickEvent += (object o, EventArgs ea) => { ExamViewModel.Instance.Window.OnTimerTick(); };
+                ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes = 5 > minutes ? 5 : minutes;
+                ExamViewModel.Instance.Progress.Remaining = TimeSpan.FromMinutes(ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes);
+                ExamViewModel.Instance.Progress.Finished += (object o, EventArgs ea) => { ExamViewModel.Instance.Window.EndExam(); };
                 ExamViewModel.Instance.Progress.Start();
             }
             // Tags are numbered 1, 2, 3 across all groups after shuffling and limiting, so they
@@ -449,7 +449,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
             if (viewModel == null) return;
             // The bounds are reset to the whole file's question count when switching back from a
             // set.
-            int questionCount = viewModel.SelectedCourse.CountQuestions();
+            int questionCount = viewModel.SelectedCourse.CountPoints();
             RangeStartBox.MinValue = 1;
             RangeEndBox.MinValue = 2;
             RangeStartBox.MaxValue = questionCount - 1;

@@ -147,7 +147,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         private void RetakeExam()
         {
             //Randomize Question Order
-            if (ExamViewModel.Instance.Config.RandomOrder)
+            if (ExamViewModel.Instance.Config.IsLocked)
             {
                 foreach (QuestionGroup grp in ExamViewModel.Instance.ActiveGroups)
                 {
@@ -158,7 +158,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             }
 
             //Randomize Answers
-            if (ExamViewModel.Instance.Config.RandomAnswer)
+            if (ExamViewModel.Instance.Config.IsHidden)
             {
                 foreach (QuestionGroup grp in ExamViewModel.Instance.ActiveGroups)
                 {
@@ -172,15 +172,15 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             }
 
             //Check TimeLimit Timer
-            if (ExamViewModel.Instance.Config.TimeLimit)
+            if (ExamViewModel.Instance.Config.IsEnabled)
             {
-                int ExamDuration = ExamViewModel.Instance.Config.Duration;
+                int ExamDuration = ExamViewModel.Instance.Config.DurationMinutes;
                 // Enforces a minimum of five minutes. A configured 3 becomes 5; a configured 10
                 // stays 10.
-                ExamViewModel.Instance.SelectedCourse.Duration = 5 > ExamDuration ? 5 : ExamDuration;
-                ExamViewModel.Instance.Progress.RemainingTime = TimeSpan.FromMinutes(ExamViewModel.Instance.SelectedCourse.Duration);
+                ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes = 5 > ExamDuration ? 5 : ExamDuration;
+                ExamViewModel.Instance.Progress.Remaining = TimeSpan.FromMinutes(ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes);
                 // A new handler is added on every retake.
-                ExamViewModel.Instance.Progress.TimerEvent += delegate (object o, EventArgs ea) { ExamViewModel.Instance.Window.btnTimer_Click(); };
+                ExamViewModel.Instance.Progress.Finished += delegate (object o, EventArgs ea) { ExamViewModel.Instance.Window.EndExam(); };
                 ExamViewModel.Instance.Progress.Start();
             }
 
@@ -376,11 +376,11 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         /// </summary>
         private void btnRetakeMistakes_Click(object sender, System.EventArgs e)
         {
-            int incompleteQuestionsCount = ExamViewModel.Instance.Statistics.IncompleteAnswers;
-            int incorrectQuestionsCount = ExamViewModel.Instance.Statistics.IncorrectAnswers;
-            int markedQuestionsCount = ExamViewModel.Instance.Statistics.MarkedQuestions;
+            int incompleteQuestionsCount = ExamViewModel.Instance.Statistics.Offset;
+            int incorrectQuestionsCount = ExamViewModel.Instance.Statistics.Step;
+            int markedQuestionsCount = ExamViewModel.Instance.Statistics.Warnings;
             var options = new string[] { Properties.Resources.Text_IncompleteQuestions + " (" + incompleteQuestionsCount + ")", Properties.Resources.Text_IncorrectQuestions + " (" + incorrectQuestionsCount + ")",
-                Properties.Resources.Text_MarkedQuestions + " (" + markedQuestionsCount + ")", Properties.Resources.Text_AllQuestions + " (" + ExamViewModel.Instance.Statistics.TotalQuestions + ")" };
+                Properties.Resources.Text_MarkedQuestions + " (" + markedQuestionsCount + ")", Properties.Resources.Text_AllQuestions + " (" + ExamViewModel.Instance.Statistics.Index + ")" };
 
             ChoiceDialog optionsQuestion = new ChoiceDialog(ExamViewModel.Instance.Window, Properties.Resources.Question_RetakeExam, Properties.Resources.Question_RetakeExamMore, options);
 

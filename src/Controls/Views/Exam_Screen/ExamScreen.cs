@@ -240,7 +240,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             const int none = 0;
             // The lifted comparison is false when SelectedQuestion or Statistics is null, for
             // example 0 == null. Only a count of exactly 0 skips the refresh.
-            if (none == ExamViewModel.Instance.SelectedQuestion?.Statistics?.SelectedCount) return;
+            if (none == ExamViewModel.Instance.SelectedQuestion?.Statistics?.ImageCount) return;
 
             SaveUserAnswer();
             ExamViewModel.Instance.Window.RefreshQuestion();
@@ -254,15 +254,15 @@ namespace Simulator.Controls.Views.Exam_Screen
             SaveUserAnswer();
 
             double score =
-                ExamViewModel.Instance.Config.CheckAnswers
+                ExamViewModel.Instance.Config.IsReady
                     ? ExamViewModel.Instance.SelectedQuestion.CalculateScore()
                     : 1000;
 
             // The first press reveals the solution and the next press moves on. ClearCurrentAnswer
             // does nothing unless IsLocked is set and UseSavedSessions is not. In that case this
             // press neither reveals nor advances.
-            if (ExamViewModel.Instance.Config.CheckAnswers &&
-                ExamViewModel.Instance.Config.ShowSolutionOnNext &&
+            if (ExamViewModel.Instance.Config.IsReady &&
+                ExamViewModel.Instance.Config.IsVisible &&
                 !IsSolutionVisible()) ClearCurrentAnswer(this, null);
 
             else
@@ -298,7 +298,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             // Saved sessions are read-only here.
             if (ExamViewModel.Instance.UseSavedSessions) return;
             // Yes is the default button. Only an explicit Yes goes on to clear.
-            if (MessageBox.Show(Resources.TextResetAnswers, Resources.AppName, MessageBoxButton.YesNo,
+            if (MessageBox.Show(Properties.Resources.TextResetAnswers, Properties.Resources.AppName, MessageBoxButton.YesNo,
                 MessageBoxImage.Question, MessageBoxResult.Yes) != MessageBoxResult.Yes) return;
             ResetAnswers();
         }

@@ -153,7 +153,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 		        }
 		    }
 		}
-		private void AppControlArea_Drop(object sender, DragEventArgs e)
+		private async void AppControlArea_Drop(object sender, DragEventArgs e)
 		{
 			string[] files = null;
 			if (e.Data.GetDataPresent(DataFormats.FileDrop))
@@ -174,8 +174,8 @@ namespace Simulator.Controls.Views.Welcome_Screen
 				bulkInsert.Owner = DocumentLoader.Instance.MainWindow as Window;
 				bulkInsert.FilePaths = examFiles;
 				bulkInsert.ShowDialog();
-				ExamViewModel.Instance.SortExams(AppSettings.GetInstance().SortPreference);
-				ExamViewModel.Instance.LoadSessions();
+				await ExamViewModel.Instance.SortExams(AppSettings.GetInstance().SortPreference);
+				await ExamViewModel.Instance.LoadSessions();
 				// Assigning the same instance to DataContext raises no change, so it is cleared
 				// first to make every binding re-read the re-sorted and reloaded collections.
 				this.DataContext = null;

@@ -25,13 +25,13 @@ namespace Simulator.DataClass.File_Formats.V6
         /// Copies the counter, Guid and name; the int id read from the file is not carried into the
         /// section.
         /// </summary>
-        internal DataClasses.DataSection getDataSection()
+        internal DataClasses.ExamSection getDataSection()
         {
-            return new DataClasses.DataSection
+            return new DataClasses.ExamSection
             {
-                counter = sectionCounter,
-                id = sectionGuid,
-                sectionName = name
+                Counter = sectionCounter,
+                Id = sectionGuid,
+                Name = name
             };
         }
     }

@@ -27,7 +27,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             // Cancellation support is needed because DoWork sets e.Cancel when the user confirms
             // the demo cancel prompt.
             worker.WorkerReportsProgress = worker.WorkerSupportsCancellation = true;
-            worker.RunWorkerAsync(this.FilePath);
+            worker.RunWorkerAsync(this.ExtractedFilePath);
         }
 
 
@@ -46,7 +46,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             context.Context.Initialize(ActiveBook.RecordId);
             Int32 max = 0, cur = 0;
 
-            using (FileStream fileStream = new FileStream(this.FilePath, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream fileStream = new FileStream(this.ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
             {
                 // The whole file is locked for the duration of the read, so other processes cannot
                 // write to it while the header and entries are consumed in sequence.
@@ -246,7 +246,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             }
 
             // Delete original
-            File.Delete(this.FilePath);
+            File.Delete(this.ExtractedFilePath);
 
             // Restore working directory
             Directory.SetCurrentDirectory(this.WorkingDirectory);
@@ -315,7 +315,7 @@ namespace Simulator.DataClass.File_Formats.Version10
                 foreach (Int32 doc_id in cat.Indices)
                 {
                     PreviewRecord document_item = context.Tracks.FirstOrDefault(x => x.Number == doc_id);
-                    if (document_item != null) cat_entity.Options.RelatedUids.Add(document_item.Uid);
+                    if (document_item != null) cat_entity.Options.ImageIds.Add(document_item.Uid);
                 }
 
                 cat_entities.Add(cat_entity);
@@ -437,14 +437,14 @@ namespace Simulator.DataClass.File_Formats.Version10
 
             // The stored record is looked up by Owner. It is added when none exists and updated
             // otherwise.
-            Simulator.DataClasses.ServiceRecord dbo = ProjectRepository.GetByOwnerAsync(
+            Simulator.DataClasses.ServiceRecord dbo = ProjectRepository.GetByHashAsync(
                 ActiveBook.Owner).Result;
 
             if (dbo == null)
-                ProjectRepository.Add2(ActiveBook).Wait();
+                ProjectRepository.InsertAsync(ActiveBook).Wait();
             else ProjectRepository.UpdateAsync(ActiveBook).Wait();
 
-            PlaceholderData.SaveSessions(context.Context.Sessions);
+            PlaceholderData.SaveSessions(context.Context.Records);
 
             worker.ReportProgress((int)ProgressCode.Finish);
             e.Result = Business;
@@ -459,7 +459,7 @@ namespace Simulator.DataClass.File_Formats.Version10
         {
             Simulator.DataClasses.ScoreEntry Context = null;
 
-            using (FileStream fileStream = new FileStream(this.FilePath, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream fileStream = new FileStream(this.ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
             {
                 fileStream.Lock(0, fileStream.Length);
                 fileStream.Seek(953, SeekOrigin.Begin);
@@ -494,7 +494,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             }
 
             // Delete original
-            File.Delete(this.FilePath);
+            File.Delete(this.ExtractedFilePath);
             return Context;
         }
 
@@ -504,14 +504,14 @@ namespace Simulator.DataClass.File_Formats.Version10
             // Finish leaves it as it is.
             if (ProgressCode.Start == (ProgressCode)e.ProgressPercentage)
             {
-                ImportPanel.Instance.ProgressBarFill.Width = 0;
+                ImportPanel.LoadingOverlay.ProgressFill.Width = 0;
             }
             else
             {
                 if (ProgressCode.Finish == (ProgressCode)e.ProgressPercentage) return;
                 // The bar width scales with the track width. For example, at 40 percent on a 300
                 // px track, the bar is 120 px wide.
-                ImportPanel.Instance.ProgressBarFill.Width = ImportPanel.Instance.ProgressBarTrack.ActualWidth * e.ProgressPercentage / 100.0f;
+                ImportPanel.LoadingOverlay.ProgressFill.Width = ImportPanel.LoadingOverlay.ProgressTrack.ActualWidth * e.ProgressPercentage / 100.0f;
             }
         }
 
@@ -521,7 +521,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             if (e.Cancelled || e.Error != null)
             {
                 MessageBox.Show(N.TextFailedToLoadFile + Simulator.DataClasses.ExamViewModel.Instance.Title, N.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
-                ImportPanel.ShowStartPage();
+                ImportPanel.CancelLoading();
                 return;
             }
 
@@ -531,7 +531,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             Simulator.DataClasses.ExamViewModel.Instance.SelectedCourse = e.Result as Simulator.DataClasses.Exam;
             Simulator.DataClasses.ExamViewModel.Instance.Config = new Simulator.DataClasses.ExamFile(Path.GetFileName(Simulator.DataClasses.ExamViewModel.Instance.Subtitle));
 
-            ImportPanel.ShowExam();
+            ImportPanel.ShowLoadedExam();
         }
 
         /// <summary>

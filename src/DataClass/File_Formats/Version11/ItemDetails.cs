@@ -65,8 +65,8 @@ namespace Simulator.DataClass.File_Formats.Version11
             this.Publisher = exam.TestVersion;
             this.Category = exam.ExamDate;
             this.Language = exam.Author;
-            this.RangeStart = exam.ApiKey.Start;
-            this.RangeEnd = exam.ApiKey.End;
+            this.RangeStart = exam.ApiKey.PublicKey;
+            this.RangeEnd = exam.ApiKey.PrivateKey;
 
             this.Source = exam;
         }

@@ -30,7 +30,7 @@ namespace Simulator.DataClass.File_Formats.Version11
             // can set Cancel.
             worker.WorkerReportsProgress = worker.WorkerSupportsCancellation = true;
 
-            worker.RunWorkerAsync(FilePath);
+            worker.RunWorkerAsync(ExtractedFilePath);
         }
 
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
@@ -45,7 +45,7 @@ namespace Simulator.DataClass.File_Formats.Version11
             int level1 = 0;
             int level2 = 0;
 
-            using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream fs = new FileStream(ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
             {
                 // The whole file is locked for as long as the stream stays open.
                 fs.Lock(0, fs.Length);
@@ -199,11 +199,11 @@ namespace Simulator.DataClass.File_Formats.Version11
 
             // The stream is already disposed here, so the lock is released and the file can be
             // deleted. The project file is consumed by loading it.
-            File.Delete(FilePath);
+            File.Delete(ExtractedFilePath);
 
             // Restores the working directory. The relative paths used after this point depend on
             // it.
-            Directory.SetCurrentDirectory(OriginalDirectory);
+            Directory.SetCurrentDirectory(WorkingDirectory);
 
             // The model is rebuilt here, so the SecondaryApiKey set above only serves to decode
             // entries in the loop.
@@ -323,12 +323,12 @@ namespace Simulator.DataClass.File_Formats.Version11
             ActiveBook.Notes = cryptKey.TestInfo.Title;
 
             // Inserts the project record for this owner the first time and updates it afterwards.
-            Simulator.DataClasses.ServiceRecord iDResult = Simulator.Repos.ProjectRepository.GetByOwner(ActiveBook.Owner).Result;
+            Simulator.DataClasses.ServiceRecord iDResult = Simulator.Repos.ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
 
             if (iDResult == null)
-                Simulator.Repos.ProjectRepository.Add2(ActiveBook).Wait();
+                Simulator.Repos.ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
-                Simulator.Repos.ProjectRepository.Update(ActiveBook).Wait();
+                Simulator.Repos.ProjectRepository.UpdateAsync(ActiveBook).Wait();
 
             worker.ReportProgress((int)ProgressSignal.Finish);
 
@@ -414,7 +414,7 @@ namespace Simulator.DataClass.File_Formats.Version11
         {
             ScoreEntry prin = null;
 
-            using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream fs = new FileStream(ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
             {
                 fs.Lock(0, fs.Length);
 
@@ -440,7 +440,7 @@ namespace Simulator.DataClass.File_Formats.Version11
                 };
             }
 
-            File.Delete(FilePath);
+            File.Delete(ExtractedFilePath);
 
             return prin;
         }
@@ -450,7 +450,7 @@ namespace Simulator.DataClass.File_Formats.Version11
             if ((int)ProgressSignal.Start == e.ProgressPercentage)
             {
                 // Start resets the bar to empty.
-                ImportPanel.LoadingView.ProgressFill.Width = 0;
+                ImportPanel.LoadingOverlay.ProgressFill.Width = 0;
                 return;
             }
             else if ((int)ProgressSignal.Finish == e.ProgressPercentage)
@@ -460,18 +460,18 @@ namespace Simulator.DataClass.File_Formats.Version11
 
             // Scales the fill to the track. For example, a 400-pixel track at 25 gives a width of
             // 100.
-            ImportPanel.LoadingView.ProgressFill.Width = ImportPanel.LoadingView.ProgressTrack.ActualWidth * e.ProgressPercentage / 100;
+            ImportPanel.LoadingOverlay.ProgressFill.Width = ImportPanel.LoadingOverlay.ProgressTrack.ActualWidth * e.ProgressPercentage / 100;
         }
 
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 MessageBox.Show(Simulator.Properties.Resources.TextFailedToLoadFile + ExamViewModel.Instance.Title,
                                 Simulator.Properties.Resources.AppName,
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Hand);
-                ImportPanel.HideLoading();
+                ImportPanel.CancelLoading();
             }
             else
             {
@@ -481,7 +481,7 @@ namespace Simulator.DataClass.File_Formats.Version11
                 ExamViewModel.Instance.SelectedCourse = e.Result as Exam;
                 ExamViewModel.Instance.SelectedExam = ActiveBook;
                 ExamViewModel.Instance.Config = new ExamFile(Path.GetFileName(ExamViewModel.Instance.Subtitle));
-                ImportPanel.ShowExam();
+                ImportPanel.ShowLoadedExam();
             }
         }
     }

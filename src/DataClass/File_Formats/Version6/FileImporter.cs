@@ -1,10 +1,8 @@
 using Newtonsoft.Json;
-using Simulator.Controllers;
 using Simulator.Controls;
 using Simulator.DataClass.File_Formats.Version6;
 using Simulator.DataClasses;
 using Simulator.Repos;
-using Simulator.Resources.Controls;
 using Simulator.ServiceClasses;
 using Simulator.Windows;
 using System;
@@ -25,7 +23,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             _bw.ProgressChanged += Worker_ProgressChanged;
             _bw.RunWorkerCompleted += Worker_RunWorkerCompleted;
             _bw.WorkerReportsProgress = _bw.WorkerSupportsCancellation = true;
-            _bw.RunWorkerAsync(SourcePath);
+            _bw.RunWorkerAsync(ExtractedFilePath);
         }
 
         private void Worker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
@@ -40,7 +38,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             mk.Service.Initialize(ActiveBook.RecordId);
             int _filepos = 0;
             int _step = 0;
-            using (System.IO.FileStream file = new System.IO.FileStream(SourcePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+            using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
             {
                 // The header is skipped: the first prefixed string after byte 321 holds the
                 // question count, the next the picture count, then come base64 JSON blocks for
@@ -230,12 +228,12 @@ namespace Simulator.DataClass.File_Formats.Version6
             ActiveBook.Notes = mk.TestInfo.Name;
             // The project record is added when the owner has no stored record and updated
             // otherwise; the calls block this worker thread until the store finishes.
-            ServiceRecord prjPrev = Repos.ProjectRepository.Find(ActiveBook.Owner).Result;
+            ServiceRecord prjPrev = Repos.ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
             if (prjPrev == null)
-                Repos.ProjectRepository.Add2(ActiveBook).Wait();
+                Repos.ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
-                Repos.ProjectRepository.Update(ActiveBook).Wait();
-            ServiceClasses.PlaceholderData.SaveSessions(mk.Service.Sessions);
+                Repos.ProjectRepository.UpdateAsync(ActiveBook).Wait();
+            ServiceClasses.PlaceholderData.SaveSessions(mk.Service.Records);
             // The Finish code is negative so the progress handler can tell it apart from a real
             // percentage and leave the bar as it is.
             _worker.ReportProgress((int)(ProgressCode.Finish));
@@ -249,7 +247,7 @@ namespace Simulator.DataClass.File_Formats.Version6
         {
             ScoreEntry rt = null;
             App Current = (App)Application.Current;
-            using (System.IO.FileStream file = new System.IO.FileStream(SourcePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+            using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
             {
                 file.Seek(321, System.IO.SeekOrigin.Begin);
                 string _jsonProj = ServiceClasses.BinaryFileHelper.ReadPrefixedString(file);
@@ -278,15 +276,15 @@ namespace Simulator.DataClass.File_Formats.Version6
         private void Worker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
             if ((int)ProgressCode.Start == e.ProgressPercentage)
-                ImportPanel.LoadingView.ProgressFill.Width = 0;
+                ImportPanel.LoadingOverlay.ProgressFill.Width = 0;
             else
             if ((int)ProgressCode.Finish == e.ProgressPercentage)
             {
                 return;
             }
             else
-                ImportPanel.LoadingView.ProgressFill.Width =
-                    ImportPanel.LoadingView.ProgressTrack.ActualWidth * e.ProgressPercentage / 100;
+                ImportPanel.LoadingOverlay.ProgressFill.Width =
+                    ImportPanel.LoadingOverlay.ProgressTrack.ActualWidth * e.ProgressPercentage / 100;
         }
 
         private void Worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
@@ -299,7 +297,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                 MessageBox.Show(Properties.Resources.TextFailedToLoadFile +
                     DataClasses.ExamViewModel.Instance.Title,
                     Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Hand);
-                ImportPanel.CloseLoading();
+                ImportPanel.CancelLoading();
             }
             else
             {
@@ -308,7 +306,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                 DataClasses.ExamViewModel.Instance.SelectedCourse = null;
                 DataClasses.ExamViewModel.Instance.SelectedCourse = e.Result as Exam;
                 DataClasses.ExamViewModel.Instance.Config = new ExamFile(System.IO.Path.GetFileName(DataClasses.ExamViewModel.Instance.Subtitle));
-                ImportPanel.ShowExam();
+                ImportPanel.ShowLoadedExam();
             }
         }
 

@@ -15,7 +15,7 @@ namespace Simulator.DataClass.File_Formats.Version7
     public class DocumentImporter : FileFormatBase
     {
         /// <summary>
-        /// Runs the import on a BackgroundWorker with FilePath as its argument. ProgressChanged and
+        /// Runs the import on a BackgroundWorker with ExtractedFilePath as its argument. ProgressChanged and
         /// RunWorkerCompleted are raised on the thread that started it, so they can touch the UI.
         /// </summary>
         public void RunImportAsync()
@@ -25,7 +25,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             worker.ProgressChanged += ImportWorker_ProgressChanged;
             worker.RunWorkerCompleted += ImportWorker_RunWorkerCompleted;
             worker.WorkerReportsProgress = worker.WorkerSupportsCancellation = true;
-            worker.RunWorkerAsync(FilePath);
+            worker.RunWorkerAsync(ExtractedFilePath);
         }
         /// <summary>
         /// Signals are negative so they can never be mistaken for a real percentage, which is
@@ -51,11 +51,11 @@ namespace Simulator.DataClass.File_Formats.Version7
             var exam = new Exam();
             var images = new List<ImageFile>();
             ImageStore.clear();
-            li.Service.Load(ActiveBook.RecordId);
+            li.Service.Initialize(ActiveBook.RecordId);
             var totalSteps = 0;
             var cee = 0;
-            using (Stream rocStream =
-                   new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream rocStream =
+                   new FileStream(ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
             {
                 // Locks the whole file while it is read, so another process cannot write to it
                 // during the import.
@@ -375,8 +375,8 @@ namespace Simulator.DataClass.File_Formats.Version7
         "[@_img_" + image.Key
                   + "_@]");
                                 foreach (var answer in question.Answers)
-                                    answer.Text =
-                                        answer.Text.Replace(
+                                    answer.AnswerText =
+                                        answer.AnswerText.Replace(
                                             "[@_" + image.Name + "_@]",
                                             "[@_img_" + image.Key
                                                       + "_@]");
@@ -422,12 +422,12 @@ namespace Simulator.DataClass.File_Formats.Version7
             // The record is upserted by owner: it is added when none exists and updated otherwise.
             // The calls block on the worker thread.
             var existingRecord =
-                ProjectRepository.GetByOwner(ActiveBook.Owner).Result;
+                ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
             if (existingRecord == null)
-                ProjectRepository.Add2(ActiveBook).Wait();
+                ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
-                ProjectRepository.Update(ActiveBook).Wait();
-            PlaceholderData.SaveSessions(li.Service.Sessions);
+                ProjectRepository.UpdateAsync(ActiveBook).Wait();
+            PlaceholderData.SaveSessions(li.Service.Records);
 
             // Finish leaves the bar as it is. Completion handling happens in RunWorkerCompleted.
             backWorker.ReportProgress((int)ProgressSignal.Finish);
@@ -442,8 +442,8 @@ namespace Simulator.DataClass.File_Formats.Version7
         internal ScoreEntry ReadFileSummary()
         {
             ScoreEntry summary = null;
-            using (Stream stream =
-                   new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream stream =
+                   new FileStream(ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
             {
                 stream.Lock(0, stream.Length);
                 stream.Seek(951, SeekOrigin.Begin);
@@ -477,7 +477,7 @@ namespace Simulator.DataClass.File_Formats.Version7
 
             // The delete runs after the using block closes, because the stream holds both a lock
             // and an open handle on the file.
-            File.Delete(FilePath);
+            File.Delete(ExtractedFilePath);
             return summary;
         }
 
@@ -485,7 +485,7 @@ namespace Simulator.DataClass.File_Formats.Version7
         {
             if ((int)ProgressSignal.Start == e.ProgressPercentage)
             {
-                ImportPanel.View.ProgressFill
+                ImportPanel.LoadingOverlay.ProgressFill
                     .Width = 0;
             }
             else if ((int)ProgressSignal.Finish == e.ProgressPercentage)
@@ -495,20 +495,20 @@ namespace Simulator.DataClass.File_Formats.Version7
             {
                 // Scales the fill to the track. For example, a 400-pixel track at 25 percent gives
                 // a 100-pixel fill.
-                ImportPanel.View.ProgressFill
-                    .Width = (ImportPanel.View.ProgressTrack.ActualWidth * e.ProgressPercentage) / 100;
+                ImportPanel.LoadingOverlay.ProgressFill
+                    .Width = (ImportPanel.LoadingOverlay.ProgressTrack.ActualWidth * e.ProgressPercentage) / 100;
             }
         }
 
         private void ImportWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 System.Windows.MessageBox.Show(
                     Resources.TextFailedToLoadFile +
                     ExamViewModel.Instance.Title,
                     Resources.AppName, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
-                ImportPanel.ShowStartPage();
+                ImportPanel.CancelLoading();
                 return;
             }
 
@@ -520,7 +520,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                 new Simulator.DataClasses.ExamFile(
                     Path.GetFileName(
                         ExamViewModel.Instance.Subtitle));
-            ImportPanel.ShowExam();
+            ImportPanel.ShowLoadedExam();
         }
     }
 }

@@ -200,7 +200,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             // ExhibitIds is not read from the file, so it must be filled before ToModel is called
             // or the question gets no exhibits.
             foreach (var exhibitId in this.ExhibitIds)
-                question.Statistics.ExhibitIds.Add(exhibitId);
+                question.Statistics.ImageIds.Add(exhibitId);
 
             // Only Primary and Secondary kinds copy the file's answer list; Tertiary gets a single
             // answer built from RightAnswers, and any other kind gets no answers at all.
@@ -209,7 +209,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             {
                 foreach (var answer in this.Answers)
                 {
-                    var answerModel = answer.ToModel();
+                    var answerModel = answer.ToAnswerModel();
                     // Processes pending dispatcher work once per answer; Invoke blocks until the
                     // empty action has run, so this call must run where the application's
                     // dispatcher can execute it, or the loop stalls.

@@ -46,7 +46,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 			worker.WorkerReportsProgress = worker.WorkerSupportsCancellation = true;
 
 
-			worker.RunWorkerAsync(FilePath);
+			worker.RunWorkerAsync(ExtractedFilePath);
 		}
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -63,7 +63,7 @@ namespace Simulator.DataClass.File_Formats.Version8
             int writingProcess = 0;
             int db = 0;
 
-            using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+            using (FileStream fs = new FileStream(ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
             {
                 // The whole file stays locked while it is read. Both readers start the header at
                 // the same fixed offset 951.
@@ -168,7 +168,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                         decomp = Newtonsoft.Json.JsonConvert.DeserializeObject<QuestionDto>(output);
                         // A record that fails to deserialize or validate is skipped, not fatal.
                         // Skipped records still used a progress tick.
-                        decomp.Validate();
+                        decomp.UpdateCaseStudyText();
                     }
                     catch
                     {
@@ -186,10 +186,10 @@ namespace Simulator.DataClass.File_Formats.Version8
                         // id matches no entry, the original is kept.
                         if(decomp.Section != null)
                         {
-                            Int32 ggg = decomp.Section.SectionId;
+                            Int32 ggg = decomp.Section.Id;
                             foreach(SectionDto _fcc in wrapper.Sections)
                             {
-                                if(_fcc.SectionId == ggg)
+                                if(_fcc.Id == ggg)
                                 {
                                     decomp.Section = _fcc;
                                     break;
@@ -212,7 +212,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                     try
                     {
                         string line1 = BinaryFileHelper.ReadPrefixedString(fs);
-                        ImageAsset mf = new ImageAsset() { Key = line1 };
+                        ImageAsset mf = new ImageAsset() { ImageName = line1 };
                         object obj = new object();
                         // Invoke is synchronous. The image is read from the stream on the UI
                         // thread before the next key is read, so the stream position stays in
@@ -221,19 +221,19 @@ namespace Simulator.DataClass.File_Formats.Version8
                         System.Windows.Application.Current.Dispatcher.Invoke((System.Delegate)new System.Action<object>((object res) =>
                         {
                             BitmapImage bitmap = BinaryFileHelper.ReadImage(fs);
-                            mf.ImageId = ImageStore.AddImage(bitmap);
+                            mf.MappedId = ImageStore.Add(bitmap);
                             mediaFiles.Add(mf);
                         }), new object[] { obj });
                         // Keys of the form "QST:<id>" attach the image to that question. A key
                         // shorter than four characters throws here. The empty catch then skips the
                         // progress tick, but the image has already been stored.
-                        if(mf.Key.Substring(0, 4) == "QST:")
+                        if(mf.ImageName.Substring(0, 4) == "QST:")
                         {
-                            int IdemX = ValueConverter.StringToInt(mf.Key.Replace("QST:", ""));
-                            QuestionDto cap = wrapper.Items.FirstOrDefault(x => x.QuestionId == IdemX);
+                            int IdemX = ValueConverter.StringToInt(mf.ImageName.Replace("QST:", ""));
+                            QuestionDto cap = wrapper.Items.FirstOrDefault(x => x.Id == IdemX);
                             if(cap != null)
                             {
-                                cap.ImageIds.Add(mf.ImageId);
+                                cap.LinkedIds.Add(mf.MappedId);
                             }
                         }
 
@@ -248,7 +248,7 @@ namespace Simulator.DataClass.File_Formats.Version8
             // "QST:12" stored as image 3 turns "[@_QST:12_@]" into "[@_img_3_@]".
             foreach (ImageAsset mi in mediaFiles)
             {
-                wrapper.TestInfo.Description = wrapper.TestInfo.Description.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                wrapper.TestInfo.Description = wrapper.TestInfo.Description.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
             }
 
             file_container = wrapper.ToTestInfoModel();
@@ -263,7 +263,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                 {
                     foreach (ImageAsset mi in mediaFiles)
                     {
-                        fc.CaseStudy = fc.CaseStudy.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                        fc.CaseStudy = fc.CaseStudy.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
                     }
                     Simulator.DataClasses.Assessment fileJI = fc.ToAssessment(wrapper.Service);
                     object fileJI2 = null;
@@ -271,7 +271,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                     // HTML is stripped, or when any of its questions has a case title.
                     if (!String.IsNullOrEmpty(StringHelpers.StripHtml(fc.CaseStudy).Trim()) || 
                         wrapper.Items.Where(x => x.ExamId == fc.Id &&
-                                                 !String.IsNullOrEmpty(x.CaseTitle)).Count() != 0)
+                                                 !String.IsNullOrEmpty(x.CaseStudyText)).Count() != 0)
                     {
                         ContentGroup pc = new ContentGroup()
                         {
@@ -283,23 +283,23 @@ namespace Simulator.DataClass.File_Formats.Version8
 
                         foreach (ImageAsset mi in mediaFiles)
                         {
-                            pc.Content = pc.Content.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                            pc.Content = pc.Content.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
                         }
 
-                        foreach (Int32 pmi in fc.QuestionIds)
+                        foreach (Int32 pmi in fc.Questions)
                         {
-                            QuestionDto _pri2 = wrapper.Items.Where(x => x.QuestionId == pmi).FirstOrDefault();
+                            QuestionDto _pri2 = wrapper.Items.Where(x => x.Id == pmi).FirstOrDefault();
                             if (_pri2 != null)
                             {
                                 foreach (ImageAsset mi in mediaFiles)
                                 {
-                                    _pri2.CaseText = _pri2.CaseText.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                                    _pri2.CaseStudy = _pri2.CaseStudy.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
                                 }
-                                if (!String.IsNullOrEmpty(_pri2.CaseTitle))
+                                if (!String.IsNullOrEmpty(_pri2.CaseStudyText))
                                 {
                                     ContentNode pfc = new ContentNode()
                                     {
-                                        Content = _pri2.CaseText,
+                                        Content = _pri2.CaseStudy,
                                         Level = pc.Items.Count,
                                         Title = _pri2.Name,
                                         Kind = ContentNode.CaseType.Page
@@ -318,21 +318,21 @@ namespace Simulator.DataClass.File_Formats.Version8
                     // Second pass over the same ids. Questions go into the testlet if one was
                     // built, otherwise straight into the assessment. Ids with no loaded question
                     // still advance progress.
-                    foreach (Int32 pmi in fc.QuestionIds)
+                    foreach (Int32 pmi in fc.Questions)
                     {
-                        QuestionDto _pri2 = wrapper.Items.Where(x => x.QuestionId == pmi).FirstOrDefault();
+                        QuestionDto _pri2 = wrapper.Items.Where(x => x.Id == pmi).FirstOrDefault();
                         if (_pri2 != null)
                         {
                             #region Замена параметров
                             foreach (ImageAsset mi in mediaFiles)
                             {
-                                _pri2.Explanation = _pri2.Explanation.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
-                                _pri2.QuestionHtml = _pri2.QuestionHtml.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
-                                _pri2.CaseText = _pri2.CaseText.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                                _pri2.Explanation = _pri2.Explanation.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
+                                _pri2.QuestionHtml = _pri2.QuestionHtml.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
+                                _pri2.CaseStudy = _pri2.CaseStudy.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
 
                                 foreach (Answer pcr in _pri2.Answers)
                                 {
-                                    pcr.AnswerText = pcr.AnswerText.Replace("[@_" + mi.Key + "_@]", "[@_img_" + mi.ImageId.ToString() + "_@]");
+                                    pcr.AnswerText = pcr.AnswerText.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
                                 }
                             }
 
@@ -342,12 +342,12 @@ namespace Simulator.DataClass.File_Formats.Version8
 
                             // If the question's section is not in the section list, the question
                             // keeps no section.
-                            SectionDto pns = wrapper.Sections.FirstOrDefault(x => x.SectionId == _pri2.Section.SectionId);
-                            if (pns != null) pfcx.Section = pns.ToSection();
+                            SectionDto pns = wrapper.Sections.FirstOrDefault(x => x.Id == _pri2.Section.Id);
+                            if (pns != null) pfcx.Section = pns.ToExamSection();
 
                             #endregion
 
-                            if (fileJI2 is ContentGroup) (fileJI2 as ContentGroup).Questions.Add(pfcx);
+                            if (fileJI2 is ContentGroup) (fileJI2 as ContentGroup).Answers.Add(pfcx);
                             else if (fileJI2 is Assessment) (fileJI2 as Assessment).Questions.Add(pfcx);
                         }
                         worker.ReportProgress(DocumentLoader.ComputePercent(writingProcess, db++));
@@ -370,19 +370,19 @@ namespace Simulator.DataClass.File_Formats.Version8
 
             // Insert-or-update of the session record, keyed by owner. Both calls block the worker
             // thread.
-            ServiceRecord ti = ProjectRepository.FindByOwner(ActiveBook.Owner).Result;
+            ServiceRecord ti = ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
             if (ti == null)
             {
-                ProjectRepository.Add2(ActiveBook).Wait();
+                ProjectRepository.InsertAsync(ActiveBook).Wait();
             }
             else
             {
-                ProjectRepository.Update(ActiveBook).Wait();
+                ProjectRepository.UpdateAsync(ActiveBook).Wait();
             }
 
 
 
-            Simulator.ServiceClasses.PlaceholderData.SaveSessions(wrapper.Service.Sessions);
+            Simulator.ServiceClasses.PlaceholderData.SaveSessions(wrapper.Service.Records);
 
             // The Finish code is ignored by the progress handler, so the bar keeps its last width.
             worker.ReportProgress((int)ProgressCode.Finish);
@@ -397,7 +397,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 			ScoreEntry ll_hf = null;
 			App app = (App)Application.Current;
 			//--- File Opening
-			using (FileStream fs00 = new FileStream(FilePath, FileMode.Open, FileAccess.ReadWrite))
+			using (FileStream fs00 = new FileStream(ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
 			{
 				//--- Блокируем файл для того, чтобы избежать случайного доступа во время чтения
 				fs00.Lock(0, fs00.Length);
@@ -430,7 +430,7 @@ namespace Simulator.DataClass.File_Formats.Version8
             }
 
             //--- Deleting file
-            System.IO.File.Delete(FilePath);
+            System.IO.File.Delete(ExtractedFilePath);
 
 
 			return ll_hf;
@@ -440,11 +440,11 @@ namespace Simulator.DataClass.File_Formats.Version8
             // Start resets the bar. Other values are treated as a percentage of the track width,
             // for example 50 on a 200-pixel track gives 100.
             if ((int)ProgressCode.Start == e.ProgressPercentage)
-                ImportPanel.LoadingBar.Indicator.Width = 0;
+                ImportPanel.LoadingOverlay.ProgressFill.Width = 0;
             else if ((int)(ProgressCode.Finish) == e.ProgressPercentage)
                 return;
             else
-                ImportPanel.LoadingBar.Indicator.Width = ((ImportPanel.LoadingBar.Track).ActualWidth * e.ProgressPercentage / 100.0);
+                ImportPanel.LoadingOverlay.ProgressFill.Width = (ImportPanel.LoadingOverlay.ProgressTrack.ActualWidth * e.ProgressPercentage / 100.0);
         }
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -455,7 +455,7 @@ namespace Simulator.DataClass.File_Formats.Version8
             if (e.Cancelled || e.Error != null)
             {
                 MessageBox.Show(Resources.TextFailedToLoadFile + ExamViewModel.Instance.Title, Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
-                ImportPanel.Clear();
+                ImportPanel.CancelLoading();
             }
             else
             {
@@ -464,7 +464,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                 ExamViewModel.Instance.SelectedCourse = e.Result as Exam;
 
                 ExamViewModel.Instance.Config = new ExamFile(System.IO.Path.GetFileName(ExamViewModel.Instance.Subtitle));
-                ImportPanel.OpenExam();
+                ImportPanel.ShowLoadedExam();
             }
         }
 	}

@@ -15,13 +15,15 @@ namespace Simulator.DataClasses
 			Weight = 20;
 		}
 		/// <summary>
-		/// The new Items collection holds the same ContentNode references. Id, Weight, Options and
-		/// IsShown are not copied, so they keep their constructor values.
+		/// The new Items collection holds the same ContentNode references, and Options the same
+		/// exhibits. Weight and IsShown are not copied, so they keep their constructor values.
 		/// </summary>
 		public ContentGroup(ContentGroup clone)
 		{
+			this.Id = clone.Id;
 			this.Content = clone.Content;
 			this.Title = clone.Title;
+			this.Options = clone.Options;
 			Items = new System.Collections.ObjectModel.ObservableCollection<ContentNode>();
 			foreach (var answerItems in clone.Items)
 				this.Items.Add(answerItems);

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Input;
 using Simulator.DataClasses;
 using Simulator.ServiceClasses;
@@ -28,15 +27,7 @@ namespace Simulator.Windows
 
         private void PageList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            PageView.DocumentViewer.Document = ToDocument((PageList.SelectedItem as ContentNode)?.Content);
-        }
-
-        /// <summary>
-        /// The page's HTML as a document.
-        /// </summary>
-        private static FlowDocument ToDocument(string html)
-        {
-            return new FlowDocument(new Paragraph(new Run(StringHelpers.StripHtml(html).Trim())));
+            PageView.DocumentViewer.Document = XamlTextHelper.HtmlToDocument((PageList.SelectedItem as ContentNode)?.Content);
         }
 
         private void Window_KeyUp(object sender, KeyEventArgs e)

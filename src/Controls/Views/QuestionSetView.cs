@@ -165,10 +165,6 @@ namespace Simulator.Controls.Views
                 // duration gives a negative span.
                 TimeSpan timeElapsed = TimeSpan.FromMinutes(time) - TimeSpan.FromSeconds(DataClasses.ExamViewModel.Instance.CurrentSession.Percentage);
                 DataClasses.ExamViewModel.Instance.Progress.Remaining = timeElapsed;
-                DataClasses.ExamViewModel.Instance.Progress.Finished += (o, ea) =>
-                {
-                    DataClasses.ExamViewModel.Instance.Window.EndExam();
-                };
                 DataClasses.ExamViewModel.Instance.Progress.Start();
             }
             

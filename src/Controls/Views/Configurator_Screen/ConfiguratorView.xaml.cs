@@ -72,11 +72,11 @@ namespace Simulator.Controls.Views.Configurator_Screen
             int questionCount = ExamViewModel.Instance.SelectedCourse.CountPoints();
             AllQuestionsRadio.Content = "All questions from the entire file (" + questionCount + " questions)";
             // The start may go from 1 to count-1 and the end from 2 to count. With 50 questions
-            // that is 1-49 and 2-50.
-            RangeStartBox.MinValue = 1;
-            RangeEndBox.MinValue = 2;
+            // that is 1-49 and 2-50. The maximums go first: a minimum is clamped to the maximum.
             RangeStartBox.MaxValue = questionCount - 1;
             RangeEndBox.MaxValue = questionCount;
+            RangeStartBox.MinValue = 1;
+            RangeEndBox.MinValue = 2;
             // Rank and Score hold the custom range start and end. SaveSettings writes 0 to both
             // when the spinners are disabled, so a zero in either means the whole range.
             if (ExamViewModel.Instance.Config.Rank != 0 && ExamViewModel.Instance.Config.Score != 0)
@@ -404,7 +404,10 @@ namespace Simulator.Controls.Views.Configurator_Screen
                 }
             }
             viewModel.PruneActiveGroups();
-            if (TimeLimitCheckBox.IsChecked.Value)
+            // The time-limit switch is kept with the options, which retake and resume read.
+            viewModel.Config.IsEnabled = TimeLimitCheckBox.IsChecked.Value;
+            // No timer runs for a session that has no question.
+            if (TimeLimitCheckBox.IsChecked.Value && 0 < viewModel.CountQuestions())
             {
                 int minutes = ValueConverter.StringToInt(TimeLimitTextBox.Text);
                 // Any value under 5 becomes 5 minutes: "3" starts a 5-minute timer. The value is
@@ -412,7 +415,6 @@ namespace Simulator.Controls.Views.Configurator_Screen
                 // screen opens.
                 ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes = 5 > minutes ? 5 : minutes;
                 ExamViewModel.Instance.Progress.Remaining = TimeSpan.FromMinutes(ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes);
-                ExamViewModel.Instance.Progress.Finished += (object o, EventArgs ea) => { ExamViewModel.Instance.Window.EndExam(); };
                 ExamViewModel.Instance.Progress.Start();
             }
             // Tags are numbered 1, 2, 3 across all groups after shuffling and limiting, so they
@@ -450,10 +452,10 @@ namespace Simulator.Controls.Views.Configurator_Screen
             // The bounds are reset to the whole file's question count when switching back from a
             // set.
             int questionCount = viewModel.SelectedCourse.CountPoints();
-            RangeStartBox.MinValue = 1;
-            RangeEndBox.MinValue = 2;
             RangeStartBox.MaxValue = questionCount - 1;
             RangeEndBox.MaxValue = questionCount;
+            RangeStartBox.MinValue = 1;
+            RangeEndBox.MinValue = 2;
         }
         private void OnBySetChecked(object sender, RoutedEventArgs e)
         {
@@ -468,10 +470,10 @@ namespace Simulator.Controls.Views.Configurator_Screen
                 // The range bounds follow the chosen set's question count rather than the whole
                 // file's.
                 int questionCount = assessment.CountQuestions();
-                RangeStartBox.MinValue = 1;
-                RangeEndBox.MinValue = 2;
                 RangeStartBox.MaxValue = questionCount - 1;
                 RangeEndBox.MaxValue = questionCount;
+                RangeStartBox.MinValue = 1;
+                RangeEndBox.MinValue = 2;
             }
         }
         private void OnSetSelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -9,6 +9,14 @@ namespace Simulator.Controls.Views.Exam_Details_Screen
     {
         public ExamDocumentView() => InitializeComponent();
 
+        /// <summary>
+        /// Shows the loaded exam's description.
+        /// </summary>
+        private void DocumentViewer_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            DocumentViewer.Document = ServiceClasses.XamlTextHelper.HtmlToDocument((DataContext as DataClasses.ExamViewModel)?.SelectedCourse?.Description);
+        }
+
         //Check for Control keypress and disable
         private void DocumentViewer_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {

@@ -172,15 +172,13 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             }
 
             //Check TimeLimit Timer
-            if (ExamViewModel.Instance.Config.IsEnabled)
+            if (ExamViewModel.Instance.Config.IsEnabled && 0 < ExamViewModel.Instance.CountQuestions())
             {
                 int ExamDuration = ExamViewModel.Instance.Config.DurationMinutes;
                 // Enforces a minimum of five minutes. A configured 3 becomes 5; a configured 10
                 // stays 10.
                 ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes = 5 > ExamDuration ? 5 : ExamDuration;
                 ExamViewModel.Instance.Progress.Remaining = TimeSpan.FromMinutes(ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes);
-                // A new handler is added on every retake.
-                ExamViewModel.Instance.Progress.Finished += delegate (object o, EventArgs ea) { ExamViewModel.Instance.Window.EndExam(); };
                 ExamViewModel.Instance.Progress.Start();
             }
 

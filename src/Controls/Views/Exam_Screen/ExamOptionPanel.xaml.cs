@@ -45,11 +45,12 @@ namespace Simulator.Controls.Views.Exam_Screen
         }
 
         /// <summary>
-        /// This handler is wired to both Checked and Unchecked, so every toggle writes the attempt
-        /// of the selected question.
+        /// This handler is wired to both Checked and Unchecked, so every toggle marks the selected
+        /// question and writes its attempt.
         /// </summary>
         private void OnFlag_Changed(object sender, RoutedEventArgs e)
         {
+            ExamViewModel.Instance.SelectedQuestion.IsDirty = FlagCheckBox.IsChecked == true;
             ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(ExamViewModel.Instance.SelectedQuestion.Id);
             // Without a matching attempt the toggle is not stored.
             if (sessionItem != null)

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using Simulator.DataClasses;
+using Simulator.ServiceClasses;
 using Simulator.Repos;
 
 namespace Simulator.Controls.Views.Exam_Screen {
@@ -49,6 +50,8 @@ namespace Simulator.Controls.Views.Exam_Screen {
                 cursor.Visibility = Visibility.Hidden;
             }
             if (ExamViewModel.Instance.IsLocked) OverlayPanel.Visibility = Visibility.Visible; else OverlayPanel.Visibility = Visibility.Collapsed;
+            DocumentViewer.Document = XamlTextHelper.HtmlToDocument(question.QuestionHtml);
+            image.Source = question.Image;
             // The template part can be missing before the template is applied, so a null result
             // just skips the scroll.
             var scrollViewer = DocumentViewer.Template.FindName("PART_ContentHost", DocumentViewer) as ScrollViewer;

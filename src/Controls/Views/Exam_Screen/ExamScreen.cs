@@ -258,11 +258,11 @@ namespace Simulator.Controls.Views.Exam_Screen
                     ? ExamViewModel.Instance.SelectedQuestion.CalculateScore()
                     : 1000;
 
-            // The first press reveals the solution and the next press moves on. ClearCurrentAnswer
-            // does nothing unless IsLocked is set and UseSavedSessions is not. In that case this
-            // press neither reveals nor advances.
+            // In study mode the first press reveals the solution and the next press moves on;
+            // elsewhere ClearCurrentAnswer shows nothing, so the press moves on at once.
             if (ExamViewModel.Instance.Config.IsReady &&
                 ExamViewModel.Instance.Config.IsVisible &&
+                ExamViewModel.Instance.IsLocked && !ExamViewModel.Instance.UseSavedSessions &&
                 !IsSolutionVisible()) ClearCurrentAnswer(this, null);
 
             else
@@ -341,5 +341,21 @@ namespace Simulator.Controls.Views.Exam_Screen
         }
 
         public void OnNextClicked(object sender, EventArgs e) => ExamViewModel.Instance.Window.Finish();
+
+        /// <summary>
+        /// A letter or digit key picks an option of a choice question.
+        /// </summary>
+        public void SelectAnswerByKey(System.Windows.Input.Key key)
+        {
+            switch (ExamViewModel.Instance.SelectedQuestion?.Kind)
+            {
+                case ContentObjectKind.Primary:
+                    MultipleChoicePanel.ProcessKeyPress(key);
+                    break;
+                case ContentObjectKind.Secondary:
+                    SingleChoicePanel.SelectAnswerByKey(key);
+                    break;
+            }
+        }
     }
 }

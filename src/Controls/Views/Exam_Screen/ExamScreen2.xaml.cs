@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Simulator.Repos;
 using Simulator.DataClasses;
+using Simulator.ServiceClasses;
 
 namespace Simulator.Controls.Views.Exam_Screen
 {
@@ -41,6 +42,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // Saved sessions open the answer read-only.
                 AnswerBox.IsReadOnly = ExamViewModel.Instance.UseSavedSessions;
 
+                QuestionViewer.Document = XamlTextHelper.HtmlToDocument(od.QuestionHtml);
                 // Scrolls the Content to the Beginning
                 ScrollViewer sv = QuestionViewer.Template.FindName("PART_ContentHost", QuestionViewer) as ScrollViewer;
                 // FindName yields null when the template has not been applied yet, and the scroll

@@ -41,6 +41,8 @@ namespace Simulator.Controls.Views.Exam_Screen {
             AnswerCanvas.Children.Clear();
             Question2 question = this.DataContext as Question2;
             if (question != null) {
+                Explanation.Document = ServiceClasses.XamlTextHelper.HtmlToDocument(question.Explanation);
+                QuestionImage.Source = question.Kind >= ContentObjectKind.Quaternary ? question.Image : null;
                 switch (question.Kind) {
                     case ContentObjectKind.Quaternary:
                         try {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Simulator.DataClasses;
+using Simulator.ServiceClasses;
 using Simulator.Repos;
 using Control = System.Windows.Controls.Control;
 
@@ -39,12 +40,14 @@ namespace Simulator.Controls.Views.Exam_Screen
                     // Answers.Count entries. UserAnswer holds this label, and the radio is
                     // pre-checked when they match.
                     newChoice.TitleText.Text = ExamViewModel.Instance.HeaderText[i].ToString();
+                    newChoice.DocumentViewer.Document = XamlTextHelper.HtmlToDocument(iQuestion.Answers[i].Answer);
                     // Pre-check the saved choice before hooking Checked so restoring a stored
                     // answer does not fire RadioButton_Checked and write the session again.
                     newChoice.AnswerRadio.IsChecked = (iQuestion.UserAnswer == newChoice.TitleText.Text);
                     newChoice.AnswerRadio.Checked += RadioButton_Checked;
                     AnswerList.Children.Add(newChoice);
                 }
+                QuestionViewer.Document = XamlTextHelper.HtmlToDocument(iQuestion.QuestionHtml);
                 // The template may not be applied yet, in which case the host is null and the
                 // scroll reset is skipped.
                 var q = QuestionViewer.Template.FindName("PART_ContentHost", QuestionViewer) as ScrollViewer;

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Simulator.Controls.Views.Exam_Screen;
 using Simulator.DataClasses;
+using Simulator.ServiceClasses;
 using Simulator.Repos;
 using System;
 using System.Collections.Generic;
@@ -111,6 +112,8 @@ namespace Simulator.Controls.Views.Exam_Screen
             else
                 ResultPanel.Visibility = Visibility.Collapsed;
 
+            QuestionDocument.Document = XamlTextHelper.HtmlToDocument(dataContext.QuestionHtml);
+            image.Source = dataContext.Image;
             // PART_ContentHost is the viewer's templated scroller. It is null until the template
             // is applied, so the call is null-guarded.
             ScrollViewer scrollViewer = QuestionDocument.Template.FindName("PART_ContentHost", QuestionDocument) as ScrollViewer;

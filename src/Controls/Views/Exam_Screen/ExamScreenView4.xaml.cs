@@ -1,4 +1,5 @@
 using Simulator.DataClasses;
+using Simulator.ServiceClasses;
 using Simulator.Repos;
 using System;
 using System.Windows;
@@ -43,6 +44,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // order and letters must match. For example, with HeaderText "ABCD" and UserAnswer
                 // "AC", the first and third options start checked.
                 radioButtonAndIndex.TitleText.Text = ExamViewModel.Instance.HeaderText[i].ToString();
+                radioButtonAndIndex.DocumentViewer.Document = XamlTextHelper.HtmlToDocument(vm.Answers[i].Answer);
 
                 // The saved pick is restored before the handlers are attached, so restoring it
                 // does not run Rbn_Checked and write the session again.
@@ -54,6 +56,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 AnswerStack.Children.Add(radioButtonAndIndex);
             }
 
+            QuestionViewer.Document = XamlTextHelper.HtmlToDocument(vm.QuestionHtml);
             // The template part is null until the template is applied. A new question starts
             // scrolled to the top.
             var scrollViewer = QuestionViewer.Template.FindName("PART_ContentHost", QuestionViewer) as ScrollViewer;

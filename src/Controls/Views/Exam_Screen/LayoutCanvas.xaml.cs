@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Simulator.DataClasses;
+using Simulator.ServiceClasses;
 using Simulator.Repos;
 using System;
 using System.Collections.Generic;
@@ -38,6 +39,8 @@ namespace Simulator.Controls.Views.Exam_Screen
 
             var vm = DataContext as Question2;
             if (vm == null) return;
+            QuestionViewer.Document = XamlTextHelper.HtmlToDocument(vm.QuestionHtml);
+            image.Source = vm.Image;
             if (vm.Image == null) return;
 
             // Stored rectangles are divided by these rates to get the pixel rectangles
@@ -417,7 +420,8 @@ namespace Simulator.Controls.Views.Exam_Screen
                                 if (child2 is AnswerTile)
                                 {
                                     DoubleRect box2 = (child2 as AnswerTile).boundsInStorage;
-                                    if (box2.IsSameAs(box))
+                                    // The dragged tile itself is not an earlier placement.
+                                    if (child2 != DraggedTile && box2.IsSameAs(box))
                                     {
                                         // the element here should be removed
                                         AnswerCanvas.Children.Remove(child2 as AnswerTile);
@@ -452,7 +456,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             // A drag that ends outside every region discards the dragged tile. For a placed tile
             // that was picked up, this removes the answer. The answer is rewritten on every
             // mouse-up, even when no drag was active.
-            if (!wasRemoved) AnswerCanvas.Children.Remove(DraggedTile);
+            if (!wasRemoved && DraggedTile != null) AnswerCanvas.Children.Remove(DraggedTile);
             DraggedTile = null;
             updateUserAnswer();
         }

@@ -11,6 +11,15 @@ namespace Simulator.ServiceClasses
         private static readonly Regex WebAddress = new Regex(@"\bhttps?://[^\s<>""]+", RegexOptions.IgnoreCase);
 
         /// <summary>
+        /// The HTML of a question, option, explanation or description as a document, with its
+        /// images and links.
+        /// </summary>
+        public static FlowDocument HtmlToDocument(string html)
+        {
+            return LoadDocumentFromXaml(HtmlToFlowXaml(html ?? ""), System.Windows.DataFormats.Xaml).GetDocument();
+        }
+
+        /// <summary>
         /// Makes the document's links clickable: its hyperlinks, and the web addresses in its text,
         /// open in the browser.
         /// </summary>

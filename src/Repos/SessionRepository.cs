@@ -4,6 +4,7 @@ using DataRowExtensions = Simulator.ServiceClasses.DataRowExtensions;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace Simulator.Repos {
@@ -107,8 +108,8 @@ namespace Simulator.Repos {
 					{ "@file_id", session.SessionId.ToString () },
 					{ "@file_hash", session.Setup?.Owner ?? "" },
 					{ "@score", session.Priority.ToString () },
-					{ "@delta_time", session.Percentage.ToString () },
-					{ "@time", session.Weight.ToString () },
+					{ "@delta_time", session.Percentage.ToString (CultureInfo.InvariantCulture) },
+					{ "@time", session.Weight.ToString (CultureInfo.InvariantCulture) },
 					{ "@type", ((int) session.State).ToString () },
 					{ "@candidate", session.Title },
 					{ "@params", session.Owner },
@@ -129,8 +130,8 @@ namespace Simulator.Repos {
 					{ "@file_id", session.SessionId.ToString () },
 					{ "@file_hash", session.Setup?.Owner ?? "" },
 					{ "@score", session.Priority.ToString () },
-					{ "@delta_time", session.Percentage.ToString () },
-					{ "@time", session.Weight.ToString () },
+					{ "@delta_time", session.Percentage.ToString (CultureInfo.InvariantCulture) },
+					{ "@time", session.Weight.ToString (CultureInfo.InvariantCulture) },
 					{ "@type", ((int) session.State).ToString () },
 					{ "@candidate", session.Title },
 					{ "@params", session.Owner },

@@ -53,6 +53,8 @@ namespace Simulator.Controls.Views
                 DataClasses.ExamViewModel.Instance.CurrentSession.ExamId
             ).Result;
             List<Guid> used = usedFiles.Select(x => x.ParticipantId).ToList();
+            // The resumed session keeps its attempts, so answers, marks and scores are stored.
+            DataClasses.ExamViewModel.Instance.CurrentSession.Attempts = usedFiles;
             foreach (DataClasses.Assessment qset in DataClasses.ExamViewModel.Instance.SelectedCourse.Questions)
             {
                 foreach (object objx in qset.Items)

@@ -241,7 +241,8 @@ namespace Simulator.DataClasses
                     return ActivationResult.Failed(ActivationResult.ActivationResultCode.Unknown);
                 }
 
-                return null;
+                // Accepted, but no licence could be fetched or stored.
+                return ActivationResult.Failed(ActivationResult.ActivationResultCode.Unknown);
             });
 
 

@@ -61,8 +61,9 @@ namespace Simulator.ServiceClasses {
                 try {
 
                     #region conver queryParams to url
-                    if (queryParams != null) {
+                    if (queryParams != null && queryParams.Count > 0) {
                         System.Text.StringBuilder parametters = new StringBuilder(url);
+                        parametters.Append(url.Contains("?") ? "&" : "?");
 
                         foreach (String key in queryParams.AllKeys) {
                             parametters.Append(key + "=" + queryParams[key] + "&");

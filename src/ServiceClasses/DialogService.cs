@@ -41,7 +41,8 @@ namespace Simulator.ServiceClasses {
         #region Common Function
         public static void OpenUrl(String url) {
             try {
-                System.Diagnostics.Process.Start(url);
+                // The shell opens the address in the default browser.
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
             } catch {
                 try {
                     System.Diagnostics.Process.Start("IExplore.exe", url);

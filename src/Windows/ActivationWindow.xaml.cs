@@ -37,14 +37,14 @@ namespace Simulator.Windows
                 ViewModel.IsExpired = ViewModel.IsBlocked = false;
                 ViewModel.ShowWarning = false;
                 ViewModel.IsBusy = true;
-                // The version sent is the file version of the executing assembly. The handler
-                // waits for the activation call to finish before it continues.
+                // The request names this product and this machine, whose name the stored licence
+                // must carry. The handler waits for the activation call to finish before it
+                // continues.
                 var activationResult = ActivationManager.ActivateAsync(
                     ViewModel.Email,
                     ViewModel.LicenseKey,
-                    System.Reflection.AssemblyName.GetAssemblyName(System.Reflection.Assembly.GetExecutingAssembly().Location).Version.ToString(),
-                    Properties.Resources.AppCodeName).Result;
-                // A null result leaves every warning cleared and changes nothing else on screen.
+                    Properties.Resources.AppCodeName,
+                    Environment.MachineName).Result;
                 if (activationResult != null)
                 {
                     if (activationResult.IsSuccess)
@@ -82,9 +82,31 @@ namespace Simulator.Windows
                             };
                             detailsWindow.ShowDialog();
                         }
+                        else
+                        {
+                            MessageBox.Show(RefusalText(activationResult.Code), Properties.Resources.Text_ActivationError, MessageBoxButton.OK, MessageBoxImage.Warning);
+                        }
                     }
                 }
                 ViewModel.IsBusy = false;
+            }
+        }
+
+        /// <summary>
+        /// What the user is told for a refusal that has no line of its own in the window.
+        /// </summary>
+        private static string RefusalText(DataClasses.ActivationResult.ActivationResultCode code)
+        {
+            switch (code)
+            {
+                case DataClasses.ActivationResult.ActivationResultCode.NoResponse:
+                    return Properties.Resources.TextUnableToConnectToServer + "\n" + Properties.Resources.Text_CheckInternetConnection;
+                case DataClasses.ActivationResult.ActivationResultCode.NoActivationsLeft:
+                    return Properties.Resources.Text_ActivationLimitsMaximum;
+                case DataClasses.ActivationResult.ActivationResultCode.SubscriptionNotFound:
+                    return Properties.Resources.Text_KeyNotFound + "\n" + Properties.Resources.Text_KeyNotFoundText;
+                default:
+                    return Properties.Resources.Text_ActivationError;
             }
         }
 

@@ -139,6 +139,9 @@ namespace Simulator.DataClasses
                 {
                     this.DisplayAnswer = (this.IsEmptyAnswer() ? string.Empty : "…");
                 }
+
+                // The solution panel and the question list show the current answer.
+                this.onPropertyChnaged(nameof(this.DisplayAnswer));
             }
         }
 

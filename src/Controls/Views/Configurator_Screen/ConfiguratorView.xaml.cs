@@ -37,17 +37,13 @@ namespace Simulator.Controls.Views.Configurator_Screen
         {
             ExamSnapshot snapshot = new ExamSnapshot();
             snapshot.LoadProgress(ExamViewModel.Instance.Config, ExamViewModel.Instance);
-            // A positive course time limit always wins. Otherwise the saved duration is used if
-            // positive, else 120 minutes.
+            // A positive course time limit always wins. Otherwise the saved duration, which
+            // LoadProgress has put in Config, is used if positive, else 120 minutes.
             if (0 >= ExamViewModel.Instance.SelectedCourse.TimeLimitMinutes)
             {
-                if (0 >= snapshot.DurationMinutes)
+                if (0 >= ExamViewModel.Instance.Config.DurationMinutes)
                 {
                     ExamViewModel.Instance.Config.DurationMinutes = 120;
-                }
-                else
-                {
-                    ExamViewModel.Instance.Config.DurationMinutes = snapshot.DurationMinutes;
                 }
             }
             else

@@ -41,6 +41,8 @@ namespace Simulator.Controls.Views.Exam_Screen
                     // pre-checked when they match.
                     newChoice.TitleText.Text = ExamViewModel.Instance.HeaderText[i].ToString();
                     newChoice.DocumentViewer.Document = XamlTextHelper.HtmlToDocument(iQuestion.Answers[i].Answer);
+                    // One group per question, so checking an option unchecks the others.
+                    newChoice.AnswerRadio.GroupName = iQuestion.Id.ToString();
                     // Pre-check the saved choice before hooking Checked so restoring a stored
                     // answer does not fire RadioButton_Checked and write the session again.
                     newChoice.AnswerRadio.IsChecked = (iQuestion.UserAnswer == newChoice.TitleText.Text);
@@ -365,6 +367,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (iQuestion != null)
             {
                 iQuestion.UserAnswer = "";
+                iQuestion.Comment = "";
 
                 foreach (ExamRadioView item in AnswerList.Children)
                 {
@@ -389,9 +392,10 @@ namespace Simulator.Controls.Views.Exam_Screen
                 ExamAttempt esi = ExamViewModel.Instance.CurrentSession.FindAttempt(iQuestion.Id);
                 if (esi != null)
                 {
-                    // The chosen label is stored in StudentName. If the session has no item for
-                    // this question, nothing is saved.
-                    esi.StudentName = iQuestion.UserAnswer;
+                    // The chosen option's import-order letter is stored in StudentName, as
+                    // ExamScreen.SaveUserAnswer stores it. If the session has no item for this
+                    // question, nothing is saved.
+                    esi.StudentName = iQuestion.Comment;
                     // This update is not awaited, so the UI carries on without waiting for the
                     // save.
                     SessionItemRepository.UpdateAsync(esi);

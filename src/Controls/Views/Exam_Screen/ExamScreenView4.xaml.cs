@@ -371,6 +371,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (vm != null)
             {
                 vm.UserAnswer = "";
+                vm.Comment = "";
 
                 //unselect all
                 foreach (ExamFlagView _ in AnswerStack.Children)
@@ -402,7 +403,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(vm.Id);
                 if (sessionItem != null)
                 {
-                    sessionItem.StudentName = vm.UserAnswer;
+                    sessionItem.StudentName = vm.Comment;
                     SessionItemRepository.UpdateAsync(sessionItem);
                 }
             }

@@ -321,7 +321,8 @@ namespace Simulator
                     extractedStream.Unlock(0, extractedStream.Length);
 
                     // The first 12 bytes of the extracted file select the importer. If no
-                    // signature matches, Result stays null and loading is cancelled.
+                    // signature matches, the file is of a newer format: the user is offered the
+                    // latest version, Result stays null and loading is cancelled.
                     if (-1 != signature.IndexOf(StringHelpers.DecryptAes("jD/TjhWNI2qtbss65JzCHQ==")))
                     {
                         FileImporter fileImporter = new FileImporter
@@ -376,6 +377,10 @@ namespace Simulator
                             ActiveBook = record
                         };
                         e.Result = projectFileLoader;
+                    }
+                    else
+                    {
+                        DialogService.PromptNewFileFormat();
                     }
                 }
             }

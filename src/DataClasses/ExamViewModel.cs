@@ -74,6 +74,11 @@ namespace Simulator.DataClasses
         public ExamFile Config { get => _config; set { setProperty(ref _config, value, nameof(Config)); } }
         public MainWindow Window = null;
         public CountdownTimer Progress { get; set; } = new CountdownTimer();
+        /// <summary>
+        /// Where the time spent in the exam counts from: the start of a new session or a retake,
+        /// or for a resumed session the resume less the seconds it had when saved.
+        /// </summary>
+        public DateTime ExamStartedAt = DateTime.Now;
         public string HeaderText = StringHelpers.DecryptAes("M7Gg/FVTEfxkCZlqbjGlmfTNCjxf6gIO4K22GWIbktg=");
         public enum Actions
         {
@@ -270,6 +275,7 @@ namespace Simulator.DataClasses
                 // record only in LoadSessions.
                 CurrentSession.Setup = record;
                 CurrentSession.Attempts = SessionItemRepository.GetBySessionAsync(CurrentSession.ExamId).Result;
+                ExamStartedAt = DateTime.Now;
             }
         }
         internal List<Guid> GetQuestionIds()
@@ -323,7 +329,7 @@ namespace Simulator.DataClasses
             // 500 and 0 give 500. Average throws InvalidOperationException when there are no
             // questions, so ActiveGroups must hold at least one question.
             stats.Limit = (int)scores.Average();
-            stats.Duration = DateTime.Now - this.CurrentSession.StartedAt;
+            stats.Duration = DateTime.Now - this.ExamStartedAt;
             // Success percentage from questions at full score (1000): 7 of 20 gives 7 * 100.0 / 20
             // = 35. The 100.0 keeps the division in floating point. With no active questions Index
             // is 0, so the division yields NaN or infinity and the cast to int gives an undefined

@@ -564,10 +564,10 @@ namespace Simulator.DataClasses
                 }
             }
 
-            // The score is rounded to 2 decimals on return, but the Score property keeps the
-            // unrounded value.
-            var rounded = Math.Round(this.Score, 2);
-            return rounded;
+            // The score is rounded to 2 decimals, and Score keeps that rounded value, so a full
+            // answer in n equal parts is exactly 1000 wherever it is read.
+            this.Score = Math.Round(this.Score, 2);
+            return this.Score;
         }
 
         internal bool IsEmptyAnswer()

@@ -90,6 +90,10 @@ namespace Simulator.Windows
                 }
                 ViewModel.IsBusy = false;
             }
+            else
+            {
+                MessageBox.Show(Properties.Resources.InvalidRegistrationCodeEntered, Properties.Resources.Text_ActivationError, MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
         }
 
         /// <summary>

@@ -30,12 +30,15 @@ namespace Simulator.Tests
                 ProjectRepository.InsertAsync(exam).Wait();
                 ExamViewModel viewModel = NewViewModel(exam);
                 List<Guid> questions = new List<Guid> { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+                viewModel.ExamStartedAt = DateTime.Now.AddDays(-1);
 
                 viewModel.StartSession(exam, null, questions, "Candidate", ExamSession.ExamMode.VirtualExam, new ExamSnapshot());
 
                 Assert.Equal(exam.RecordId, viewModel.CurrentSession.SessionId);
                 Assert.Equal(questions.OrderBy(x => x), viewModel.CurrentSession.Attempts.Select(x => x.ParticipantId).OrderBy(x => x));
                 Assert.NotNull(viewModel.CurrentSession.FindAttempt(questions[1]));
+                // The time spent in the exam counts from this start, not from an earlier exam's.
+                Assert.InRange(DateTime.Now - viewModel.ExamStartedAt, TimeSpan.Zero, TimeSpan.FromMinutes(1));
 
                 viewModel.CurrentSession.State = ExamSession.SessionState.FinishedSession;
                 SessionRepository.UpdateAsync(viewModel.CurrentSession).Wait();

@@ -55,6 +55,8 @@ namespace Simulator.Controls.Views
             List<Guid> used = usedFiles.Select(x => x.ParticipantId).ToList();
             // The resumed session keeps its attempts, so answers, marks and scores are stored.
             DataClasses.ExamViewModel.Instance.CurrentSession.Attempts = usedFiles;
+            // The time spent in the exam goes on from the seconds it had when saved.
+            DataClasses.ExamViewModel.Instance.ExamStartedAt = DateTime.Now - TimeSpan.FromSeconds(DataClasses.ExamViewModel.Instance.CurrentSession.Percentage);
             foreach (DataClasses.Assessment qset in DataClasses.ExamViewModel.Instance.SelectedCourse.Questions)
             {
                 foreach (object objx in qset.Items)
@@ -73,9 +75,9 @@ namespace Simulator.Controls.Views
                             DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.ParticipantId == question.Id);
                             question.UserAnswer = (attempt != null) ? attempt.StudentName : "";
                             question.IsDirty = (attempt != null) ? attempt.IsFinished : false;
-                            // For these three kinds, the stored answer is also copied into
-                            // Comment.
-                            if (question.Kind == DataClasses.ContentObjectKind.Primary || question.Kind == DataClasses.ContentObjectKind.Secondary || question.Kind == DataClasses.ContentObjectKind.Tertiary) question.Comment = question.UserAnswer;
+                            // The stored answer is also copied into Comment, which is what
+                            // finishing stores again.
+                            question.Comment = question.UserAnswer;
                             obj.Answers.Add(question);
                         }
                         // Groups with no answered question are dropped. Selecting the first
@@ -93,7 +95,7 @@ namespace Simulator.Controls.Views
                             DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.ParticipantId == question.Id);
                             question.UserAnswer = (attempt != null) ? attempt.StudentName : "";
                             question.IsDirty = (attempt != null) ? attempt.IsFinished : false;
-                            if (question.Kind == DataClasses.ContentObjectKind.Primary || question.Kind == DataClasses.ContentObjectKind.Secondary || question.Kind == DataClasses.ContentObjectKind.Tertiary) question.Comment = question.UserAnswer;
+                            question.Comment = question.UserAnswer;
                             obj.Answers.Add(question);
                         }
                         if (0 < obj.Answers.Count) objs.Add(obj);
@@ -112,7 +114,7 @@ namespace Simulator.Controls.Views
                         DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.ParticipantId == question.Id);
                         question.UserAnswer = (attempt != null) ? attempt.StudentName : "";
                         question.IsDirty = (attempt != null) ? attempt.IsFinished : false;
-                        if (question.Kind == DataClasses.ContentObjectKind.Primary || question.Kind == DataClasses.ContentObjectKind.Secondary || question.Kind == DataClasses.ContentObjectKind.Tertiary) question.Comment = question.UserAnswer;
+                        question.Comment = question.UserAnswer;
                         obj.Answers.Add(question);
                     }
                     if (0 < obj.Answers.Count) objs.Add(obj);

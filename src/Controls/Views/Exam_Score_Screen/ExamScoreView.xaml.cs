@@ -183,12 +183,14 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             }
 
             //Initialize Value
+            ExamViewModel.Instance.ExamStartedAt = DateTime.Now;
             int i = 1;
             foreach (QuestionGroup grp in ExamViewModel.Instance.ActiveGroups)
             {
                 foreach (Question2 obj in grp.Answers)
                 {
                     obj.UserAnswer = "";
+                    obj.Comment = "";
                     obj.Tag = (i++).ToString();
                     obj.Feedback = "";
                     obj.IsDirty = false;

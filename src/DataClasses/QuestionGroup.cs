@@ -55,6 +55,7 @@ namespace Simulator.DataClasses
 			foreach (var answ in Answers)
 			{
 				answ.UserAnswer = "";
+				answ.Comment = "";
 				answ.Feedback = "";
 				answ.IsDirty = false;
 				answ.Score = 0d;

@@ -190,7 +190,6 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 foreach (Question2 obj in grp.Answers)
                 {
                     obj.UserAnswer = "";
-                    obj.Comment = "";
                     obj.Tag = (i++).ToString();
                     obj.Feedback = "";
                     obj.IsDirty = false;

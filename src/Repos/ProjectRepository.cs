@@ -56,7 +56,7 @@ namespace Simulator.Repos
                 String sql = "SELECT `id`, `name`, `path`, `hash`, `exam_name`, `exam_number`, `exam_qst`, `exam_exm`, `accessed_at`, `added_at`, `score` FROM `files`";
 
                 DataTable examFileTable = await SqliteDatabase.sqlite.QueryAsync(sql, null);
-                foreach (DataRow dRow in examFileTable?.Rows)
+                foreach (DataRow dRow in examFileTable?.Rows ?? new DataTable().Rows)
                 {
                     result.Add(ParseExamFile(dRow));
                 }

@@ -46,7 +46,7 @@ namespace Simulator.Repos
                 { "@session_id", sessionId.ToString() },
             });
 
-            foreach (DataRow row in table?.Rows)
+            foreach (DataRow row in table?.Rows ?? new DataTable().Rows)
             {
                 result.Add(MapRow(row));
             }

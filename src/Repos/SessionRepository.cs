@@ -43,9 +43,8 @@ namespace Simulator.Repos {
 
 				DataTable table = await SqliteDatabase.sqlite.QueryAsync (query, null);
 
-				// If the query returns a null table, `table?.Rows` is null and the foreach throws
-				// rather than giving an empty list.
-				foreach (DataRow row in table?.Rows) {
+				// A null table, from a failed query, gives an empty list.
+				foreach (DataRow row in table?.Rows ?? new DataTable ().Rows) {
 					result.Add (ReadSession (row));
 				}
 

@@ -44,9 +44,10 @@ namespace Simulator.ServiceClasses {
             } catch (Exception e) {
                 if (e is WebException) {
                     if (((WebException)e).Response is HttpWebResponse) {
-                        var response = (HttpWebResponse)((WebException)e).Response;
-                        if (response.StatusCode == HttpStatusCode.NotFound) {
-                            return "404";
+                        using (var response = (HttpWebResponse)((WebException)e).Response) {
+                            if (response.StatusCode == HttpStatusCode.NotFound) {
+                                return "404";
+                            }
                         }
                     }
                 }
@@ -66,7 +67,7 @@ namespace Simulator.ServiceClasses {
                         parametters.Append(url.Contains("?") ? "&" : "?");
 
                         foreach (String key in queryParams.AllKeys) {
-                            parametters.Append(key + "=" + queryParams[key] + "&");
+                            parametters.Append(key + "=" + Uri.EscapeDataString(queryParams[key]) + "&");
                         }
                         url = parametters.ToString(0, parametters.Length - 1);
                     }

@@ -69,8 +69,7 @@ namespace Simulator.ServiceClasses
         }
 
         /// <summary>
-        /// KeysFolder comes before DataFolder, so if it throws, the rest are skipped silently by
-        /// the empty catch.
+        /// KeysFolder comes last, so if it throws, the other folders are already made.
         /// </summary>
         public static void EnsureFolders()
         {
@@ -78,9 +77,9 @@ namespace Simulator.ServiceClasses
             {
                 FileSystemHelper.EnsureDirectory(ExamBaseFolder);
                 FileSystemHelper.EnsureDirectory(DataRootFolder);
-                FileSystemHelper.EnsureDirectory(KeysFolder);
                 FileSystemHelper.EnsureDirectory(DataFolder);
                 FileSystemHelper.EnsureDirectory(ConfFolder);
+                FileSystemHelper.EnsureDirectory(KeysFolder);
             }
             catch
             {

@@ -24,13 +24,13 @@ namespace Simulator.ServiceClasses
             string path = AppPaths.ExamFilePath(filePath);
             try
             {
-                // A failed delete, such as a file held by another process, is ignored and the open
-                // below then works on the old content.
+                // A failed delete, such as a file held by another process, is ignored; the open
+                // below then empties the old content.
                 File.Delete(path);
             }
             catch (System.Exception)
             { }
-            FileStream stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
             // Locks the first 1048576 bytes against other processes; the lock lasts until the
             // stream is closed or unlocked.
             stream.Lock(0, 1048576L);
@@ -188,8 +188,7 @@ namespace Simulator.ServiceClasses
          */
         public static byte[] ReadBytesAt(string fullpath, int offset, int length)
         {
-            // A missing file gives null, but a failed read still returns a zero-filled buffer of
-            // the requested length.
+            // A missing file, a failed read or a file too short for the range gives null.
             if (!File.Exists(fullpath)) return null;
             byte[] source = new byte[length];
             try
@@ -197,10 +196,10 @@ namespace Simulator.ServiceClasses
                 using (FileStream sr = File.OpenRead(fullpath))
                 {
                     sr.Seek(offset, SeekOrigin.Begin);
-                    sr.Read(source, 0, length);
+                    sr.ReadExactly(source, 0, length);
                 }
             }
-            catch { }
+            catch { return null; }
             return source;
 
         }
@@ -213,18 +212,14 @@ namespace Simulator.ServiceClasses
          */
         public static void WriteBytesAt(string fullpath, int offset, byte[] content)
         {
-            // Never creates a file; a missing file or any I/O error is ignored without notice.
+            // Never creates a file; a missing file is ignored, an I/O error reaches the caller.
             if (!File.Exists(fullpath)) return;
 
-            try
+            using (FileStream sw = File.Open(fullpath, FileMode.Open, FileAccess.Write, FileShare.None))
             {
-                using (FileStream sw = File.Open(fullpath, FileMode.Open, FileAccess.Write, FileShare.None))
-                {
-                    sw.Seek(offset, SeekOrigin.Begin);
-                    sw.Write(content, 0, content.Length);
-                }
+                sw.Seek(offset, SeekOrigin.Begin);
+                sw.Write(content, 0, content.Length);
             }
-            catch { }
         }
         /* WRITE BYTE FILE/STREAM
          * SHARED
@@ -235,13 +230,8 @@ namespace Simulator.ServiceClasses
          */
         public static void WriteBytes(FileStream stream, byte[] buffer, int size = -1)
         {
-            try
-            {
-                // A size of -1 writes the whole array; errors are swallowed, so a short write is
-                // not reported.
-                stream.Write(buffer, 0, (size == -1) ? buffer.Length : size);
-            }
-            catch { }
+            // A size of -1 writes the whole array; a failed write reaches the caller.
+            stream.Write(buffer, 0, (size == -1) ? buffer.Length : size);
         }
     }
 }

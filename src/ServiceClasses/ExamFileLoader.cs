@@ -86,7 +86,8 @@ namespace Simulator.ServiceClasses
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message, Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    if (showErrors)
+                        MessageBox.Show(ex.Message, Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
                 return null;
             });

@@ -31,7 +31,7 @@ namespace Simulator.ServiceClasses
             {
                 if (File.Exists(path))
                 {
-                    using (FileStream fs = File.Open(path, FileMode.Open))
+                    using (FileStream fs = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         long fileByteSize = fs.Length;
                         result = fileByteSize;

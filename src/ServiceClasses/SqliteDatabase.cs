@@ -77,11 +77,10 @@ namespace Simulator.ServiceClasses
                         command.ExecuteNonQuery();
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // The exception is swallowed and _error is still empty here, so the log line
-                    // carries no message; callers only see false.
-                    this.LogError(this._error);
+                    // Callers only see false; the cause goes to the log.
+                    this.LogError(ex.Message + ": " + query);
                     return false;
                 }
                 return true;
@@ -109,9 +108,9 @@ namespace Simulator.ServiceClasses
                         return true;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    this.LogError(this._error);
+                    this.LogError(ex.Message + ": " + query);
                     return false;
                 }
             });
@@ -167,9 +166,9 @@ namespace Simulator.ServiceClasses
                     return Convert.ToInt32(command.ExecuteScalar().ToString());
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                this.LogError(this._error);
+                this.LogError(ex.Message + ": " + query);
                 return -1;
             }
         }
@@ -274,9 +273,9 @@ namespace Simulator.ServiceClasses
             {
                 { "@id", persistenceId.ToString() }
             };
-            // Goes through the shared instance, not this one, and a query failure returns -1,
-            // which also counts as existing.
-            return sqlite.ExecuteScalarInt(query, args) != 0;
+            // Goes through the shared instance, not this one; a query failure returns -1, which
+            // counts as not existing.
+            return sqlite.ExecuteScalarInt(query, args) > 0;
         }
         public bool ExecuteWithDictionary(string query, System.Collections.Generic.Dictionary<string, object> collection)
         {

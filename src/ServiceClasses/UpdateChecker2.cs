@@ -30,6 +30,7 @@ namespace Simulator.ServiceClasses {
                                 // Get the object used to communicate with the server.
                                 System.Net.WebClient wc = new System.Net.WebClient();
                                 wc.DownloadFileCompleted += (sender, e) => {
+                                    if (e.Error != null || e.Cancelled) return;
                                     List<string> extractFiles = ZipHelper.ExtractArchive(localFileDownload, AppPaths.ExamBaseFolder);
                                     string fileNeedCopyAndDelete = extractFiles.FirstOrDefault();
 

@@ -43,24 +43,14 @@ namespace Simulator.ServiceClasses
         public static void LoadXamlInto(RichTextBox richTxtboxObj, string sCode, string saveFormat = null)
         {
             richTxtboxObj.Document.Blocks.Clear();
-            // Only the exact empty string skips loading; null reaches the try, and the failure is
-            // swallowed, leaving an empty document.
+            // Only the exact empty string skips loading; a load failure reaches the caller.
             if ("" == sCode) return;
-            try
+            saveFormat = saveFormat ?? DataFormats.XamlPackage;
+            // The binary package is read back byte for byte (Latin-1), as SaveXaml writes it;
+            // text formats are UTF-8.
+            using (MemoryStream objMemoryStream = new MemoryStream((saveFormat == DataFormats.XamlPackage ? Encoding.Latin1 : UnicodeEncoding.UTF8).GetBytes(sCode)))
             {
-                saveFormat = saveFormat ?? DataFormats.XamlPackage;
-                // Bytes are encoded as UTF-8 here while SaveXaml decodes with Encoding.Default, so
-                // the two must match for round trips.
-                using (MemoryStream objMemoryStream = new MemoryStream(UnicodeEncoding.UTF8.GetBytes(sCode)))
-                {
-                    // Any load failure is swallowed and leaves the cleared document.
-                    richTxtboxObj.Selection.Load(objMemoryStream, saveFormat);
-                }
-            }
-            catch
-            {
-
-
+                richTxtboxObj.Selection.Load(objMemoryStream, saveFormat);
             }
         }
 
@@ -88,9 +78,9 @@ namespace Simulator.ServiceClasses
             using (MemoryStream objMemoryStream = new MemoryStream())
             {
                 range.Save(objMemoryStream, saveFormat);
-                // The output is a string even for the binary XamlPackage format, so the load path
-                // depends on this decoding round-tripping.
-                return Encoding.Default.GetString(objMemoryStream.ToArray());
+                // The output is a string even for the binary XamlPackage format, so its bytes are
+                // kept one character each (Latin-1), which LoadXamlInto reads back unchanged.
+                return (saveFormat == DataFormats.XamlPackage ? Encoding.Latin1 : Encoding.Default).GetString(objMemoryStream.ToArray());
             }
         }
 

@@ -99,6 +99,35 @@ namespace Simulator.Tests
         }
 
         [Fact]
+        public void FailedStatementsAreLoggedWithTheirCauseAndReadAsNoRecords()
+        {
+            using (TestDatabase.Open())
+            {
+                foreach (string table in new[] { "files", "sessions", "session_items" })
+                    Assert.True(SqliteDatabase.sqlite.ExecuteAsync("DROP TABLE `" + table + "`").Result);
+                TextWriter previous = Console.Error;
+                StringWriter log = new StringWriter();
+                Console.SetError(log);
+                try
+                {
+                    Assert.Empty(ProjectRepository.GetAllAsync().Result);
+                    Assert.Empty(SessionRepository.GetAllAsync().Result);
+                    Assert.Empty(SessionItemRepository.GetBySessionAsync(Guid.NewGuid()).Result);
+                    Assert.False(SqliteDatabase.sqlite.RecordExists(Guid.NewGuid(), "files"));
+                    Assert.False(SqliteDatabase.sqlite.ExecuteAsync("DELETE FROM `sessions`").Result);
+                    Assert.False(SqliteDatabase.sqlite.ExecuteWithParametersAsync("DELETE FROM `session_items` WHERE `id`=@id", new System.Collections.Specialized.NameValueCollection { { "@id", "1" } }).Result);
+                }
+                finally
+                {
+                    Console.SetError(previous);
+                }
+                Assert.Contains("no such table: files", log.ToString());
+                Assert.Contains("no such table: sessions", log.ToString());
+                Assert.Contains("no such table: session_items", log.ToString());
+            }
+        }
+
+        [Fact]
         public void IdBindingsSurviveAReload()
         {
             using (TestDatabase.Open())

@@ -41,5 +41,18 @@ namespace Simulator.Tests
             Assert.Equal("second", File.ReadAllText(Path.Combine(target, "inner", "second.dat")));
             Assert.ThrowsAny<Exception>(() => ZipHelper.ExtractArchive(Path.Combine(folder, "missing.zip"), target));
         }
+
+        [Fact]
+        public void ByteRangesThatCannotBeReadOrWrittenAreReported()
+        {
+            string file = Path.Combine(TestDatabase.Root, Guid.NewGuid().ToString("N") + ".tmp");
+            Directory.CreateDirectory(TestDatabase.Root);
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4 });
+            BinaryFileHelper.WriteBytesAt(file, 2, new byte[] { 9 });
+            Assert.Equal(new byte[] { 2, 9 }, BinaryFileHelper.ReadBytesAt(file, 1, 2));
+            Assert.Null(BinaryFileHelper.ReadBytesAt(file, 2, 4));
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.ThrowsAny<IOException>(() => BinaryFileHelper.WriteBytesAt(file, 0, new byte[] { 0x50 }));
+        }
     }
 }

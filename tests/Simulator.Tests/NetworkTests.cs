@@ -58,11 +58,11 @@ namespace Simulator.Tests
                 });
                 ApiClient client = new ApiClient("");
 
-                Assert.Equal("OK", client.GetAsync(prefix + "check", new NameValueCollection { { "d", "1" }, { "e", "2" } }).Result);
+                Assert.Equal("OK", client.GetAsync(prefix + "check", new NameValueCollection { { "d", "1" }, { "e", "a&b=c d" } }).Result);
                 Assert.Equal("OK", client.GetAsync(prefix + "status", new NameValueCollection()).Result);
                 Assert.True(server.Wait(TimeSpan.FromSeconds(10)));
             }
-            Assert.Equal(new[] { "/check?d=1&e=2", "/status" }, received);
+            Assert.Equal(new[] { "/check?d=1&e=a%26b%3Dc%20d", "/status" }, received);
         }
 
         [Fact]
@@ -84,6 +84,13 @@ namespace Simulator.Tests
             Assert.Equal(new[] { "outer", "inner" }, new[] { (string)dump[0]["message"], (string)dump[1]["message"] });
             Assert.Contains(nameof(CrashReportCarriesTheMessageTheInnerErrorsAndTheirStacks), (string)dump[1]["stack"]);
             Assert.False(string.IsNullOrEmpty(report.OperatingSystemName));
+
+            // A file named on the command line and held open by the program still has its size told.
+            string file = Path.Combine(TestDatabase.Root, Guid.NewGuid().ToString("N") + ".vcex");
+            Directory.CreateDirectory(TestDatabase.Root);
+            File.WriteAllText(file, "12345");
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.EndsWith("5", new ErrorReport(file, error).AddInfo);
         }
     }
 }

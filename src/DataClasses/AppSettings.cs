@@ -118,8 +118,10 @@ namespace Simulator.DataClasses
 					var result = System.IO.File.ReadAllText(AppPaths.ConfigFilePath);
 					// The deserialized object replaces _instance instead of being copied into this
 					// one. Deserializing also runs the Layout and Theme setters, which raise
-					// events and save; Fullscreen does the same only when the file holds true.
+					// events and save before the later settings are read, so the whole object is
+					// saved again once read.
 					_instance = Newtonsoft.Json.JsonConvert.DeserializeObject<AppSettings>(result);
+					_instance.Save();
 
 				}
 				else

@@ -56,10 +56,6 @@ namespace Simulator.DataClasses
 				node.Reset();
 			Answers.Clear();
 			Items.Clear();
-			// After ClearAll, Answers and Items are null, so ClearAll or ExtractLinks will throw
-			// until they are reassigned.
-			Answers = null;
-			Items = null;
 		}
 		internal void ExtractLinks()
 		{

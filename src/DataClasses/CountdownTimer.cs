@@ -74,12 +74,12 @@ namespace Simulator.DataClasses
         {
             if (State == RunState.Run)
             {
-                TickTimer.Stop();
+                Stop();
                 Stopped?.Invoke(this, true);
             }
             else if (State == RunState.Pause)
             {
-                TickTimer.Stop();
+                Stop();
                 Stopped?.Invoke(this, false);
             }
         }

@@ -97,11 +97,10 @@ namespace Simulator.DataClasses
 					ExamFile loadedSettings = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamFile>(file_content);
 
 					this.Id = loadedSettings.Id;
-					// The lookup runs only for a non-empty stored Id and depends on
-					// ExamViewModel.Instance.SelectedCourse; if that throws, the catch swallows it
-					// and every field below keeps its current value.
+					// The lookup runs only for a non-empty stored Id; with no selected course there is
+					// no question to select.
 					if (Guid.Empty != this.Id)
-						this.SelectedQuestion = ExamViewModel.Instance.SelectedCourse.Questions.FirstOrDefault(x => x.Id == this.Id);
+						this.SelectedQuestion = ExamViewModel.Instance.SelectedCourse?.Questions.FirstOrDefault(x => x.Id == this.Id);
 					this.Title = loadedSettings.Title;
 
 					this.IsArchived = loadedSettings.IsArchived;
@@ -109,6 +108,8 @@ namespace Simulator.DataClasses
 					this.IsLocked = loadedSettings.IsLocked;
 					this.IsReady = loadedSettings.IsReady;
 					this.WarningMinutes = loadedSettings.WarningMinutes;
+					this.Rank = loadedSettings.Rank;
+					this.Score = loadedSettings.Score;
 					this.IsEnabled = loadedSettings.IsEnabled;
 					this.IsVisible = loadedSettings.IsVisible;
 					this.DurationMinutes = loadedSettings.DurationMinutes;
@@ -120,8 +121,9 @@ namespace Simulator.DataClasses
 					this.Save();
 				}
 			}
-			catch
+			catch (Exception e)
 			{
+				Console.Error.WriteLine(e.Message);
 			}
 
 

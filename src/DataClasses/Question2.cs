@@ -267,16 +267,15 @@ namespace Simulator.DataClasses
             this.UniqueKey += this.Kind.ToString();
             foreach (var answer in normalizedAnswers.OrderBy(x => x))
             {
-                // Each pass appends the stripped question text again, not the normalized answer,
-                // so the answer list only affects the key through its count.
+                // Each normalized answer is appended, stripped the same way, in sorted order.
                 this.UniqueKey += System.Text.RegularExpressions.Regex.Replace(
-                    this.QuestionAsText,
+                    answer,
                     @"[\s+!@#$%^&*(?_}.,<>)}{\\/|'""]",
                     "");
             }
 
             // The key is the MD5 hex of the text with punctuation and whitespace removed, plus the
-            // kind name, plus the repeats above.
+            // kind name, plus the answers above.
             this.UniqueKey = ValueConverter.Md5Hex(this.UniqueKey);
             // Gathering links has a side effect. It adds every URL found to the shared warnings
             // list on ExamViewModel.Instance.
@@ -468,7 +467,8 @@ namespace Simulator.DataClasses
                 try
                 {
                     var answerZones = JsonConvert.DeserializeObject<List<WindowPlacement>>(this.RightAnswers);
-                    var userZones = JsonConvert.DeserializeObject<List<Rect>>(this.UserAnswer);
+                    // An empty user reply places no rectangle.
+                    var userZones = JsonConvert.DeserializeObject<List<Rect>>(this.UserAnswer) ?? new List<Rect>();
                     if (answerZones != null)
                     {
                         var result = 0.0;

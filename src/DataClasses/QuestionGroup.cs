@@ -43,9 +43,6 @@ namespace Simulator.DataClasses
 			foreach (var answ in Answers)
 				answ.ReleaseAnswers();
 			Answers.Clear();
-			// After Reset, Answers is null, so Reset, ClearAnswers and ShuffleAnswers throw until
-			// it is reassigned.
-			Answers = null;
 		}
 
 		public void ClearAnswers()

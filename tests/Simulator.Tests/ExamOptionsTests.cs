@@ -39,6 +39,12 @@ namespace Simulator.Tests
                 new ExamSnapshot().LoadProgress(viewModel.Config, viewModel);
                 Assert.False(viewModel.Config.IsLocked);
                 Assert.Equal("Candidate", viewModel.Config.Title);
+
+                // The exam's own settings file keeps the custom range too.
+                new ExamFile("file-hash") { Rank = 3, Score = 9 }.Save();
+                ExamFile loaded = new ExamFile("file-hash");
+                loaded.Load();
+                Assert.Equal((3, 9), (loaded.Rank, loaded.Score));
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Simulator.DataClasses;
 using Simulator.ServiceClasses;
 using Xunit;
@@ -46,6 +47,7 @@ namespace Simulator.Tests
             FileSystemHelper.EnsureDirectory(AppPaths.DataRootFolder);
             AppSettings before = AppSettings.Instance;
             before.Scale = 125;
+            before.FileSortBy = AppSettings.FileSort.LAST_DATE;
             before.Theme = AppSettings.ThemeMode.Dark;
 
             new AppSettings().Load();
@@ -53,6 +55,8 @@ namespace Simulator.Tests
             Assert.NotSame(before, AppSettings.Instance);
             Assert.Equal(AppSettings.ThemeMode.Dark, AppSettings.Instance.Theme);
             Assert.Equal(125, AppSettings.Instance.Scale);
+            // Reading the settings leaves every stored one on disk, the last one included.
+            Assert.Equal(0, (int)JObject.Parse(File.ReadAllText(AppPaths.ConfigFilePath))["file_sort_by"]);
         }
     }
 }

@@ -19,12 +19,12 @@ namespace Simulator.Controls
             textValue.SetBinding(TextBox.TextProperty, new Binding("Value") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged, ElementName = "rootSpinnerControl" });
             // PropertyChanged fires on every Value change, including binding writes that skip the
             // property setter, so validation still runs.
-            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ValueProperty, typeof(SpinnerControl)).AddValueChanged(this, this.PropertyChanged);
-            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ValueProperty, typeof(SpinnerControl)).AddValueChanged(this, this.ValueChanged);
+            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ValueProperty, typeof(SpinnerControl)).AddValueChanged(this, (s, e) => PropertyChanged?.Invoke(s, e));
+            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ValueProperty, typeof(SpinnerControl)).AddValueChanged(this, (s, e) => ValueChanged?.Invoke(s, e));
             // ValueChanged is also raised when either bound changes, since the value may be
             // clamped afterwards.
-            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(MinValueProperty, typeof(SpinnerControl)).AddValueChanged(this, this.ValueChanged);
-            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(MaxValueProperty, typeof(SpinnerControl)).AddValueChanged(this, this.ValueChanged);
+            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(MinValueProperty, typeof(SpinnerControl)).AddValueChanged(this, (s, e) => ValueChanged?.Invoke(s, e));
+            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(MaxValueProperty, typeof(SpinnerControl)).AddValueChanged(this, (s, e) => ValueChanged?.Invoke(s, e));
             PropertyChanged += (x, y) => validate();
         }
         /// <summary>

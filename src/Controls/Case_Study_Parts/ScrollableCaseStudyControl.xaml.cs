@@ -26,6 +26,8 @@ namespace Simulator.Controls.Case_Study_Parts
             // Delta is positive when the wheel rolls away from the user, so subtracting it scrolls
             // up; one notch of 120 moves 120 units.
             PageScroller.ScrollToVerticalOffset(PageScroller.VerticalOffset - e.Delta);
+            // Handled, so the scroller and the children do not scroll the same notch again.
+            e.Handled = true;
         }
     } 
 }

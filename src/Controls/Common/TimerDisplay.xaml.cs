@@ -14,8 +14,14 @@ namespace Simulator.Controls.Common
         #region Events
         private void TimerDisplay_Loaded(object sender, RoutedEventArgs e)
         {
-            // The handler runs for every TimeUpdated raised by the shared Progress object.
+            // The handler runs for every TimeUpdated raised by the shared Progress object, while
+            // the control is loaded.
             ExamViewModel.Instance.Progress.Ticked += new System.EventHandler<System.TimeSpan>(Progress_TimeUpdated);
+        }
+
+        private void TimerDisplay_Unloaded(object sender, RoutedEventArgs e)
+        {
+            ExamViewModel.Instance.Progress.Ticked -= Progress_TimeUpdated;
         }
 
         /// <summary>

@@ -24,6 +24,11 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         public event EventHandler ScoreReportRequested;
 
         /// <summary>
+        /// Triggered when the retake button is clicked.
+        /// </summary>
+        public event EventHandler RetryRequested;
+
+        /// <summary>
         /// Triggered when the exit button is clicked.
         /// </summary>
         public event EventHandler CloseRequested;
@@ -55,7 +60,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         private void OnRetryClick(object sender, RoutedEventArgs e)
         {
             // The event is raised with null args, so handlers must not read e.
-            this.ScoreReportRequested?.Invoke(this, null);
+            this.RetryRequested?.Invoke(this, null);
         }
 
         private void OnExitClick(object sender, RoutedEventArgs e)

@@ -95,11 +95,11 @@ namespace Simulator.Controls.Views.Exam_Screen {
                                         // A negative origin is moved to zero so the crop starts
                                         // inside the bitmap.
                                         if (0 > crop.X) {
-                                            crop.Width -= crop.X;
+                                            crop.Width += crop.X;
                                             crop.X = 0;
                                         }
                                         if (0 > crop.Y) {
-                                            crop.Height -= crop.Y;
+                                            crop.Height += crop.Y;
                                             crop.Y = 0;
                                         }
                                         // Width and height are kept at zero or more, since

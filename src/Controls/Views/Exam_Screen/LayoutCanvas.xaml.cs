@@ -75,10 +75,10 @@ namespace Simulator.Controls.Views.Exam_Screen
                     (int)Math.Round(corrected_image.HeightValue / y_dpi_rate));
 
                 // correct extreme faults
-                if (vm.Image.Width < sourceRect.X + sourceRect.Width) sourceRect.Width = (int)Math.Round(vm.Image.Width) - sourceRect.X;
+                if (vm.Image.Width / x_dpi_rate < sourceRect.X + sourceRect.Width) sourceRect.Width = (int)Math.Round(vm.Image.Width / x_dpi_rate) - sourceRect.X;
                 // This trims the crop so it ends inside the image. A region that would have no
                 // area is skipped.
-                if (vm.Image.Height < sourceRect.Y + sourceRect.Height) sourceRect.Height = (int)Math.Round(vm.Image.Height) - sourceRect.Y;
+                if (vm.Image.Height / y_dpi_rate < sourceRect.Y + sourceRect.Height) sourceRect.Height = (int)Math.Round(vm.Image.Height / y_dpi_rate) - sourceRect.Y;
                 if ((sourceRect.Width <= 0) || (sourceRect.Height <= 0))
                 { continue; }
 

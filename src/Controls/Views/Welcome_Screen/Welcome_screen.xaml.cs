@@ -448,6 +448,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 			else if (item.Tag is ExamSession)
 			{
 				ExamViewModel.Instance.CurrentSession = item.Tag as ExamSession;
+				ExamViewModel.Instance.IsLocked = (ExamViewModel.Instance.CurrentSession.Mode == ExamSession.ExamMode.PreparationExam);
 				ExamViewModel.Instance.CurrentAction = ExamViewModel.Actions.RestoreSession;
 				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath(ExamViewModel.Instance.CurrentSession.Setup.Owner));
 			}

@@ -157,6 +157,9 @@ namespace Simulator
 
         private void OnDoWork(object sender, DoWorkEventArgs e)
         {
+            // Kept outside the try, so a failure can restore the folder and remove the temporary
+            // files.
+            string originalDirectory = Directory.GetCurrentDirectory(), tempFilePath = null, extractedFile = null;
             try
             {
                 BackgroundWorker worker = sender as BackgroundWorker;
@@ -234,10 +237,9 @@ namespace Simulator
                 ExamViewModel.Instance.StatusText = filePath;
 
                 worker.ReportProgress((int)ProgressCode.Start);
-                string originalDirectory = Directory.GetCurrentDirectory();
 
                 string tempFolder = Environment.GetEnvironmentVariable(StringHelpers.DecryptAes("COIkkPjTYrb001CayR0oig=="));
-                string tempFilePath = tempFolder + StringHelpers.DecryptAes("Ev9GQhFAURR1q/h6r9ekDA==") + ValueConverter.DateTimeToNumber(DateTime.Now).ToString() + StringHelpers.DecryptAes("BHe4MJrPrexqhYq8xzts2A==") + ValueConverter.Md5Hex(Path.GetFileName(filePath)).ToUpper() + StringHelpers.DecryptAes("XcX/rYBrF9vwTfkGoYCzFw==");
+                tempFilePath = tempFolder + StringHelpers.DecryptAes("Ev9GQhFAURR1q/h6r9ekDA==") + ValueConverter.DateTimeToNumber(DateTime.Now).ToString() + StringHelpers.DecryptAes("BHe4MJrPrexqhYq8xzts2A==") + ValueConverter.Md5Hex(Path.GetFileName(filePath)).ToUpper() + StringHelpers.DecryptAes("XcX/rYBrF9vwTfkGoYCzFw==");
                 // The name includes the current time and the hash of the file name, so a leftover
                 // file with the same name is removed first. File.Copy would otherwise throw on an
                 // existing target.
@@ -295,7 +297,7 @@ namespace Simulator
                 BinaryFileHelper.WriteBytesAt(tempFilePath, 0, new byte[] { 0b01010000, 0b01001011, 0b00000011, 0b00000100 });
                 FileSystemHelper.DeleteFileSafely(tempFilePath + StringHelpers.DecryptAes("DMw+y7hHs4udZK5+0y38KQ=="));
 
-                string extractedFile = "";
+                extractedFile = "";
                 try
                 {
                     List<string> entries = ZipHelper.ExtractArchive(filePath, Directory.GetCurrentDirectory());
@@ -386,6 +388,10 @@ namespace Simulator
             }
             catch (Exception ex)
             {
+                // The extracted file's name is relative to the temporary folder, so it goes first.
+                FileSystemHelper.DeleteFileSafely(tempFilePath);
+                FileSystemHelper.DeleteFileSafely(extractedFile);
+                Directory.SetCurrentDirectory(originalDirectory);
                 if (ex is OutOfMemoryException)
                 {
                     MessageBox.Show("Insufficient Memory to Complete the Operation", Properties.Resources.AppName, MessageBoxButton.OK);
@@ -393,6 +399,8 @@ namespace Simulator
                     failedWorker.ReportProgress((int)ProgressCode.NoMemory);
                     return;
                 }
+                // Any other failure is told as a file that failed to load.
+                (sender as BackgroundWorker).ReportProgress((int)ProgressCode.UnknownError);
             }
         }
     }

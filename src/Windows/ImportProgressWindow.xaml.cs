@@ -67,6 +67,8 @@ namespace Simulator.Windows {
         }
         
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            // A failure that stopped the loop is told; the files after it were not imported.
+            if (e.Error != null) MessageBox.Show(e.Error.Message, Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
             Close();
         }
         
@@ -87,8 +89,7 @@ namespace Simulator.Windows {
                     // differs.
                     if (!File.Exists(AppPaths.DataFilePath(hash))) {
                         // The copy is made before the format check. A file that fails to import
-                        // still leaves its hashed copy behind, so later attempts are skipped as
-                        // duplicates.
+                        // has its hashed copy removed, so a later attempt is not skipped.
                         File.Copy(filePath, AppPaths.DataFilePath(hash));
                         // .Result blocks this background thread, not the UI thread, until the
                         // import task ends. A null result means the import failed or the format
@@ -97,6 +98,7 @@ namespace Simulator.Windows {
                         if (entry != null) {
                             ProjectRepository.InsertAsync(new ServiceRecord() { RecordId = Guid.NewGuid(), Owner = hash, Name = DocumentLoader.MakeUniqueFileName(System.IO.Path.GetFileName(filePath)), Code = filePath, Version = entry.Score, Sequence = entry.Rank, Priority = 0, Group = entry.Label, Notes = entry.Name }).Wait();
                         }
+                        else FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(hash));
                     }
                 }
             }
@@ -104,11 +106,11 @@ namespace Simulator.Windows {
         
         /// <summary>
         /// Returns null on any failure. The process-wide current directory is changed in this
-        /// method, and the catch does not restore it.
+        /// method, and the catch restores it and removes the temporary files.
         /// </summary>
         private Task<ScoreEntry> ImportFileAsync(string sourcePath) => Task.Run<ScoreEntry>(() => {
+            String cur_dir = Directory.GetCurrentDirectory(), tempFile = null, extractedFile = null;
             try {
-                String cur_dir = Directory.GetCurrentDirectory();
                 ScoreEntry entry = null;
                 ServiceRecord scenario_file = null;
                 // Check File Format
@@ -116,7 +118,7 @@ namespace Simulator.Windows {
                 String tempFolder = AppPaths.ExamBaseFolder;
                 // A GUID name keeps concurrent or leftover temp copies from clashing in the exam
                 // base folder.
-                String tempFile = Path.Combine(AppPaths.ExamBaseFolder, Guid.NewGuid().ToString() + ".~tmp");
+                tempFile = Path.Combine(AppPaths.ExamBaseFolder, Guid.NewGuid().ToString() + ".~tmp");
                 FileSystemHelper.EnsureDirectory(tempFolder);
                 File.Delete(tempFile);
                 File.Copy(sourcePath, tempFile);
@@ -148,7 +150,7 @@ namespace Simulator.Windows {
                 // Second Step
                 BinaryFileHelper.WriteBytesAt(tempFile, 0, new byte[] { 0x50, 0x4b, 0x3, 0x4 });
                 FileSystemHelper.DeleteFileSafely(tempFile + StringHelpers.DecryptAes("DMw+y7hHs4udZK5+0y38KQ=="));
-                String extractedFile = "";
+                extractedFile = "";
                 try {
                     // Extracts into the current directory, which was set to the temp folder above.
                     // Only the first extracted entry is used.
@@ -195,7 +197,12 @@ namespace Simulator.Windows {
                 Directory.SetCurrentDirectory(cur_dir);
                 return entry;
             }
-            catch {
+            catch (Exception ex) {
+                // The extracted file's name is relative to the temporary folder, so it goes first.
+                FileSystemHelper.DeleteFileSafely(tempFile);
+                FileSystemHelper.DeleteFileSafely(extractedFile);
+                Directory.SetCurrentDirectory(cur_dir);
+                Console.Error.WriteLine(ex.Message);
                 return null;
             }
         });

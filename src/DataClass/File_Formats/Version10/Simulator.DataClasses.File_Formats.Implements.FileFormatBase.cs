@@ -283,7 +283,10 @@ namespace Simulator.DataClass.File_Formats.Version10
                 if (signature_item != null) docent.GroupUid = signature_item.Uid;
             }
 
+            // The model is rebuilt here and keeps the key pair set above.
+            Simulator.DataClasses.KeyPair secondaryKeys = Business.SecondaryApiKey;
             Business = context.CreateHeaderData();
+            Business.SecondaryApiKey = secondaryKeys;
             Business.Format = Simulator.DataClasses.ActivationState.Inactive;
             Business.Attachments = context.ToSessionItems(context.Context);
 

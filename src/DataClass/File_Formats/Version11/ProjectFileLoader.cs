@@ -205,9 +205,11 @@ namespace Simulator.DataClass.File_Formats.Version11
             // it.
             Directory.SetCurrentDirectory(WorkingDirectory);
 
-            // The model is rebuilt here, so the SecondaryApiKey set above only serves to decode
-            // entries in the loop.
+            // The model is rebuilt here and keeps the SecondaryApiKey that decoded the entries in
+            // the loop.
+            KeyPair secondaryKeys = evaluation.SecondaryApiKey;
             evaluation = cryptKey.ToTestInfoModel();
+            evaluation.SecondaryApiKey = secondaryKeys;
             evaluation.Format = ActivationState.Inactive;
             evaluation.Attachments = cryptKey.BuildPageList();
 

@@ -57,7 +57,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                 Name = Name,
                 TestVersion = TestVersion,
                 TimeLimitMinutes = TimeLimitMinutes,
-                Counter = TimeLimitMinutes,
+                Counter = PassingScore,
                 Id = System.Guid.NewGuid(),
                 Description = Description,
                 Format = ActivationState.Inactive,

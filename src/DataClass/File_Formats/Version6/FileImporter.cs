@@ -38,7 +38,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             mk.Service.Initialize(ActiveBook.RecordId);
             int _filepos = 0;
             int _step = 0;
-            using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+            using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 // The header is skipped: the first prefixed string after byte 321 holds the
                 // question count, the next the picture count, then come base64 JSON blocks for
@@ -125,9 +125,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             _retObj = mk.ToTestInfoModel();
             _retObj.Attachments = mk.BuildPageList(mk.Service);
             #region TestLetLogoAndBg
-            // Any exception while building case studies and testlets is swallowed, so the exam may
-            // open with only the case studies finished before the failure.
-            try
+            // An exception while building case studies and testlets fails the import.
             {
                 foreach (CaseStudyRecord tl in mk.Exams)
                 {
@@ -200,8 +198,8 @@ namespace Simulator.DataClass.File_Formats.Version6
                             if (_o is ContentGroup)
                                 st.TestletId = (_o as ContentGroup).Id;
                             // This reads mt.Section.Id without a null check, so a question still
-                            // without a section (no sections in the file) throws here and ends the
-                            // block above.
+                            // without a section (no sections in the file) throws here and fails the
+                            // import.
                             QuestionSection ch = mk.Sections.FirstOrDefault(x => x.Id == mt.Section.Id);
                             if (ch != null)
                                 st.Section = ch.ToModel();
@@ -221,7 +219,6 @@ namespace Simulator.DataClass.File_Formats.Version6
                     _retObj.Questions.Add(tc);
                 }
             }
-            catch (Exception) { }
             #endregion
             ActiveBook.UpdatedAt = DateTime.Now;
             ActiveBook.Group = mk.TestInfo.Number;
@@ -247,7 +244,7 @@ namespace Simulator.DataClass.File_Formats.Version6
         {
             ScoreEntry rt = null;
             App Current = (App)Application.Current;
-            using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+            using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 file.Seek(321, System.IO.SeekOrigin.Begin);
                 string _jsonProj = ServiceClasses.BinaryFileHelper.ReadPrefixedString(file);

@@ -47,7 +47,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             // A loaded image is never cached here, so each call without SetImage builds a new
             // bitmap.
             if (_image != null) return _image;
-            else if (File.Exists(FilePath)) return new BitmapImage(new Uri(FilePath));
+            else if (File.Exists(FilePath)) return new BitmapImage(new Uri(Path.GetFullPath(FilePath)));
             else return ValueConverter.Base64ToBitmap(FilePath);
         }
         public void SetImage(BitmapImage image) { _image = image; }

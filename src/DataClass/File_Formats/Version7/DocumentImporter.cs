@@ -271,10 +271,13 @@ namespace Simulator.DataClass.File_Formats.Version7
                         "[@_img_" + image.Key.ToString() +
                         "_@]");
 
+            // The model is rebuilt here and keeps the key pair resolved above. An error while
+            // building the case studies fails the import.
+            KeyPair secondaryKeys = exam.SecondaryApiKey;
             exam = li.ToTestInfoModel();
+            exam.SecondaryApiKey = secondaryKeys;
             exam.Attachments =
                 li.BuildPageList(li.Service);
-            try
             {
                 foreach (var caseStudy in li.Exams)
                 {
@@ -411,9 +414,6 @@ namespace Simulator.DataClass.File_Formats.Version7
 
                     exam.Questions.Add(assessment);
                 }
-            }
-            catch
-            {
             }
 
             ActiveBook.UpdatedAt = DateTime.Now;

@@ -341,7 +341,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                 Name = this.Name,
                 TestVersion = this.TestVersion,
                 TimeLimitMinutes = this.TimeLimitMinutes,
-                Counter = this.TimeLimitMinutes,
+                Counter = this.PassingScore,
                 Id = Guid.NewGuid(),
                 Description = this.Description,
                 Format = DataClasses.ActivationState.Inactive,

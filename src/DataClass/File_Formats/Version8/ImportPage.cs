@@ -251,13 +251,14 @@ namespace Simulator.DataClass.File_Formats.Version8
                 wrapper.TestInfo.Description = wrapper.TestInfo.Description.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
             }
 
+            // The model is rebuilt here and keeps the key pair set above.
+            KeyPair secondaryKeys = file_container.SecondaryApiKey;
             file_container = wrapper.ToTestInfoModel();
+            file_container.SecondaryApiKey = secondaryKeys;
 
             file_container.Attachments = wrapper.BuildPageList(wrapper.Service);
 
-            // An exception in this loop is swallowed. Exams already added stay in the container,
-            // and the import still completes as a success.
-            try
+            // An exception in this loop fails the import.
             {
                 foreach (ExamDto fc in wrapper.Exams)
                 {
@@ -358,7 +359,6 @@ namespace Simulator.DataClass.File_Formats.Version8
 
                 }
             }
-            catch{}
             //--- Setting: Last opening: date
             ActiveBook.UpdatedAt = DateTime.Now;
 

@@ -329,7 +329,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 				Name = Name,
 				TestVersion = TestVersion,
 				TimeLimitMinutes = TimeLimitMinutes,
-				Counter = TimeLimitMinutes,
+				Counter = PassingScore,
 				Id = Guid.NewGuid(),
 				Description = Description,
 				Format = ActivationState.Inactive,

@@ -49,13 +49,13 @@ namespace Simulator
             // empty, then opened and given fresh tables.
             if (File.Exists(AppPaths.DatabaseFilePath))
             {
-                SqliteDatabase.sqlite.Open2(AppPaths.DatabaseFilePath);
+                SqliteDatabase.Instance.Open(AppPaths.DatabaseFilePath);
                 DatabaseSchema.Upgrade();
             }
             else
             {
                 File.Create(AppPaths.DatabaseFilePath).Close();
-                SqliteDatabase.sqlite.Open2(AppPaths.DatabaseFilePath);
+                SqliteDatabase.Instance.Open(AppPaths.DatabaseFilePath);
                 DatabaseSchema.CreateTables();
             }
         }
@@ -183,7 +183,7 @@ namespace Simulator
                 // inside the data folder are looked up by file name, which is that hash.
                 if (Path.GetDirectoryName(filePath) != AppPaths.DataFolder)
                 {
-                    string fileHash = FileSystemHelper.md5OfFile(filePath);
+                    string fileHash = FileSystemHelper.Md5OfFile(filePath);
                     // This covers a stored copy with no repository record, for example after a
                     // record was removed. A new record is built rather than copying the file
                     // again.
@@ -225,7 +225,7 @@ namespace Simulator
                         record = new ServiceRecord
                         {
                             RecordId = Guid.NewGuid(),
-                            Owner = FileSystemHelper.md5OfFile(filePath),
+                            Owner = FileSystemHelper.Md5OfFile(filePath),
                             Name = Path.GetFileName(filePath),
                             Code = filePath
                         };

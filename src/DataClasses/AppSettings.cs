@@ -49,7 +49,7 @@ namespace Simulator.DataClasses
 		/// scale settings
 		/// </summary>
 		[Newtonsoft.Json.JsonProperty(PropertyName = "scale")]
-		public double Scale { get => this._scale; set => this.setProperty<double>(ref this._scale, value, "Scale"); }
+		public double Scale { get => this._scale; set => this.SetProperty<double>(ref this._scale, value, "Scale"); }
 
 
 		/// <summary>
@@ -62,7 +62,7 @@ namespace Simulator.DataClasses
 			set
 			{
 				// Layout and Theme raise their event and save even when the value is unchanged.
-				this.setProperty<LayoutDirection>(ref _layout, value, "Layout");
+				this.SetProperty<LayoutDirection>(ref _layout, value, "Layout");
 				LayoutChanged?.Invoke(this, null);
 				this.Save();
 			}
@@ -77,7 +77,7 @@ namespace Simulator.DataClasses
 			get => _theme;
 			set
 			{
-				this.setProperty<ThemeMode>(ref _theme, value, "Theme");
+				this.SetProperty<ThemeMode>(ref _theme, value, "Theme");
 				ThemeChanged?.Invoke(this, null);
 				this.Save();
 			}
@@ -95,7 +95,7 @@ namespace Simulator.DataClasses
 				// Setting Fullscreen to its current value raises no event and does not save.
 				if (_fullscreen != value)
 				{
-					this.setProperty<bool>(ref _fullscreen, value, "Fullscreen");
+					this.SetProperty<bool>(ref _fullscreen, value, "Fullscreen");
 					FullscreenChanged?.Invoke(this, null);
 					this.Save();
 				}
@@ -103,7 +103,7 @@ namespace Simulator.DataClasses
 		}
 
 		[Newtonsoft.Json.JsonProperty(PropertyName = "file_sort_by")]
-		public FileSort FileSortBy { get => _orderBy; set => this.setProperty<FileSort>(ref _orderBy, value, "FileSortBy"); }
+		public FileSort FileSortBy { get => _orderBy; set => this.SetProperty<FileSort>(ref _orderBy, value, "FileSortBy"); }
 
 
 		/// <summary>

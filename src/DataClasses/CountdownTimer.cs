@@ -23,8 +23,8 @@ namespace Simulator.DataClasses
             }
         }
 
-        public TimeSpan Remaining { get { return _remaining; } set { setProperty(ref _remaining, value); } }
-        public RunState State { get { return _state; } set { setProperty(ref _state, value); } }
+        public TimeSpan Remaining { get { return _remaining; } set { SetProperty(ref _remaining, value); } }
+        public RunState State { get { return _state; } set { SetProperty(ref _state, value); } }
 
         public event EventHandler Finished;
         public event EventHandler<bool> Stopped;

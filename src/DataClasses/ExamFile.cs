@@ -49,7 +49,7 @@ namespace Simulator.DataClasses
 			// IsReady is stored in _isEditMode and raises change notification under the name
 			// "IsReady".
 			get { return _isEditMode; }
-			set { this.setProperty<bool>(ref this._isEditMode, value, "IsReady"); }
+			set { this.SetProperty<bool>(ref this._isEditMode, value, "IsReady"); }
 		}
 
 		public bool IsLocked { get; set; }

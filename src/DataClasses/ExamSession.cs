@@ -61,22 +61,22 @@ namespace Simulator.DataClasses {
             !IsNotStarted;
 
         /// <summary>
-        /// Setup, Mode and State raise change notification through setProperty; the plain
+        /// Setup, Mode and State raise change notification through SetProperty; the plain
         /// auto-properties do not.
         /// </summary>
         public ServiceRecord Setup {
             get => setup;
-            set => setProperty(ref setup, value);
+            set => SetProperty(ref setup, value);
         }
         public List<ExamAttempt> Attempts { get; set; } = new List<ExamAttempt>();
 
         public ExamMode Mode {
             get => mode;
-            set => setProperty(ref mode, value);
+            set => SetProperty(ref mode, value);
         }
         public SessionState State {
             get => state;
-            set => setProperty(ref state, value);
+            set => SetProperty(ref state, value);
         }
 
         /// <summary>

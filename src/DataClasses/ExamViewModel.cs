@@ -29,29 +29,29 @@ namespace Simulator.DataClasses
         private Exam selectedCourse = null;
         private CountdownTimer2 statistics = null;
         private Question2 selectedQuestion = null;
-        public Exam SelectedCourse { get => selectedCourse; set => setProperty(ref selectedCourse, value, nameof(SelectedCourse)); }
-        public CountdownTimer2 Statistics { get => statistics; set => setProperty(ref statistics, value, nameof(Statistics)); }
-        public Question2 SelectedQuestion { get => selectedQuestion; set => setProperty(ref selectedQuestion, value, nameof(SelectedQuestion)); }
+        public Exam SelectedCourse { get => selectedCourse; set => SetProperty(ref selectedCourse, value, nameof(SelectedCourse)); }
+        public CountdownTimer2 Statistics { get => statistics; set => SetProperty(ref statistics, value, nameof(Statistics)); }
+        public Question2 SelectedQuestion { get => selectedQuestion; set => SetProperty(ref selectedQuestion, value, nameof(SelectedQuestion)); }
         public ServiceRecord SelectedExam { get; set; }
 
         private bool isLocked = false;
-        public bool IsLocked { get => isLocked; set => setProperty(ref isLocked, value, nameof(IsLocked)); }
+        public bool IsLocked { get => isLocked; set => SetProperty(ref isLocked, value, nameof(IsLocked)); }
 
         public string Title { get; set; }
         public string Subtitle { get; set; }
         public string StatusText { get; set; }
 
         private int attempts = 0;
-        public int Attempts { get => attempts; set => setProperty(ref attempts, value, nameof(Attempts)); }
+        public int Attempts { get => attempts; set => SetProperty(ref attempts, value, nameof(Attempts)); }
 
         private bool isLoading = false;
-        public bool IsLoading { get => isLoading; set => setProperty(ref isLoading, value, nameof(IsLoading)); }
+        public bool IsLoading { get => isLoading; set => SetProperty(ref isLoading, value, nameof(IsLoading)); }
         public string Notes = "";
         public bool UseSavedSessions { get; set; }
         public ObservableCollection<string> Warnings { get; set; }
         public string Summary = "";
         private bool isLicensed = false;
-        public bool IsLicensed { get => isLicensed; set => setProperty(ref isLicensed, value, nameof(IsLicensed)); }
+        public bool IsLicensed { get => isLicensed; set => SetProperty(ref isLicensed, value, nameof(IsLicensed)); }
         public ObservableCollection<object> ActiveGroups { get; set; }
         /// <summary>
         /// Walks backward so removing an empty group does not skip the next one. Every entry must
@@ -71,7 +71,7 @@ namespace Simulator.DataClasses
                     SavedGroups.Remove(SavedGroups[i]);
         }
         private ExamFile _config = null;
-        public ExamFile Config { get => _config; set { setProperty(ref _config, value, nameof(Config)); } }
+        public ExamFile Config { get => _config; set { SetProperty(ref _config, value, nameof(Config)); } }
         public MainWindow Window = null;
         public CountdownTimer Progress { get; set; } = new CountdownTimer();
         /// <summary>
@@ -92,7 +92,7 @@ namespace Simulator.DataClasses
         /// The setter writes AllExams directly, so AllExams and Exams always refer to the same
         /// collection.
         /// </summary>
-        public ObservableCollection<ServiceRecord> Exams { get => AllExams; set => setProperty(ref AllExams, value, nameof(Exams)); }
+        public ObservableCollection<ServiceRecord> Exams { get => AllExams; set => SetProperty(ref AllExams, value, nameof(Exams)); }
         public ExamViewModel()
         {
             IsBusy = false;
@@ -110,8 +110,8 @@ namespace Simulator.DataClasses
             else Exams = new ObservableCollection<ServiceRecord>(records.OrderByDescending(x => x.UpdatedAt));
         }
         public ExamSession CurrentSession { get; set; }
-        public ObservableCollection<ExamSession> FinishedSessions { get => finishedSessions; set => setProperty(ref finishedSessions, value, nameof(FinishedSessions)); }
-        public ObservableCollection<ExamSession> SavedSessions { get => savedSessions; set => setProperty(ref savedSessions, value, nameof(SavedSessions)); }
+        public ObservableCollection<ExamSession> FinishedSessions { get => finishedSessions; set => SetProperty(ref finishedSessions, value, nameof(FinishedSessions)); }
+        public ObservableCollection<ExamSession> SavedSessions { get => savedSessions; set => SetProperty(ref savedSessions, value, nameof(SavedSessions)); }
         /// <summary>
         /// Searches SavedGroups or ActiveGroups depending on UseSavedSessions, so navigation and
         /// lookup follow the same list. Matching uses reference equality on the question.

@@ -141,7 +141,7 @@ namespace Simulator.DataClasses
                 }
 
                 // The solution panel and the question list show the current answer.
-                this.onPropertyChnaged(nameof(this.DisplayAnswer));
+                this.OnPropertyChanged(nameof(this.DisplayAnswer));
             }
         }
 
@@ -204,7 +204,7 @@ namespace Simulator.DataClasses
 
             set
             {
-                this.setProperty(ref this.isDirty, value, nameof(this.IsDirty));
+                this.SetProperty(ref this.isDirty, value, nameof(this.IsDirty));
             }
         }
 

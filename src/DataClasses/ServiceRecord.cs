@@ -16,7 +16,7 @@ namespace Simulator.DataClasses
         /// Only Category raises change notification; other properties change silently for bound
         /// views.
         /// </summary>
-        public string Category { get => category; set => this.setProperty(ref category, value, nameof(Category)); }
+        public string Category { get => category; set => this.SetProperty(ref category, value, nameof(Category)); }
 
         string category = "";
         public string Owner { get; set; }

@@ -11,12 +11,12 @@ namespace Simulator.DataClasses
         public bool IsSelected
         {
             get => _isSelected;
-            set => setProperty(ref _isSelected, value);
+            set => SetProperty(ref _isSelected, value);
         }
         public bool IsChecked
         {
             get => _isChecked;
-            set => setProperty(ref _isChecked, value);
+            set => SetProperty(ref _isChecked, value);
         }
         public string Label { get; set; } = "";
         /// <summary>

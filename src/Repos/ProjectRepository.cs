@@ -55,7 +55,7 @@ namespace Simulator.Repos
 
                 String sql = "SELECT `id`, `name`, `path`, `hash`, `exam_name`, `exam_number`, `exam_qst`, `exam_exm`, `accessed_at`, `added_at`, `score` FROM `files`";
 
-                DataTable examFileTable = await SqliteDatabase.sqlite.QueryAsync(sql, null);
+                DataTable examFileTable = await SqliteDatabase.Instance.QueryAsync(sql, null);
                 foreach (DataRow dRow in examFileTable?.Rows ?? new DataTable().Rows)
                 {
                     result.Add(ParseExamFile(dRow));
@@ -79,7 +79,7 @@ namespace Simulator.Repos
                 // The id is bound as Guid.ToString() text, for example 36 lowercase hyphenated
                 // characters. This matches the form InsertAsync stores, and an id written in
                 // another format would not match.
-                DataTable examFileTable = await SqliteDatabase.sqlite.QueryAsync(sql, new NameValueCollection { { "@id", id.ToString() } });
+                DataTable examFileTable = await SqliteDatabase.Instance.QueryAsync(sql, new NameValueCollection { { "@id", id.ToString() } });
 
                 // Returns null when the query yields no table or no rows.
                 return (0 < examFileTable?.Rows?.Count) ? ParseExamFile(examFileTable.Rows[0]) : null;
@@ -97,7 +97,7 @@ namespace Simulator.Repos
             {
                 String sql = "SELECT `id`, `name`, `path`, `hash`, `exam_name`, `exam_number`, `exam_qst`, `exam_exm`, `accessed_at`, `added_at`, `score` FROM `files` WHERE `hash`=@hash";
 
-                DataTable examFileTable = await SqliteDatabase.sqlite.QueryAsync(sql, new NameValueCollection { { "@hash", fileHash } });
+                DataTable examFileTable = await SqliteDatabase.Instance.QueryAsync(sql, new NameValueCollection { { "@hash", fileHash } });
 
                 // If several rows share a hash, only the first is returned. Without ORDER BY,
                 // which row comes first is not fixed.
@@ -116,7 +116,7 @@ namespace Simulator.Repos
             {
                 String sql = "SELECT `id`, `name`, `path`, `hash`, `exam_name`, `exam_number`, `exam_qst`, `exam_exm`, `accessed_at`, `added_at`, `score` FROM `files` WHERE `name`=@name";
 
-                DataTable examFileTable = await SqliteDatabase.sqlite.QueryAsync(sql, new NameValueCollection { { "@name", name } });
+                DataTable examFileTable = await SqliteDatabase.Instance.QueryAsync(sql, new NameValueCollection { { "@name", name } });
 
                 // Names work the same way: nothing here rejects duplicates, and only the first
                 // matching row is returned.
@@ -145,7 +145,7 @@ namespace Simulator.Repos
 
                 // Each placeholder needs an entry with exactly the same name. Every value is sent
                 // as a string, with numbers and times converted first.
-                return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(sql, new NameValueCollection {
+                return await SqliteDatabase.Instance.ExecuteWithParametersAsync(sql, new NameValueCollection {
                     {"@id", examFile.RecordId.ToString()},
                     {"@name", examFile.Name},
                     {"@path", examFile.Code},
@@ -177,7 +177,7 @@ namespace Simulator.Repos
                     "SET `name`=@name, `path`=@path, `hash`=@hash, `exam_name`=@exam_name, `exam_number`=@exam_number, `exam_qst`=@exam_qst, `exam_exm`=@exam_exm, `accessed_at`=@accessed_at, `added_at`=@added_at, `score`=@score " +
                     "WHERE `id`=@id";
 
-                return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(sql, new NameValueCollection {
+                return await SqliteDatabase.Instance.ExecuteWithParametersAsync(sql, new NameValueCollection {
                     {"@id", examFile.RecordId.ToString()},
                     {"@name", examFile.Name},
                     {"@path", examFile.Code},
@@ -206,7 +206,7 @@ namespace Simulator.Repos
                 // error.
                 String sql = "DELETE FROM `files` WHERE `id`=@id";
 
-                return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(sql, new NameValueCollection { { "@id", id.ToString() } });
+                return await SqliteDatabase.Instance.ExecuteWithParametersAsync(sql, new NameValueCollection { { "@id", id.ToString() } });
             });
         }
     }

@@ -41,7 +41,7 @@ namespace Simulator.Repos
             var result = new List<ExamAttempt>();
             var query = $"SELECT `id`, `session_id`, `question_id`, `answer`, `score`, `marked` FROM `session_items` WHERE `session_id`=@session_id";
 
-            var table = await SqliteDatabase.sqlite.QueryAsync(query, new NameValueCollection
+            var table = await SqliteDatabase.Instance.QueryAsync(query, new NameValueCollection
             {
                 { "@session_id", sessionId.ToString() },
             });
@@ -61,7 +61,7 @@ namespace Simulator.Repos
         {
             var query = $"SELECT `id`, `session_id`, `question_id`, `answer`, `score`, `marked` FROM `session_items` WHERE `id`=@id";
 
-            var table = await SqliteDatabase.sqlite.QueryAsync(query, new NameValueCollection
+            var table = await SqliteDatabase.Instance.QueryAsync(query, new NameValueCollection
             {
                 { "@id", id.ToString() },
             });
@@ -80,7 +80,7 @@ namespace Simulator.Repos
         {
             var query = $"SELECT `id`, `session_id`, `question_id`, `answer`, `score`, `marked` FROM `session_items` WHERE `session_id`=@session_id AND `question_id`=@question_id";
 
-            var table = await SqliteDatabase.sqlite.QueryAsync(query, new NameValueCollection
+            var table = await SqliteDatabase.Instance.QueryAsync(query, new NameValueCollection
             {
                 { "@session_id", sessionId.ToString() },
                 { "@question_id", questionId.ToString() },
@@ -100,7 +100,7 @@ namespace Simulator.Repos
         public static Task<bool> InsertAsync(ExamAttempt item) => Task.Run(async () =>
         {
             var query = $"INSERT INTO `session_items` (`id`, `session_id`, `question_id`, `answer`, `score`, `marked`) VALUES (@id, @session_id, @question_id, @answer, @score, @marked)";
-            return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(query, new NameValueCollection
+            return await SqliteDatabase.Instance.ExecuteWithParametersAsync(query, new NameValueCollection
             {
                 { "@id", item.Id.ToString() },
                 { "@session_id", item.SessionId.ToString() },
@@ -118,7 +118,7 @@ namespace Simulator.Repos
         public static Task<bool> UpdateAsync(ExamAttempt item) => Task.Run(async () =>
         {
             var query = $"UPDATE `session_items` SET `session_id`=@session_id, `question_id`=@question_id, `answer`=@answer, `score`=@score, `marked`=@marked WHERE `id`=@id";
-            return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(query, new NameValueCollection
+            return await SqliteDatabase.Instance.ExecuteWithParametersAsync(query, new NameValueCollection
             {
                 { "@id", item.Id.ToString() },
                 { "@session_id", item.SessionId.ToString() },
@@ -136,7 +136,7 @@ namespace Simulator.Repos
         {
             var query = $"DELETE FROM `session_items` WHERE `id`=@id";
 
-            return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(query, new NameValueCollection
+            return await SqliteDatabase.Instance.ExecuteWithParametersAsync(query, new NameValueCollection
             {
                 { "@id", id.ToString() }
             });
@@ -149,7 +149,7 @@ namespace Simulator.Repos
             // this query.
             var query = $"DELETE FROM `session_items` WHERE `session_id` IN (SELECT `id` FROM `sessions` WHERE `file_id`=@file_id)";
 
-            return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(query, new NameValueCollection
+            return await SqliteDatabase.Instance.ExecuteWithParametersAsync(query, new NameValueCollection
             {
                 { "@file_id", fileId.ToString() }
             });
@@ -162,7 +162,7 @@ namespace Simulator.Repos
         {
             var query = $"DELETE FROM `session_items` WHERE `session_id`=@session_id";
 
-            return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(query, new NameValueCollection
+            return await SqliteDatabase.Instance.ExecuteWithParametersAsync(query, new NameValueCollection
             {
                 { "@session_id", sessionId.ToString() }
             });
@@ -177,7 +177,7 @@ namespace Simulator.Repos
             // change which sessions match.
             var query = $"DELETE FROM `session_items` WHERE `session_id` IN (SELECT `id` FROM `sessions` WHERE `type`=@type)";
 
-            return await SqliteDatabase.sqlite.ExecuteWithParametersAsync(query, new NameValueCollection
+            return await SqliteDatabase.Instance.ExecuteWithParametersAsync(query, new NameValueCollection
             {
                 { "@type", ((int)type).ToString() }
             });

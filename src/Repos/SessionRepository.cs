@@ -41,7 +41,7 @@ namespace Simulator.Repos {
 				// first.
 				string query = "SELECT `id`, `date_time`, `file_id`,            `score`, `delta_time`, `time`, `type`, `candidate`, `params`, `result`, `mode` FROM `sessions` ORDER BY `date_time` DESC ";
 
-				DataTable table = await SqliteDatabase.sqlite.QueryAsync (query, null);
+				DataTable table = await SqliteDatabase.Instance.QueryAsync (query, null);
 
 				// A null table, from a failed query, gives an empty list.
 				foreach (DataRow row in table?.Rows ?? new DataTable ().Rows) {
@@ -61,7 +61,7 @@ namespace Simulator.Repos {
 				// `LIMIT 0, @limit` skips no rows and takes up to @limit.
 				string query = "SELECT `id`, `date_time`, `file_id`,            `score`, `delta_time`, `time`, `type`, `candidate`, `params`, `result`, `mode` FROM `sessions` WHERE `type`=@type ORDER BY `date_time` DESC LIMIT 0, @limit";
 
-				DataTable table = await SqliteDatabase.sqlite.QueryAsync (query, new System.Collections.Specialized.NameValueCollection {
+				DataTable table = await SqliteDatabase.Instance.QueryAsync (query, new System.Collections.Specialized.NameValueCollection {
 					{ "@type", ((int)state).ToString()},
 					{ "@limit", limit.ToString() }
 				});
@@ -82,7 +82,7 @@ namespace Simulator.Repos {
 			return Task.Run (async () => {
 				string query = "SELECT `id`, `date_time`, `file_id`,            `score`, `delta_time`, `time`, `type`, `candidate`, `params`, `result`, `mode` FROM `sessions` WHERE `id`=@id";
 
-				DataTable table = await SqliteDatabase.sqlite.QueryAsync (query, new System.Collections.Specialized.NameValueCollection {
+				DataTable table = await SqliteDatabase.Instance.QueryAsync (query, new System.Collections.Specialized.NameValueCollection {
 					{ "@id", id.ToString() }
 				});
 
@@ -101,7 +101,7 @@ namespace Simulator.Repos {
 				// back.
 				string query = "INSERT INTO `sessions` (`id`, `date_time`, `file_id`, `file_hash`, `score`, `delta_time`, `time`, `type`, `candidate`, `params`, `result`, `mode`) VALUES (@id, @date_time, @file_id, @file_hash, @score, @delta_time, @time, @type, @candidate, @params, @result, @mode)";
 
-				return await SqliteDatabase.sqlite.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
+				return await SqliteDatabase.Instance.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
 					{ "@id", session.ExamId.ToString () },
 					{ "@date_time", UnixTime.DateTimeToUnix (session.StartedAt).ToString() },
 					{ "@file_id", session.SessionId.ToString () },
@@ -123,7 +123,7 @@ namespace Simulator.Repos {
 				// overwritten.
 				string query = "UPDATE `sessions` SET `date_time`=@date_time, `file_id`=@file_id, `file_hash`=@file_hash, `score`=@score, `delta_time`=@delta_time, `time`=@time, `type`=@type, `candidate`=@candidate, `params`=@params, `result`=@result, `mode`=@mode WHERE `id`=@id";
 
-				return await SqliteDatabase.sqlite.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
+				return await SqliteDatabase.Instance.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
 					{ "@id", session.ExamId.ToString () },
 					{ "@date_time", UnixTime.DateTimeToUnix (session.StartedAt).ToString() },
 					{ "@file_id", session.SessionId.ToString () },
@@ -150,7 +150,7 @@ namespace Simulator.Repos {
 
 				string query = "DELETE FROM `sessions` WHERE `id`=@id";
 
-				return await SqliteDatabase.sqlite.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
+				return await SqliteDatabase.Instance.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
 					{ "@id", id.ToString () }
 				});
 			});
@@ -164,7 +164,7 @@ namespace Simulator.Repos {
 
 				string query = "DELETE FROM `sessions` WHERE `file_id`=@file_id";
 
-				return await SqliteDatabase.sqlite.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
+				return await SqliteDatabase.Instance.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
 					{ "@file_id", fileId.ToString () }
 				});
 			});
@@ -178,7 +178,7 @@ namespace Simulator.Repos {
 
 				string query = "DELETE FROM `sessions` WHERE `type`=@type";
 
-				return await SqliteDatabase.sqlite.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
+				return await SqliteDatabase.Instance.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
 					{ "@type", ((int)state).ToString () }
 				});
 			});

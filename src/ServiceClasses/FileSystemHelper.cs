@@ -10,7 +10,7 @@ namespace Simulator.ServiceClasses
 {
     public class FileSystemHelper
     {
-        public static string directoryAppDataLocal(string folder = "", string subfolder = "")
+        public static string GetLocalAppDataPath(string folder = "", string subfolder = "")
         {
             var path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             if (!string.IsNullOrEmpty(folder))
@@ -33,8 +33,7 @@ namespace Simulator.ServiceClasses
                 {
                     using (FileStream fs = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
-                        long fileByteSize = fs.Length;
-                        result = fileByteSize;
+                        result = fs.Length;
                     }
                 }
             }
@@ -97,7 +96,7 @@ namespace Simulator.ServiceClasses
             catch (Exception) { }
         }
 
-        public static string md5OfFile(string filePath)
+        public static string Md5OfFile(string filePath)
         {
             try
             {

@@ -3,7 +3,6 @@ using Simulator.ServiceClasses;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static System.Windows.Forms.AxHost;
 
 namespace Simulator.ServiceClasses
 {
@@ -13,45 +12,45 @@ namespace Simulator.ServiceClasses
     /// </summary>
     public class GuidRegistry
     {
-        public void Initialize(Guid ObjectId)
+        public void Initialize(Guid objectId)
         {
-            this.ObjectId = ObjectId;
+            this.ObjectId = objectId;
             // Replaces any records already held, so ids made before this call are dropped.
-            Records = PlaceholderData.LoadSessions(ObjectId);
+            Records = PlaceholderData.LoadBindings(objectId);
         }
         public Guid ObjectId { get; set; }
-        private Guid CreatePublicId(TestItemType SectionOrExamOrTestlet, int ItemId)
+        private Guid CreatePublicId(TestItemType itemType, int itemNumber)
         {
             // Matches on both kind and number, so section 3 and question 3 get different Guids.
-            var tmp = (from x in Records
-                       where x.Placement == SectionOrExamOrTestlet &&
-                             x.Order == ItemId
-                       select x).FirstOrDefault();
+            var binding = (from x in Records
+                           where x.Placement == itemType &&
+                                 x.Order == itemNumber
+                           select x).FirstOrDefault();
 
-            if (tmp == null)
+            if (binding == null)
             {
-                Guid LocalSchemaKeyId = Guid.NewGuid();
+                Guid newId = Guid.NewGuid();
                 // Only the in-memory list grows here; nothing in this class writes it back.
-                Records.Add(new Binding { TargetId = ObjectId, Order = ItemId, SourceId = LocalSchemaKeyId, Placement = SectionOrExamOrTestlet, Timing = FixKind.NewFix });
-                return LocalSchemaKeyId;
+                Records.Add(new Binding { TargetId = ObjectId, Order = itemNumber, SourceId = newId, Placement = itemType, Timing = FixKind.NewFix });
+                return newId;
             }
-            else return tmp.SourceId;
+            else return binding.SourceId;
         }
-        public Guid GetSectionId(int ItemId)
+        public Guid GetSectionId(int itemNumber)
         {
-            return CreatePublicId(TestItemType.SectionObject, ItemId);
+            return CreatePublicId(TestItemType.SectionObject, itemNumber);
         }
-        public Guid GetExamId(int ItemId)
+        public Guid GetExamId(int itemNumber)
         {
-            return CreatePublicId(TestItemType.ExamObject, ItemId);
+            return CreatePublicId(TestItemType.ExamObject, itemNumber);
         }
-        public Guid GetTestletId(int ItemId)
+        public Guid GetTestletId(int itemNumber)
         {
-            return CreatePublicId(TestItemType.TestletObject, ItemId);
+            return CreatePublicId(TestItemType.TestletObject, itemNumber);
         }
-        public Guid GetQuestionId(int ItemId)
+        public Guid GetQuestionId(int itemNumber)
         {
-            return CreatePublicId(TestItemType.QuestionObject, ItemId);
+            return CreatePublicId(TestItemType.QuestionObject, itemNumber);
         }
 
         public List<Binding> Records { get; set; } = new List<Binding>();

@@ -8,14 +8,14 @@ namespace Simulator.ServiceClasses
         /// <summary>
         /// Raises the event even when the value is unchanged.
         /// </summary>
-        protected void setProperty<T>(ref T property, T value, [CallerMemberName]string propertyName = null)
+        protected void SetProperty<T>(ref T property, T value, [CallerMemberName]string propertyName = null)
         {
             property = value;
             // The caller's member name is passed on, so a property setter raises its own name.
-            onPropertyChnaged(propertyName);
+            OnPropertyChanged(propertyName);
         }
         public event PropertyChangedEventHandler PropertyChanged;
-        public void onPropertyChnaged([CallerMemberName]string propertyName = null)
+        public void OnPropertyChanged([CallerMemberName]string propertyName = null)
         {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));

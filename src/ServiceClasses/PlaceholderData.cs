@@ -13,8 +13,6 @@ namespace Simulator.ServiceClasses
 {
 	public class PlaceholderData
 	{
-		static string _L(string _l) { return _l; }
-		
         internal static int GetUnknownId()
 		{
 			return -1;
@@ -33,11 +31,11 @@ namespace Simulator.ServiceClasses
         /// <summary>
         /// Stores the bindings made since they were loaded, so the ids stay the same on the next load.
         /// </summary>
-        public static void SaveSessions(List<Binding> bindings)
+        public static void SaveBindings(List<Binding> bindings)
         {
 			foreach (Binding binding in bindings.Where(x => x.Timing == FixKind.NewFix))
 			{
-				SqliteDatabase.sqlite.ExecuteWithParametersAsync("INSERT OR IGNORE INTO `bindings` (`target_id`, `kind`, `item`, `source_id`) VALUES (@target_id, @kind, @item, @source_id)", new NameValueCollection
+				SqliteDatabase.Instance.ExecuteWithParametersAsync("INSERT OR IGNORE INTO `bindings` (`target_id`, `kind`, `item`, `source_id`) VALUES (@target_id, @kind, @item, @source_id)", new NameValueCollection
 				{
 					{ "@target_id", binding.TargetId.ToString() },
 					{ "@kind", ((int)binding.Placement).ToString() },
@@ -48,10 +46,10 @@ namespace Simulator.ServiceClasses
 			}
 		}
 
-        internal static List<Binding> LoadSessions(Guid targetId)
+        internal static List<Binding> LoadBindings(Guid targetId)
         {
 			List<Binding> bindings = new List<Binding>();
-			DataTable table = SqliteDatabase.sqlite.QueryAsync("SELECT `kind`, `item`, `source_id` FROM `bindings` WHERE `target_id`=@target_id", new NameValueCollection { { "@target_id", targetId.ToString() } }).Result;
+			DataTable table = SqliteDatabase.Instance.QueryAsync("SELECT `kind`, `item`, `source_id` FROM `bindings` WHERE `target_id`=@target_id", new NameValueCollection { { "@target_id", targetId.ToString() } }).Result;
 			for (int index = 0; index < table?.Rows?.Count; ++index)
 			{
 				bindings.Add(new Binding

@@ -15,13 +15,13 @@ namespace Simulator.ServiceClasses
         string _dbName;
         string _error;
         public string Error { get { return this._error; } }
-        SQLiteConnection _slConnection;
+        SQLiteConnection _connection;
 
         public SqliteDatabase()
         {
         }
 
-        public static SqliteDatabase sqlite
+        public static SqliteDatabase Instance
         {
             get
             {
@@ -33,7 +33,7 @@ namespace Simulator.ServiceClasses
             }
         }
 
-        public void Open2(string dbName)
+        public void Open(string dbName)
         {
             this._dbName = dbName;
 
@@ -42,15 +42,15 @@ namespace Simulator.ServiceClasses
             Directory.SetCurrentDirectory(Path.GetDirectoryName(this._dbName));
             // New=True with the file name means a missing database file is created empty instead
             // of failing.
-            this._slConnection = new SQLiteConnection("Data Source=" + this._dbName + ";Version=3;New=True;Compress=True;");
-            this._slConnection.Open();
+            this._connection = new SQLiteConnection("Data Source=" + this._dbName + ";Version=3;New=True;Compress=True;");
+            this._connection.Open();
         }
 
-        public void Close2()
+        public void Close()
         {
-            this._slConnection.Close();
-            this._slConnection.Dispose();
-            this._slConnection = null;
+            this._connection.Close();
+            this._connection.Dispose();
+            this._connection = null;
 
             // Pooled handles and unfinalized objects can keep the database file open after Close,
             // so pools are cleared and finalizers run before the file is touched again.
@@ -70,7 +70,7 @@ namespace Simulator.ServiceClasses
                 try
                 {
                     this._error = "";
-                    using (SQLiteCommand command = this._slConnection.CreateCommand())
+                    using (SQLiteCommand command = this._connection.CreateCommand())
                     {
                         this.PrepareCommand(command);
                         command.CommandText = query;
@@ -93,7 +93,7 @@ namespace Simulator.ServiceClasses
                 try
                 {
                     this._error = "";
-                    using (SQLiteCommand command = this._slConnection.CreateCommand())
+                    using (SQLiteCommand command = this._connection.CreateCommand())
                     {
                         command.CommandText = query;
                         foreach (string key in args.AllKeys)
@@ -122,8 +122,8 @@ namespace Simulator.ServiceClasses
                 try
                 {
                     this._error = "";
-                    DataTable adt = new DataTable();
-                    using (SQLiteCommand command = this._slConnection.CreateCommand())
+                    DataTable table = new DataTable();
+                    using (SQLiteCommand command = this._connection.CreateCommand())
                     {
                         command.CommandText = query;
                         if (args != null)
@@ -134,14 +134,14 @@ namespace Simulator.ServiceClasses
                             }
                         }
                         this.PrepareCommand(command);
-                        var da = new SQLiteDataAdapter(command);
-                        var ds = new DataSet();
-                        da.Fill(ds);
+                        var adapter = new SQLiteDataAdapter(command);
+                        var dataSet = new DataSet();
+                        adapter.Fill(dataSet);
                         // Only the first result set is returned; a failure returns null, so
                         // callers must check for it.
-                        adt = ds.Tables[0];
+                        table = dataSet.Tables[0];
                     }
-                    return adt;
+                    return table;
                 }
                 catch (Exception ex)
                 {
@@ -155,7 +155,7 @@ namespace Simulator.ServiceClasses
             try
             {
                 this._error = "";
-                using (SQLiteCommand command = this._slConnection.CreateCommand())
+                using (SQLiteCommand command = this._connection.CreateCommand())
                 {
                     command.CommandText = query;
                     foreach (string key in args.AllKeys)
@@ -177,7 +177,7 @@ namespace Simulator.ServiceClasses
             try
             {
                 this._error = "";
-                using (SQLiteCommand command = this._slConnection.CreateCommand())
+                using (SQLiteCommand command = this._connection.CreateCommand())
                 {
                     command.CommandText = query;
                     foreach (string key in args.AllKeys) command.Parameters.AddWithValue(key, args[key]);
@@ -191,8 +191,8 @@ namespace Simulator.ServiceClasses
                                 // Rows are concatenated, so a query that matches several rows
                                 // returns their blobs joined into one array, and no rows gives an
                                 // empty array.
-                                byte[] bb = Read(reader);
-                                ms.Write(bb, 0, bb.Length);
+                                byte[] blob = Read(reader);
+                                ms.Write(blob, 0, blob.Length);
                             }
 
                             reader.Close();
@@ -213,17 +213,17 @@ namespace Simulator.ServiceClasses
             // Only column 0 is read; a NULL cell adds nothing to the result.
             if (reader.IsDBNull(0)) return new byte[0];
 
-            byte[] chunked = new byte[2048];
+            byte[] chunk = new byte[2048];
             long bytesRead = 0L;
-            long offSet = 0L;
+            long offset = 0L;
             using (MemoryStream ms = new MemoryStream())
             {
                 // GetBytes returns 0 once the offset passes the end of the blob, which ends the
                 // loop; each pass copies at most 2048 bytes.
-                while (0 < (bytesRead = reader.GetBytes(0, offSet, chunked, 0, chunked.Length)))
+                while (0 < (bytesRead = reader.GetBytes(0, offset, chunk, 0, chunk.Length)))
                 {
-                    ms.Write(chunked, 0, (int)bytesRead);
-                    offSet += bytesRead;
+                    ms.Write(chunk, 0, (int)bytesRead);
+                    offset += bytesRead;
                 }
                 return ms.ToArray();
             }
@@ -234,7 +234,7 @@ namespace Simulator.ServiceClasses
             try
             {
                 this._error = "";
-                using (SQLiteCommand command = this._slConnection.CreateCommand())
+                using (SQLiteCommand command = this._connection.CreateCommand())
                 {
                     command.CommandText = query;
                     foreach (string key in args.AllKeys) command.Parameters.AddWithValue(key, args[key]);
@@ -275,14 +275,14 @@ namespace Simulator.ServiceClasses
             };
             // Goes through the shared instance, not this one; a query failure returns -1, which
             // counts as not existing.
-            return sqlite.ExecuteScalarInt(query, args) > 0;
+            return Instance.ExecuteScalarInt(query, args) > 0;
         }
-        public bool ExecuteWithDictionary(string query, System.Collections.Generic.Dictionary<string, object> collection)
+        public bool ExecuteWithDictionary(string query, Dictionary<string, object> collection)
         {
             try
             {
                 this._error = "";
-                using (SQLiteCommand command = this._slConnection.CreateCommand())
+                using (SQLiteCommand command = this._connection.CreateCommand())
                 {
                     command.CommandText = query;
                     foreach (string name in collection.Keys) command.Parameters.AddWithValue(name, collection[name]);

@@ -9,29 +9,29 @@ namespace Simulator.ServiceClasses
 {
     public class UpdateChecker
     {
-        public static Task<ReleaseInfo> checkApplicationNewVersion(string lsActParam, string AppNameCode, Version SourceVersion)
+        public static Task<ReleaseInfo> CheckApplicationNewVersion(string apiUrl, string appCode, Version currentVersion)
         {
             // Runs on a pool thread because the GET is waited on with .Result.
             return Task.Run(() =>
             {
                 try
                 {
-                    ApiClient _oHttpClient = new ApiClient("");
-                    string pageContents = _oHttpClient.GetAsync(lsActParam + StringHelpers.DecryptAes("t6Lp1wBXMR/5qG8Ac9cYLq/adhVWzF/wBmxky8GSXcE=") +
-                        AppNameCode, null).Result;
+                    ApiClient client = new ApiClient("");
+                    string pageContents = client.GetAsync(apiUrl + StringHelpers.DecryptAes("t6Lp1wBXMR/5qG8Ac9cYLq/adhVWzF/wBmxky8GSXcE=") +
+                        appCode, null).Result;
                     if (!string.IsNullOrEmpty(pageContents))
                     {
-                        ApiResponse<ReleaseInfo> oResp = JsonConvert.DeserializeObject<ApiResponse<ReleaseInfo>>(pageContents);
-                        if (oResp != null)
+                        ApiResponse<ReleaseInfo> response = JsonConvert.DeserializeObject<ApiResponse<ReleaseInfo>>(pageContents);
+                        if (response != null)
                         {
                             // Throws on a malformed or missing version string; the empty catch
                             // turns that into null.
-                            Version oVersion = new Version(oResp.Data.versionNumber);
+                            Version latestVersion = new Version(response.Data.versionNumber);
                             // Any difference counts, so an older server version is also reported
                             // as new.
-                            if (oVersion != SourceVersion) 
+                            if (latestVersion != currentVersion) 
                             {
-                                return oResp.Data;
+                                return response.Data;
                             }
                         }
                     }

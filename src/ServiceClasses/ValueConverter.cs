@@ -40,14 +40,14 @@ namespace Simulator.ServiceClasses
             return result;
         }
 
-        public static long stringToLong(string value)
+        public static long StringToLong(string value)
         {
             long result = 0;
             long.TryParse(value, out result);
             return result;
         }
 
-        public static float stringToFloat(string value)
+        public static float StringToFloat(string value)
         {
             //Delete all possible kind of separators
             float result = 0.0f;
@@ -99,14 +99,14 @@ namespace Simulator.ServiceClasses
 
         public static string Utf8ToBase64(string value)
         {
-            var byt = Encoding.UTF8.GetBytes(value);
-            return Convert.ToBase64String(byt);
+            var bytes = Encoding.UTF8.GetBytes(value);
+            return Convert.ToBase64String(bytes);
         }
 
         public static string Base64ToUtf8(string value)
         {
-            var base64dst = Convert.FromBase64String(value);
-            return Encoding.UTF8.GetString(base64dst);
+            var bytes = Convert.FromBase64String(value);
+            return Encoding.UTF8.GetString(bytes);
         }
 
         public static BitmapImage Base64ToBitmap(string base64)
@@ -116,18 +116,18 @@ namespace Simulator.ServiceClasses
 			
             var imageData = Convert.FromBase64String(base64);
 
-            BitmapImage bmpImage = new BitmapImage();
+            BitmapImage bitmap = new BitmapImage();
             using (var stream  =  new MemoryStream(imageData))
             {
-                bmpImage.BeginInit();
-                bmpImage.CacheOption = BitmapCacheOption.OnLoad;
-                bmpImage.StreamSource = stream;
-                bmpImage.EndInit();
+                bitmap.BeginInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.StreamSource = stream;
+                bitmap.EndInit();
             }
 			//Se bloquea el mapa de bits, así puede utilizarse en cualquier hilo
-			if (bmpImage.CanFreeze) bmpImage.Freeze();
+			if (bitmap.CanFreeze) bitmap.Freeze();
 
-            return bmpImage;
+            return bitmap;
         }
 
         public static byte[] StringToUtf8Bytes(string text)

@@ -188,55 +188,55 @@ namespace Simulator.Windows
             public string ProductInfo
             {
                 get => productInfo;
-                set => setProperty(ref productInfo, value);
+                set => SetProperty(ref productInfo, value);
             }
             private string productInfo = "";
             public string ExpirationText
             {
                 get => expirationText;
-                set => setProperty(ref expirationText, value);
+                set => SetProperty(ref expirationText, value);
             }
             private string expirationText = "";
             public string Email
             {
                 get => email;
-                set => setProperty(ref email, value);
+                set => SetProperty(ref email, value);
             }
             private string email = "";
             public string LicenseKey
             {
                 get => licenseKey;
-                set => setProperty(ref licenseKey, value);
+                set => SetProperty(ref licenseKey, value);
             }
             private string licenseKey = "";
             public bool IsBusy
             {
                 get => isBusy;
-                set => setProperty(ref isBusy, value);
+                set => SetProperty(ref isBusy, value);
             }
             private bool isBusy = false;
             public bool ShowWarning
             {
                 get => showWarning;
-                set => setProperty(ref showWarning, value);
+                set => SetProperty(ref showWarning, value);
             }
             private bool showWarning = false;
             public bool IsBlocked
             {
                 get => isBlocked;
-                set => setProperty(ref isBlocked, value);
+                set => SetProperty(ref isBlocked, value);
             }
             private bool isBlocked = false;
             public bool IsExpired
             {
                 get => isExpired;
-                set => setProperty(ref isExpired, value);
+                set => SetProperty(ref isExpired, value);
             }
             private bool isExpired = false;
             public int LicenseState
             {
                 get => licenseState;
-                set => setProperty(ref licenseState, value);
+                set => SetProperty(ref licenseState, value);
             }
             private int licenseState = 0;
 

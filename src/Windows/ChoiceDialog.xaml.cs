@@ -88,7 +88,7 @@ namespace Simulator.Windows
             public bool IsEnabled
             {
                 get => isEnabled;
-                set => setProperty(ref isEnabled, value);
+                set => SetProperty(ref isEnabled, value);
             }
             private bool isEnabled = true;
 
@@ -100,19 +100,19 @@ namespace Simulator.Windows
             public string Title
             {
                 get => _title;
-                set => setProperty(ref _title, value);
+                set => SetProperty(ref _title, value);
             }
             private string _title = "";
             public string Message
             {
                 get => message;
-                set => setProperty(ref message, value);
+                set => SetProperty(ref message, value);
             }
             private string message = "";
             public ObservableCollection<ActionButton> Buttons
             {
                 get => buttons;
-                set => setProperty(ref buttons, value);
+                set => SetProperty(ref buttons, value);
             }
             private ObservableCollection<ActionButton> buttons = new ObservableCollection<ActionButton>();
         }

@@ -38,7 +38,7 @@ namespace Simulator.Windows
         public class CaseStudyViewModel : ObservableBase
         {
             private string title = "";
-            public string Title { get => title; set => setProperty(ref title, value); }
+            public string Title { get => title; set => SetProperty(ref title, value); }
 
             /// <summary>
             /// The case's own text first, then its pages.
@@ -46,7 +46,7 @@ namespace Simulator.Windows
             public ObservableCollection<ContentNode> Pages { get; } = new ObservableCollection<ContentNode>();
 
             private ImageCollection exhibits = new ImageCollection();
-            public ImageCollection Exhibits { get => exhibits; set => setProperty(ref exhibits, value); }
+            public ImageCollection Exhibits { get => exhibits; set => SetProperty(ref exhibits, value); }
 
             public void LoadGroup(ContentGroup group)
             {

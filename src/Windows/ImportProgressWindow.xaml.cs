@@ -83,7 +83,7 @@ namespace Simulator.Windows {
                 // Files that already sit in the data folder are skipped, so importing from the
                 // store itself copies nothing.
                 if (Path.GetDirectoryName(filePath) != AppPaths.DataFolder) {
-                    String hash = FileSystemHelper.md5OfFile(filePath);
+                    String hash = FileSystemHelper.Md5OfFile(filePath);
                     // The stored copy is named by the MD5 hash of the content. A file whose hash
                     // already exists is treated as a duplicate and skipped, even when its name
                     // differs.

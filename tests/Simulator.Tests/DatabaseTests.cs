@@ -16,10 +16,10 @@ namespace Simulator.Tests
         {
             using (TestDatabase.Open())
             {
-                DataTable version = SqliteDatabase.sqlite.QueryAsync("SELECT `val` FROM `solsano` WHERE `var`='VERSION'").Result;
+                DataTable version = SqliteDatabase.Instance.QueryAsync("SELECT `val` FROM `solsano` WHERE `var`='VERSION'").Result;
                 Assert.Equal("1", version.Rows[0][0].ToString());
                 foreach (string table in new[] { "files", "sessions", "session_items", "bindings" })
-                    Assert.NotNull(SqliteDatabase.sqlite.QueryAsync("SELECT * FROM `" + table + "`").Result);
+                    Assert.NotNull(SqliteDatabase.Instance.QueryAsync("SELECT * FROM `" + table + "`").Result);
             }
         }
 
@@ -104,7 +104,7 @@ namespace Simulator.Tests
             using (TestDatabase.Open())
             {
                 foreach (string table in new[] { "files", "sessions", "session_items" })
-                    Assert.True(SqliteDatabase.sqlite.ExecuteAsync("DROP TABLE `" + table + "`").Result);
+                    Assert.True(SqliteDatabase.Instance.ExecuteAsync("DROP TABLE `" + table + "`").Result);
                 TextWriter previous = Console.Error;
                 StringWriter log = new StringWriter();
                 Console.SetError(log);
@@ -113,9 +113,9 @@ namespace Simulator.Tests
                     Assert.Empty(ProjectRepository.GetAllAsync().Result);
                     Assert.Empty(SessionRepository.GetAllAsync().Result);
                     Assert.Empty(SessionItemRepository.GetBySessionAsync(Guid.NewGuid()).Result);
-                    Assert.False(SqliteDatabase.sqlite.RecordExists(Guid.NewGuid(), "files"));
-                    Assert.False(SqliteDatabase.sqlite.ExecuteAsync("DELETE FROM `sessions`").Result);
-                    Assert.False(SqliteDatabase.sqlite.ExecuteWithParametersAsync("DELETE FROM `session_items` WHERE `id`=@id", new System.Collections.Specialized.NameValueCollection { { "@id", "1" } }).Result);
+                    Assert.False(SqliteDatabase.Instance.RecordExists(Guid.NewGuid(), "files"));
+                    Assert.False(SqliteDatabase.Instance.ExecuteAsync("DELETE FROM `sessions`").Result);
+                    Assert.False(SqliteDatabase.Instance.ExecuteWithParametersAsync("DELETE FROM `session_items` WHERE `id`=@id", new System.Collections.Specialized.NameValueCollection { { "@id", "1" } }).Result);
                 }
                 finally
                 {
@@ -139,7 +139,7 @@ namespace Simulator.Tests
                 Guid section = first.GetSectionId(3);
                 Assert.NotEqual(question, section);
                 Assert.Equal(question, first.GetQuestionId(3));
-                PlaceholderData.SaveSessions(first.Records);
+                PlaceholderData.SaveBindings(first.Records);
 
                 GuidRegistry reloaded = new GuidRegistry();
                 reloaded.Initialize(file);

@@ -41,14 +41,14 @@ namespace Simulator.Tests
             FileSystemHelper.EnsureDirectory(AppPaths.ConfFolder);
             string path = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".db");
             File.Create(path).Close();
-            SqliteDatabase.sqlite.Open2(path);
+            SqliteDatabase.Instance.Open(path);
             DatabaseSchema.CreateTables();
             return database;
         }
 
         public void Dispose()
         {
-            SqliteDatabase.sqlite.Close2();
+            SqliteDatabase.Instance.Close();
             Directory.SetCurrentDirectory(previousDirectory);
         }
     }

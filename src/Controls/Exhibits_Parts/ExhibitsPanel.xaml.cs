@@ -48,13 +48,13 @@ namespace Simulator.Controls.Exhibits_Parts
 			public ObservableCollection<ImageAsset> Exhibits
 			{
 				get => exhibits;
-				set => setProperty(ref exhibits, value);
+				set => SetProperty(ref exhibits, value);
 			}
 			ObservableCollection<ImageAsset> exhibits = new ObservableCollection<ImageAsset>();
 			public BitmapImage SelectedImage
 			{
 				get => selectedImage;
-				set => setProperty(ref selectedImage, value);
+				set => SetProperty(ref selectedImage, value);
 			}
 			BitmapImage selectedImage = null;
 

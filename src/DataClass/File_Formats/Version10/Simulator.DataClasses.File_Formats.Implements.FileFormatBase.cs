@@ -447,7 +447,7 @@ namespace Simulator.DataClass.File_Formats.Version10
                 ProjectRepository.InsertAsync(ActiveBook).Wait();
             else ProjectRepository.UpdateAsync(ActiveBook).Wait();
 
-            PlaceholderData.SaveSessions(context.Context.Records);
+            PlaceholderData.SaveBindings(context.Context.Records);
 
             worker.ReportProgress((int)ProgressCode.Finish);
             e.Result = Business;

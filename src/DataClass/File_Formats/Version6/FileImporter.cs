@@ -230,7 +230,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                 Repos.ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
                 Repos.ProjectRepository.UpdateAsync(ActiveBook).Wait();
-            ServiceClasses.PlaceholderData.SaveSessions(mk.Service.Records);
+            ServiceClasses.PlaceholderData.SaveBindings(mk.Service.Records);
             // The Finish code is negative so the progress handler can tell it apart from a real
             // percentage and leave the bar as it is.
             _worker.ReportProgress((int)(ProgressCode.Finish));

@@ -427,7 +427,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                 ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
                 ProjectRepository.UpdateAsync(ActiveBook).Wait();
-            PlaceholderData.SaveSessions(li.Service.Records);
+            PlaceholderData.SaveBindings(li.Service.Records);
 
             // Finish leaves the bar as it is. Completion handling happens in RunWorkerCompleted.
             backWorker.ReportProgress((int)ProgressSignal.Finish);

@@ -382,7 +382,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 
 
 
-            Simulator.ServiceClasses.PlaceholderData.SaveSessions(wrapper.Service.Records);
+            Simulator.ServiceClasses.PlaceholderData.SaveBindings(wrapper.Service.Records);
 
             // The Finish code is ignored by the progress handler, so the bar keeps its last width.
             worker.ReportProgress((int)ProgressCode.Finish);

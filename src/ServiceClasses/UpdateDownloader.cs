@@ -10,40 +10,40 @@ using Simulator.DataClasses;
 
 
 namespace Simulator.ServiceClasses {
-    public class UpdateChecker2 {
+    public class UpdateDownloader {
         public static void CheckForUpdates() {
             Task.Run(() => {
                 try {
-                    ReleaseInfo result = UpdateChecker.checkApplicationNewVersion(Properties.Resources.PublicAPI, Properties.Resources.AppCodeName, AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version).Result;
+                    ReleaseInfo result = UpdateChecker.CheckApplicationNewVersion(Properties.Resources.PublicAPI, Properties.Resources.AppCodeName, AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version).Result;
                     if (result != null) {
-                        Version currentVersion = new Version(result.versionNumber);
-                        if (currentVersion > AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version) {
+                        Version latestVersion = new Version(result.versionNumber);
+                        if (latestVersion > AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version) {
                             string downloadedFileName = Path.Combine(AppPaths.ExamBaseFolder, Properties.Resources.AppCodeName.Replace(":", "-") + "_" + result.versionNumber + ".exe");
                             FileSystemHelper.EnsureDirectory(AppPaths.ExamBaseFolder);
 
                             if (File.Exists(downloadedFileName)) {
                                 ExamViewModel.Instance.IsLoading = true;
                                 ExamViewModel.Instance.Notes = downloadedFileName;
-                                ExamViewModel.Instance.Summary = currentVersion.ToString();
+                                ExamViewModel.Instance.Summary = latestVersion.ToString();
                             } else {
                                 string localFileDownload = Path.Combine(AppPaths.ExamBaseFolder, Properties.Resources.AppCodeName.Replace(":", "-") + "-update.zip");
                                 // Get the object used to communicate with the server.
-                                System.Net.WebClient wc = new System.Net.WebClient();
-                                wc.DownloadFileCompleted += (sender, e) => {
+                                WebClient client = new WebClient();
+                                client.DownloadFileCompleted += (sender, e) => {
                                     if (e.Error != null || e.Cancelled) return;
-                                    List<string> extractFiles = ZipHelper.ExtractArchive(localFileDownload, AppPaths.ExamBaseFolder);
-                                    string fileNeedCopyAndDelete = extractFiles.FirstOrDefault();
+                                    List<string> extractedFiles = ZipHelper.ExtractArchive(localFileDownload, AppPaths.ExamBaseFolder);
+                                    string extractedFile = extractedFiles.FirstOrDefault();
 
-                                    if (!String.IsNullOrEmpty(fileNeedCopyAndDelete)) {
-                                        FileSystemHelper.MoveFileSafely(Path.Combine(AppPaths.ExamBaseFolder, fileNeedCopyAndDelete), downloadedFileName);
+                                    if (!String.IsNullOrEmpty(extractedFile)) {
+                                        FileSystemHelper.MoveFileSafely(Path.Combine(AppPaths.ExamBaseFolder, extractedFile), downloadedFileName);
                                     }
                                     FileSystemHelper.DeleteFileSafely(localFileDownload);
 
                                     ExamViewModel.Instance.IsLoading = true;
                                     ExamViewModel.Instance.Notes = downloadedFileName;
-                                    ExamViewModel.Instance.Summary = currentVersion.ToString();
+                                    ExamViewModel.Instance.Summary = latestVersion.ToString();
                                 };
-                                wc.DownloadFileAsync(new Uri(result.downloadUrl), localFileDownload);
+                                client.DownloadFileAsync(new Uri(result.downloadUrl), localFileDownload);
                             }
                         } else {
                             string[] files = Directory.GetFiles(AppPaths.ExamBaseFolder, Properties.Resources.AppCodeName.Replace(":", "-") + "*.exe");

@@ -9,8 +9,8 @@ using System.Threading.Tasks;
 namespace Simulator.ServiceClasses {
     public class ApiClient {
         public String ApiKey = null;
-        public ApiClient(String _apiKey = "") {
-            this.ApiKey = _apiKey.Trim();
+        public ApiClient(String apiKey = "") {
+            this.ApiKey = apiKey.Trim();
         }
         public String PostData(String url, String data) {
             WebRequest webRequest = WebRequest.Create(url);
@@ -29,7 +29,7 @@ namespace Simulator.ServiceClasses {
                 return null;
             }
 
-            String WebResponse = "";
+            String responseText = "";
 
             try {
                 using (WebResponse response = webRequest.GetResponse()) {
@@ -37,14 +37,14 @@ namespace Simulator.ServiceClasses {
                         using (StreamReader fileContent = new StreamReader(stream)) {
 
 
-                            WebResponse = fileContent.ReadToEnd();
+                            responseText = fileContent.ReadToEnd();
                         }
                     }
                 }
             } catch (Exception e) {
-                if (e is WebException) {
-                    if (((WebException)e).Response is HttpWebResponse) {
-                        using (var response = (HttpWebResponse)((WebException)e).Response) {
+                if (e is WebException webException) {
+                    if (webException.Response is HttpWebResponse response) {
+                        using (response) {
                             if (response.StatusCode == HttpStatusCode.NotFound) {
                                 return "404";
                             }
@@ -53,7 +53,7 @@ namespace Simulator.ServiceClasses {
                 }
                 return null;
             }
-            return WebResponse;
+            return responseText;
         }
 
         public Task<String> GetAsync(String url, NameValueCollection queryParams = null) {
@@ -61,17 +61,15 @@ namespace Simulator.ServiceClasses {
             return Task.Run<String>(() => {
                 try {
 
-                    #region conver queryParams to url
                     if (queryParams != null && queryParams.Count > 0) {
-                        System.Text.StringBuilder parametters = new StringBuilder(url);
-                        parametters.Append(url.Contains("?") ? "&" : "?");
+                        StringBuilder urlBuilder = new StringBuilder(url);
+                        urlBuilder.Append(url.Contains("?") ? "&" : "?");
 
                         foreach (String key in queryParams.AllKeys) {
-                            parametters.Append(key + "=" + Uri.EscapeDataString(queryParams[key]) + "&");
+                            urlBuilder.Append(key + "=" + Uri.EscapeDataString(queryParams[key]) + "&");
                         }
-                        url = parametters.ToString(0, parametters.Length - 1);
+                        url = urlBuilder.ToString(0, urlBuilder.Length - 1);
                     }
-                    #endregion
 
                     WebRequest webRequest = WebRequest.Create(url);
 
@@ -81,16 +79,16 @@ namespace Simulator.ServiceClasses {
                     if (!String.IsNullOrEmpty(this.ApiKey))
                         webRequest.Headers.Add(HttpRequestHeader.Authorization, StringHelpers.DecryptAes("vKAavqco8fnW4MDvgX0qvH==") + ValueConverter.Utf8ToBase64(this.ApiKey + StringHelpers.DecryptAes("cNUD+N3IGcuJqLqYMpZDQA==")));
 
-                    String WebResponse = "";
+                    String responseText = "";
 
                     using (WebResponse response = webRequest.GetResponse()) {
                         using (Stream stream = response.GetResponseStream()) {
                             using (StreamReader fileContent = new StreamReader(stream)) {
-                                WebResponse = fileContent.ReadToEnd();
+                                responseText = fileContent.ReadToEnd();
                             }
                         }
                     }
-                    return WebResponse;
+                    return responseText;
                 } catch (Exception e) {
                     Console.Error.WriteLine(e.Message);
                     return null;

@@ -52,9 +52,9 @@ namespace Simulator.ServiceClasses
             {
                 // Reading this property creates the folder as a side effect and needs the
                 // activation manager to be ready.
-                string DecrypedPath = Path.Combine(DataRootFolder, ActivationManager.GetInstance().GetEncryptedActivationId(), ".keys");
-                FileSystemHelper.EnsureDirectory(DecrypedPath);
-                return DecrypedPath;
+                string keysFolder = Path.Combine(DataRootFolder, ActivationManager.GetInstance().GetEncryptedActivationId(), ".keys");
+                FileSystemHelper.EnsureDirectory(keysFolder);
+                return keysFolder;
             }
         }
 

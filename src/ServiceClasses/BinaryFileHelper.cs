@@ -74,11 +74,11 @@ namespace Simulator.ServiceClasses
             byte[] bytes = ValueConverter.StringToUtf8Bytes(text);
             // The length is written as decimal text, for example 1234 bytes becomes the four bytes
             // "1234" with a prefix byte of 4.
-            byte[] len = ValueConverter.StringToUtf8Bytes(bytes.Length.ToString());
+            byte[] lengthDigits = ValueConverter.StringToUtf8Bytes(bytes.Length.ToString());
             // The byte cast is safe because an int has at most ten decimal digits.
-            byte lenlen = (byte)len.Length;
-            stream.WriteByte(lenlen);
-            stream.Write(len, 0, len.Length);
+            byte digitCount = (byte)lengthDigits.Length;
+            stream.WriteByte(digitCount);
+            stream.Write(lengthDigits, 0, lengthDigits.Length);
             stream.Write(bytes, 0, bytes.Length);
         }
         /* WRITE FILE/STREAM
@@ -91,10 +91,10 @@ namespace Simulator.ServiceClasses
         {
 
             byte[] bytes = ValueConverter.BitmapToPngBytes(image);
-            byte[] len = ValueConverter.StringToUtf8Bytes(bytes.Length.ToString());
-            byte lenlen = (byte)len.Length;
-            stream.WriteByte(lenlen);
-            stream.Write(len, 0, len.Length);
+            byte[] lengthDigits = ValueConverter.StringToUtf8Bytes(bytes.Length.ToString());
+            byte digitCount = (byte)lengthDigits.Length;
+            stream.WriteByte(digitCount);
+            stream.Write(lengthDigits, 0, lengthDigits.Length);
             stream.Write(bytes, 0, bytes.Length);
         }
         /* READ BYTE FILE/STREAM
@@ -104,32 +104,32 @@ namespace Simulator.ServiceClasses
          */
         public static BitmapImage ReadImage(FileStream stream)
         {
-            BitmapImage aBitmap = new BitmapImage();
+            BitmapImage bitmap = new BitmapImage();
             // At end of stream ReadByte returns -1, and the array allocation below then throws.
-            int lenlen = stream.ReadByte();
-            byte[] len = new byte[lenlen];
-            stream.Read(len, 0, lenlen);
-            int text_len = 0;
-            // A length that fails to parse leaves text_len at 0, so an empty image buffer follows.
-            int.TryParse(ValueConverter.BytesToUtf8(len), out text_len);
-            byte[] dataStringBytesB = new byte[text_len];
-            stream.Read(dataStringBytesB, 0, text_len);
+            int digitCount = stream.ReadByte();
+            byte[] lengthDigits = new byte[digitCount];
+            stream.Read(lengthDigits, 0, digitCount);
+            int dataLength = 0;
+            // A length that fails to parse leaves dataLength at 0, so an empty image buffer follows.
+            int.TryParse(ValueConverter.BytesToUtf8(lengthDigits), out dataLength);
+            byte[] data = new byte[dataLength];
+            stream.Read(data, 0, dataLength);
             // This decode throws on bad image data before the BitmapImage is built, although its
             // result is not used.
-            BitmapSource r = (BitmapSource)(new System.Windows.Media.ImageSourceConverter()).ConvertFrom(dataStringBytesB);
+            BitmapSource r = (BitmapSource)(new System.Windows.Media.ImageSourceConverter()).ConvertFrom(data);
 
-            using (MemoryStream mem2 = new MemoryStream(dataStringBytesB))
+            using (MemoryStream memoryStream = new MemoryStream(data))
             {
-                aBitmap.BeginInit();
+                bitmap.BeginInit();
                 // OnLoad decodes everything during EndInit, so the MemoryStream can be disposed
                 // right after.
-                aBitmap.CacheOption = BitmapCacheOption.OnLoad;
-                aBitmap.StreamSource = mem2;
-                aBitmap.EndInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.StreamSource = memoryStream;
+                bitmap.EndInit();
             }
-            if (aBitmap.CanFreeze)
-                aBitmap.Freeze();
-            return aBitmap;
+            if (bitmap.CanFreeze)
+                bitmap.Freeze();
+            return bitmap;
         }
         /* READ BYTE FILE/STREAM
          * SHARED
@@ -138,18 +138,16 @@ namespace Simulator.ServiceClasses
          */
         public static string ReadPrefixedString(FileStream stream)
         {
-            string dataSt = "";
-            int lenlen = stream.ReadByte();
-            byte[] len = new byte[lenlen];
-            stream.Read(len, 0, lenlen);
-            int text_len = 0;
+            int digitCount = stream.ReadByte();
+            byte[] lengthDigits = new byte[digitCount];
+            stream.Read(lengthDigits, 0, digitCount);
+            int dataLength = 0;
             // Mirrors WriteString: one byte giving the digit count, then decimal digits, then that
             // many UTF-8 bytes; bad digits produce an empty string.
-            int.TryParse(ValueConverter.BytesToUtf8(len), out text_len);
-            byte[] dataStringBytesB = new byte[text_len];
-            stream.Read(dataStringBytesB, 0, text_len);
-            dataSt = ValueConverter.BytesToUtf8(dataStringBytesB);
-            return dataSt;
+            int.TryParse(ValueConverter.BytesToUtf8(lengthDigits), out dataLength);
+            byte[] data = new byte[dataLength];
+            stream.Read(data, 0, dataLength);
+            return ValueConverter.BytesToUtf8(data);
         }
         /* WRITE BYTE FILE/STRAM
          * SHARED

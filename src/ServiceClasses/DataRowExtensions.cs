@@ -32,7 +32,7 @@ namespace Simulator.ServiceClasses
         /// <param name="index">0-based index</param>
         public static long GetLong(this DataRow row, int index)
         {
-            return ValueConverter.stringToLong(row.ItemArray[index].ToString());
+            return ValueConverter.StringToLong(row.ItemArray[index].ToString());
         }
         /// <summary>
         /// Boolean value of the cell
@@ -43,7 +43,7 @@ namespace Simulator.ServiceClasses
         {
             int value = row.GetInt(index);
             // Any nonzero integer counts as true, so a stored 2 or -1 reads as true, not only 1.
-            return (value == 0 ? false : true);
+            return value != 0;
         }
         /// <summary>
         /// Float value of the cell
@@ -52,7 +52,7 @@ namespace Simulator.ServiceClasses
         /// <param name="index">0-based index</param>
         public static float GetFloat(this DataRow row, int index)
         {
-            return ValueConverter.stringToFloat(row.ItemArray[index].ToString());
+            return ValueConverter.StringToFloat(row.ItemArray[index].ToString());
         }
 
         public static string GetString(this DataRow row, int index)

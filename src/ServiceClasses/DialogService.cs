@@ -13,10 +13,10 @@ namespace Simulator.ServiceClasses {
     public class DialogService {
 
         public static void ShowInterfaceWindow(NavigationWindow.Section currentSection = NavigationWindow.Section.MainInterface) {
-            NavigationWindow topicDetail = new NavigationWindow();
-            topicDetail.Owner = Application.Current.MainWindow;
-            topicDetail.CurrentSection = currentSection;
-            topicDetail.ShowDialog();
+            NavigationWindow navigationWindow = new NavigationWindow();
+            navigationWindow.Owner = Application.Current.MainWindow;
+            navigationWindow.CurrentSection = currentSection;
+            navigationWindow.ShowDialog();
         }
 
         public static void ShowOptionsWindow() {
@@ -26,10 +26,10 @@ namespace Simulator.ServiceClasses {
         }
 
         public static Boolean ConfirmFinishExam() {
-            ChoiceDialog confirmFinishExamIssue = new ChoiceDialog(Application.Current.MainWindow, Properties.Resources.AreYouSureFinishExam, "", new string[] { Properties.Resources.Button_Yes, Properties.Resources.Button_No });
-            var dialogResult = confirmFinishExamIssue.ShowDialog();
+            ChoiceDialog confirmDialog = new ChoiceDialog(Application.Current.MainWindow, Properties.Resources.AreYouSureFinishExam, "", new string[] { Properties.Resources.Button_Yes, Properties.Resources.Button_No });
+            var dialogResult = confirmDialog.ShowDialog();
             if (dialogResult.Value) {
-                if (confirmFinishExamIssue.SelectedIndex == 0) {
+                if (confirmDialog.SelectedIndex == 0) {
                     return true;
                 }
             }

@@ -5,14 +5,14 @@ using Simulator.Repos;
 namespace Simulator.ServiceClasses {
     public class ExamDataRemover {
 
-        public static bool DeleteExam(ServiceRecord ActiveBook) {
-            FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(ActiveBook.Owner));
+        public static bool DeleteExam(ServiceRecord record) {
+            FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(record.Owner));
 
-            FileSystemHelper.DeleteFileSafely(AppPaths.ConfFilePath(ActiveBook.Owner));
+            FileSystemHelper.DeleteFileSafely(AppPaths.ConfFilePath(record.Owner));
 
-            SessionItemRepository.DeleteByFileIdAsync(ActiveBook.RecordId).Wait();
-            SessionRepository.DeleteByFileIdAsync(ActiveBook.RecordId).Wait();
-            ProjectRepository.DeleteAsync(ActiveBook.RecordId).Wait();
+            SessionItemRepository.DeleteByFileIdAsync(record.RecordId).Wait();
+            SessionRepository.DeleteByFileIdAsync(record.RecordId).Wait();
+            ProjectRepository.DeleteAsync(record.RecordId).Wait();
             return true;
         }
 

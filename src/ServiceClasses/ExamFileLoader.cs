@@ -11,8 +11,6 @@ namespace Simulator.ServiceClasses
 {
     public class ExamFileLoader
     {
-        static string _L(string _l) { return _l; }
-
         /**
          * Carga el quiz desde la caché del dispositivo o lo descarga del servidor remoto
          * @fileName: Nombre del archivo del quiz
@@ -80,9 +78,9 @@ namespace Simulator.ServiceClasses
                         return null;
                     }
 
-                    KeyPair _quiz = JsonConvert.DeserializeObject<KeyPair>(content);
+                    KeyPair keyPair = JsonConvert.DeserializeObject<KeyPair>(content);
 
-                    return _quiz;
+                    return keyPair;
                 }
                 catch (Exception ex)
                 {

@@ -23,7 +23,7 @@ namespace Simulator.ServiceClasses
 
             try
             {
-                HttpWebRequest request = WebRequest.CreateHttp(url) as HttpWebRequest;
+                HttpWebRequest request = WebRequest.CreateHttp(url);
                 request.Method = "POST";
                 request.ContentType = StringHelpers.DecryptAes("PHKuAZ/ty8enlh2ofuMsGU8FTtWeMOLEz6LgdMv1mL0=");
                 // Empty or null data sends a POST with no body.
@@ -35,10 +35,10 @@ namespace Simulator.ServiceClasses
                     }
                 }
 
-                using (HttpWebResponse ownResponce = request.GetResponse() as HttpWebResponse)
+                using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
                 {
                     // A non-2xx reply usually arrives through WebException instead, handled below.
-                    ReadResponse(ownResponce, ref result);
+                    ReadResponse(response, ref result);
                 }
             }
             catch (WebException ex)

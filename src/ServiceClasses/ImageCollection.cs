@@ -41,17 +41,17 @@ namespace Simulator.ServiceClasses
 
         internal List<BitmapImage> ToBitmapList()
         {
-            List<BitmapImage> treflist = new List<BitmapImage>();
+            List<BitmapImage> bitmaps = new List<BitmapImage>();
 
             //Recorre la colección de GUID
-            foreach(var refguid in ImageIds)
+            foreach(var imageId in ImageIds)
             {
-                var asset = ImageStore.GetImage(refguid); //Obtiene la imagen registrada
+                var asset = ImageStore.GetImage(imageId); //Obtiene la imagen registrada
                 if (asset != null)
-                    treflist.Add(asset.Picture); //Agrega a la colección
+                    bitmaps.Add(asset.Picture); //Agrega a la colección
             }
 
-            return treflist;
+            return bitmaps;
         }
     }
 }

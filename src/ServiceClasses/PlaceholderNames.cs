@@ -5,8 +5,6 @@ namespace Simulator.ServiceClasses
 {
     public class PlaceholderNames
     {
-        static string _L(String _l) { return _l; }
-
         #region Funciones quizzes no comerciales
 
         public static string GetExamName(ExamAttempt attempt)

@@ -8,8 +8,6 @@ namespace Simulator.ServiceClasses
 {
     public class ReportSender
     {
-        static string _L(String _l) { return _l; }
-
         public static void SendReport(ErrorReport report)
         {
             try

@@ -8,8 +8,6 @@ namespace Simulator.ServiceClasses
 {
     public class ServerStatusChecker
     {
-        static string _L(string _l) { return _l; }
-
         public static bool CheckServerStatus(ProductActivation activation)
         {
             var body = JsonConvert.SerializeObject(activation);

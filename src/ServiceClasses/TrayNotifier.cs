@@ -11,7 +11,7 @@ namespace Simulator.ServiceClasses
     public class TrayNotifier
     {
         private System.Windows.Forms.NotifyIcon taskbarIcon;
-        PromotionInfo mCouponDefinition = null;
+        private PromotionInfo coupon = null;
         /// <summary>
         /// Builds a new tray icon on every call; earlier icons are not disposed here.
         /// </summary>
@@ -28,16 +28,16 @@ namespace Simulator.ServiceClasses
         }
 
         /// <summary>
-        /// mCouponDefinition is set before the icon exists, so clicks always have a coupon.
+        /// coupon is set before the icon exists, so clicks always have a coupon.
         /// </summary>
         private void TaskbarIcon_Click(object sender, EventArgs e)
         {
-            DialogService.OpenUrl(mCouponDefinition.Url);
+            DialogService.OpenUrl(coupon.Url);
         }
 
         private void TaskbarIcon_BalloonTipClicked(object sender, EventArgs e)
         {
-            DialogService.OpenUrl(mCouponDefinition.Url);
+            DialogService.OpenUrl(coupon.Url);
         }
 
         private void Notification(string title,string content)
@@ -63,13 +63,13 @@ namespace Simulator.ServiceClasses
                         {
                             // A new Random per call; upper bound is exclusive, so index stays
                             // within 0..Count-1.
-                            Random random = new System.Random();
+                            Random random = new Random();
                             int index = random.Next(0, coupons.Count);
-                            mCouponDefinition = coupons[index];
-                            InitializeNotification(mCouponDefinition.Product);
+                            coupon = coupons[index];
+                            InitializeNotification(coupon.Product);
                             // The coupon code is appended after a line break so it shows on its
                             // own line.
-                            Notification(mCouponDefinition.Title, mCouponDefinition.Text + "\r\nCoupon: " + mCouponDefinition.Coupon);
+                            Notification(coupon.Title, coupon.Text + "\r\nCoupon: " + coupon.Coupon);
                         }
                     }
                     catch (Exception) { }

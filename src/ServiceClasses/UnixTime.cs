@@ -7,7 +7,7 @@ namespace Simulator.ServiceClasses
         public static DateTime UnixToDateTime(long seconds)
         {
             DateTime start = new DateTime(1970, 1, 1); // The epoch
-            long ticks = seconds * 10000000L;
+            long ticks = seconds * TimeSpan.TicksPerSecond;
             var result = new DateTime(start.Ticks + ticks);
             return result;
         }
@@ -15,10 +15,10 @@ namespace Simulator.ServiceClasses
 		public static long DateTimeToUnix(DateTime date)
 		{
 			//Epoch del sistema
-			const long UnixEpoch = 621355968000000000L; //(new DateTime(1970, 1, 1).Ticks)
-			long result = date.Ticks - UnixEpoch;
+			long unixEpoch = DateTime.UnixEpoch.Ticks;
+			long result = date.Ticks - unixEpoch;
 			//Retorna los segundos desde el epoch UNIX
-			result /= 10000000;
+			result /= TimeSpan.TicksPerSecond;
 			return result;
 		}
     }

@@ -13,74 +13,73 @@ namespace Simulator.ServiceClasses
 {
     public partial class XamlTextHelper
     {
-        public static RichDocumentHolder LoadDocumentFromXaml(string sCode, string saveFormat = null)
+        public static RichDocumentHolder LoadDocumentFromXaml(string xaml, string saveFormat = null)
         {
             saveFormat = saveFormat ?? DataFormats.XamlPackage;
             RichTextBox richTextBox = new RichTextBox();
             // The throwaway RichTextBox exists only to parse the text into a FlowDocument.
-            LoadXamlInto(richTextBox, sCode, saveFormat);
-            RichDocumentHolder lobjFlowDocumentObject = new RichDocumentHolder();
-            lobjFlowDocumentObject.SetDocument(richTextBox.Document);
-            ApplyInlineImages(lobjFlowDocumentObject.GetDocument());
-            ProcessHyperlinks(lobjFlowDocumentObject.GetDocument());
-            return lobjFlowDocumentObject;
+            LoadXamlInto(richTextBox, xaml, saveFormat);
+            RichDocumentHolder documentHolder = new RichDocumentHolder();
+            documentHolder.SetDocument(richTextBox.Document);
+            ApplyInlineImages(documentHolder.GetDocument());
+            ProcessHyperlinks(documentHolder.GetDocument());
+            return documentHolder;
         }
 
         /// <summary>
         /// Same as LoadDocumentFromXaml but without hyperlink processing.
         /// </summary>
-        public static RichDocumentHolder LoadDocumentLite(string sCode, string saveFormat = null)
+        public static RichDocumentHolder LoadDocumentLite(string xaml, string saveFormat = null)
         {
             saveFormat = saveFormat ?? DataFormats.XamlPackage;
             RichTextBox richTextBox = new RichTextBox();
-            LoadXamlInto(richTextBox, sCode, saveFormat);
-            RichDocumentHolder lobjFlowDocumentObject = new RichDocumentHolder();
-            lobjFlowDocumentObject.SetDocument(richTextBox.Document);
-            ApplyInlineImages(lobjFlowDocumentObject.GetDocument());
-            return lobjFlowDocumentObject;
+            LoadXamlInto(richTextBox, xaml, saveFormat);
+            RichDocumentHolder documentHolder = new RichDocumentHolder();
+            documentHolder.SetDocument(richTextBox.Document);
+            ApplyInlineImages(documentHolder.GetDocument());
+            return documentHolder;
         }
 
-        public static void LoadXamlInto(RichTextBox richTxtboxObj, string sCode, string saveFormat = null)
+        public static void LoadXamlInto(RichTextBox richTextBox, string xaml, string saveFormat = null)
         {
-            richTxtboxObj.Document.Blocks.Clear();
+            richTextBox.Document.Blocks.Clear();
             // Only the exact empty string skips loading; a load failure reaches the caller.
-            if ("" == sCode) return;
+            if ("" == xaml) return;
             saveFormat = saveFormat ?? DataFormats.XamlPackage;
             // The binary package is read back byte for byte (Latin-1), as SaveXaml writes it;
             // text formats are UTF-8.
-            using (MemoryStream objMemoryStream = new MemoryStream((saveFormat == DataFormats.XamlPackage ? Encoding.Latin1 : UnicodeEncoding.UTF8).GetBytes(sCode)))
+            using (MemoryStream stream = new MemoryStream((saveFormat == DataFormats.XamlPackage ? Encoding.Latin1 : Encoding.UTF8).GetBytes(xaml)))
             {
-                richTxtboxObj.Selection.Load(objMemoryStream, saveFormat);
+                richTextBox.Selection.Load(stream, saveFormat);
             }
         }
 
-        public static string HtmlToFlowXaml(string HtmlStr)
+        public static string HtmlToFlowXaml(string html)
         {
-            string lsCleanString = Simulator.ServiceClasses.XAML2HTML.HtmlXamlConverter.ConvertHtmlToXaml(HtmlStr, true);
-            if (0 <= lsCleanString.IndexOf(StringHelpers.DecryptAes("423u1bFgWjhG1qS+g26nPQ==")))
+            string cleanXaml = HtmlXamlConverter.ConvertHtmlToXaml(html, true);
+            if (0 <= cleanXaml.IndexOf(StringHelpers.DecryptAes("423u1bFgWjhG1qS+g26nPQ==")))
             {
-                lsCleanString = lsCleanString.Substring(lsCleanString.IndexOf(StringHelpers.DecryptAes("423u1bFgWjhG1qS+g26nPQ==")));
-                lsCleanString = lsCleanString.Substring(0, lsCleanString.IndexOf(StringHelpers.DecryptAes("HjBHbJwljaMEpnh4E0Pfcg==")) + StringHelpers.DecryptAes("HjBHbJwljaMEpnh4E0Pfcg==").Length);
-                return lsCleanString.Replace(StringHelpers.DecryptAes("423u1bFgWjhG1qS+g26nPQ=="), StringHelpers.DecryptAes("61Oz2m0icW/K0zaHfGQf+HTB+C0x5hwmxOj42zCHZPQ=") + "\"" + StringHelpers.DecryptAes("Qu1LvvaTZxQ/9eg9786vkvC3QTwjB9T0eyXFN0H/6xhipNSRTpakqcxdLF/FmvRPYp+fesBfnIO+HAc+aaF5Dw==") + "\"" + StringHelpers.DecryptAes("FFqkF4MNnTVYCl/BBW/pQQ==") + "\"" + StringHelpers.DecryptAes("FpLuYGZECN6NLSCZqCx0Ow==") + "\" ");
+                cleanXaml = cleanXaml.Substring(cleanXaml.IndexOf(StringHelpers.DecryptAes("423u1bFgWjhG1qS+g26nPQ==")));
+                cleanXaml = cleanXaml.Substring(0, cleanXaml.IndexOf(StringHelpers.DecryptAes("HjBHbJwljaMEpnh4E0Pfcg==")) + StringHelpers.DecryptAes("HjBHbJwljaMEpnh4E0Pfcg==").Length);
+                return cleanXaml.Replace(StringHelpers.DecryptAes("423u1bFgWjhG1qS+g26nPQ=="), StringHelpers.DecryptAes("61Oz2m0icW/K0zaHfGQf+HTB+C0x5hwmxOj42zCHZPQ=") + "\"" + StringHelpers.DecryptAes("Qu1LvvaTZxQ/9eg9786vkvC3QTwjB9T0eyXFN0H/6xhipNSRTpakqcxdLF/FmvRPYp+fesBfnIO+HAc+aaF5Dw==") + "\"" + StringHelpers.DecryptAes("FFqkF4MNnTVYCl/BBW/pQQ==") + "\"" + StringHelpers.DecryptAes("FpLuYGZECN6NLSCZqCx0Ow==") + "\" ");
             }
             else
             {
                 // With no match on the marker, the root is renamed so the result can be embedded
                 // as a Section.
-                var xaml = lsCleanString.Replace("<FlowDocument", "<Section").Replace("FlowDocument>", "Section>");
-                return xaml;
+                return cleanXaml.Replace("<FlowDocument", "<Section").Replace("FlowDocument>", "Section>");
             }
         }
-        public static string SaveXaml(RichTextBox richTxtboxObj, string saveFormat = null)
+        public static string SaveXaml(RichTextBox richTextBox, string saveFormat = null)
         {
             saveFormat = saveFormat ?? DataFormats.XamlPackage;
-            TextRange range = new TextRange(richTxtboxObj.Document.ContentStart, richTxtboxObj.Document.ContentEnd);
-            using (MemoryStream objMemoryStream = new MemoryStream())
+            TextRange range = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
+            using (MemoryStream stream = new MemoryStream())
             {
-                range.Save(objMemoryStream, saveFormat);
+                range.Save(stream, saveFormat);
                 // The output is a string even for the binary XamlPackage format, so its bytes are
                 // kept one character each (Latin-1), which LoadXamlInto reads back unchanged.
-                return (saveFormat == DataFormats.XamlPackage ? Encoding.Latin1 : Encoding.Default).GetString(objMemoryStream.ToArray());
+                return (saveFormat == DataFormats.XamlPackage ? Encoding.Latin1 : Encoding.Default).GetString(stream.ToArray());
             }
         }
 
@@ -88,9 +87,9 @@ namespace Simulator.ServiceClasses
         {
             RichTextBox richTextBox = new RichTextBox();
             richTextBox.Document = flowDocument;
-            foreach (ImageAsset resourceFileItem in ImageStore.listOfResources)
+            foreach (ImageAsset imageAsset in ImageStore.listOfResources)
             {
-                string imgCode = "[@_img_" + resourceFileItem.Id.ToString() + "_@]";
+                string imgCode = "[@_img_" + imageAsset.Id.ToString() + "_@]";
                 // The range restarts for each resource, so every image id scans the whole
                 // document.
                 TextRange range = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
@@ -121,10 +120,10 @@ namespace Simulator.ServiceClasses
                             };
                             Image image = new Image()
                             {
-                                Source = resourceFileItem.Picture,
+                                Source = imageAsset.Picture,
                                 HorizontalAlignment = HorizontalAlignment.Left,
                                 VerticalAlignment = VerticalAlignment.Top,
-                                Tag = resourceFileItem.Id,
+                                Tag = imageAsset.Id,
                                 Stretch = System.Windows.Media.Stretch.UniformToFill,
                                 StretchDirection = StretchDirection.DownOnly
                             };
@@ -133,7 +132,7 @@ namespace Simulator.ServiceClasses
                             // Tagging both the image and the container with the Id lets later code
                             // map a picture back to its resource.
                             InlineUIContainer container = new InlineUIContainer(border, tr.Start);
-                            container.Tag = resourceFileItem.Id;
+                            container.Tag = imageAsset.Id;
 
                             tr.ApplyPropertyValue(TextElement.FontWeightProperty, FontWeights.Bold);
                             richTextBox.Selection.Select(tr.Start, tr.End);

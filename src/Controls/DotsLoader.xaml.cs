@@ -29,22 +29,22 @@ namespace Simulator.Controls
 		/// One animation drives both width and height so the dot stays round. Without AutoReverse,
 		/// each cycle jumps back to From.
 		/// </summary>
-		private void AnimateEllipse(System.Windows.Shapes.Ellipse ellipseObject, int v1, int v2, double t1, double v3, double v4, double t2)
+		private void AnimateEllipse(Ellipse ellipse, int sizeFrom, int sizeTo, double sizeSeconds, double opacityFrom, double opacityTo, double opacitySeconds)
 		{
-			DoubleAnimation d1 = new DoubleAnimation();
-			d1.From = v1;
-			d1.To = v2;
-			d1.RepeatBehavior = RepeatBehavior.Forever;
-			d1.Duration = new Duration(TimeSpan.FromSeconds(t1));
-			ellipseObject.BeginAnimation(Ellipse.WidthProperty, d1);
-			ellipseObject.BeginAnimation(Ellipse.HeightProperty, d1);
+			DoubleAnimation sizeAnimation = new DoubleAnimation();
+			sizeAnimation.From = sizeFrom;
+			sizeAnimation.To = sizeTo;
+			sizeAnimation.RepeatBehavior = RepeatBehavior.Forever;
+			sizeAnimation.Duration = new Duration(TimeSpan.FromSeconds(sizeSeconds));
+			ellipse.BeginAnimation(Ellipse.WidthProperty, sizeAnimation);
+			ellipse.BeginAnimation(Ellipse.HeightProperty, sizeAnimation);
 
-			DoubleAnimation d = new DoubleAnimation();
-			d.RepeatBehavior = RepeatBehavior.Forever;
-			d.From = v3;
-			d.To = v4;
-			d.Duration = new Duration(TimeSpan.FromSeconds(t2));
-			ellipseObject.BeginAnimation(Ellipse.OpacityProperty, d);
+			DoubleAnimation opacityAnimation = new DoubleAnimation();
+			opacityAnimation.RepeatBehavior = RepeatBehavior.Forever;
+			opacityAnimation.From = opacityFrom;
+			opacityAnimation.To = opacityTo;
+			opacityAnimation.Duration = new Duration(TimeSpan.FromSeconds(opacitySeconds));
+			ellipse.BeginAnimation(Ellipse.OpacityProperty, opacityAnimation);
 		}
 	}
 }

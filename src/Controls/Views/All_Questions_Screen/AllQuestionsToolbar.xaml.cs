@@ -15,7 +15,7 @@ namespace Simulator.Controls.Views.All_Questions_Screen
         /// <summary>
         /// Opens the interface window at the ListOfAllQuestions section.
         /// </summary>
-        private void l0cff2f3db482a9f746e82bb721cca7d5(object sender, RoutedEventArgs e)
+        private void HelpButton_Click(object sender, RoutedEventArgs e)
         {
             DialogService.ShowInterfaceWindow(NavigationWindow.Section.ListOfAllQuestions);
         }
@@ -23,7 +23,7 @@ namespace Simulator.Controls.Views.All_Questions_Screen
         /// <summary>
         /// Opens the options window.
         /// </summary>
-        private void l8029a0d82a633b5575623de4b1e4a4cd(object sender, RoutedEventArgs e)
+        private void SettingsButton_Click(object sender, RoutedEventArgs e)
         {
             DialogService.ShowOptionsWindow();
         }

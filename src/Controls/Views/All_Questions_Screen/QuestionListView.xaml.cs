@@ -20,9 +20,9 @@ namespace Simulator.Controls.Views.All_Questions_Screen
         /// </summary>
         private void QuestionListView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var data = DataContext as ContentGroup;
-            var data2 = DataContext as QuestionGroup;
-            if (data == null && data2 == null) return;
+            var contentGroup = DataContext as ContentGroup;
+            var questionGroup = DataContext as QuestionGroup;
+            if (contentGroup == null && questionGroup == null) return;
             if (ExamViewModel.Instance.UseSavedSessions)
             {
                 ExamGrid.Visibility = Visibility.Collapsed;

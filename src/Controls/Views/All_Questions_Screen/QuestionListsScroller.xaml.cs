@@ -15,7 +15,7 @@ namespace Simulator.Controls.Views.All_Questions_Screen
         }
 
         #region Events
-        private void lf802b48b2649a6a4bf674b90dbdee745(object sender, MouseButtonEventArgs e)
+        private void QuestionStack_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
 
         }

@@ -15,7 +15,7 @@ namespace Simulator.Controls.Views.All_Questions_Screen
         /// <summary>
         /// Asks the exam window to review all questions.
         /// </summary>
-        private void lfb0c0d0da49133251566344c85128d88(object sender, RoutedEventArgs e)
+        private void ReviewButton_Click(object sender, RoutedEventArgs e)
         {
             ExamViewModel.Instance.Window.ReviewAll();
         }
@@ -23,7 +23,7 @@ namespace Simulator.Controls.Views.All_Questions_Screen
         /// <summary>
         /// Ends review mode through the exam window.
         /// </summary>
-        private void l468cdb1e16acbfaea3ed75db3d4872a8(object sender, RoutedEventArgs e)
+        private void FinishButton_Click(object sender, RoutedEventArgs e)
         {
             ExamViewModel.Instance.Window.EndReview();
         }

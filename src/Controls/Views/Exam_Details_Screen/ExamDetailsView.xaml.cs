@@ -16,10 +16,10 @@ namespace Simulator.Controls.Views.Exam_Details_Screen
         //Start Button
         private void StartButton_Click(object sender, RoutedEventArgs e) => ExamViewModel.Instance.Window.ActivateExamControl();
         /// <summary>
-        /// Back reopens the navigation window at the main interface section, not the new-session
-        /// section that the configurator screen returns to.
+        /// Help opens the navigation window at the main interface section, not the new-session
+        /// section that the configurator screen's help opens.
         /// </summary>
-        private void BackButton_Click(object sender, RoutedEventArgs e) => DialogService.ShowInterfaceWindow(NavigationWindow.Section.MainInterface);
+        private void HelpButton_Click(object sender, RoutedEventArgs e) => DialogService.ShowInterfaceWindow(NavigationWindow.Section.MainInterface);
         private void OptionsButton_Click(object sender, RoutedEventArgs e) => DialogService.ShowOptionsWindow();
     }
 }

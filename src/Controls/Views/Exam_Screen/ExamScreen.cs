@@ -17,12 +17,12 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            MultipleChoicePanel.DataContext = null;
             SingleChoicePanel.DataContext = null;
-            TrueFalsePanel.DataContext = null;
-            MatchingPanel.DataContext = null;
-            OrderingPanel.DataContext = null;
-            EssayPanel.DataContext = null;
+            MultipleChoicePanel.DataContext = null;
+            TypedAnswerPanel.DataContext = null;
+            PointPanel.DataContext = null;
+            AreaSelectionPanel.DataContext = null;
+            DragAndDropPanel.DataContext = null;
 
             // The panels' data contexts were all cleared above, so an old question is never left
             // bound. This early return skips the hiding below, so each panel keeps its previous
@@ -32,52 +32,52 @@ namespace Simulator.Controls.Views.Exam_Screen
 
             // Hide every layout before showing one, so at most one panel is visible. A Kind
             // outside these six cases leaves all of them hidden.
-            MultipleChoicePanel.Visibility = Visibility.Hidden;
             SingleChoicePanel.Visibility = Visibility.Hidden;
-            TrueFalsePanel.Visibility = Visibility.Hidden;
-            MatchingPanel.Visibility = Visibility.Hidden;
-            OrderingPanel.Visibility = Visibility.Hidden;
-            EssayPanel.Visibility = Visibility.Hidden;
+            MultipleChoicePanel.Visibility = Visibility.Hidden;
+            TypedAnswerPanel.Visibility = Visibility.Hidden;
+            PointPanel.Visibility = Visibility.Hidden;
+            AreaSelectionPanel.Visibility = Visibility.Hidden;
+            DragAndDropPanel.Visibility = Visibility.Hidden;
 
             switch (viewModel.SelectedQuestion.Kind)
             {
                 case ContentObjectKind.Primary:
-                    MultipleChoicePanel.DataContext = viewModel.SelectedQuestion;
+                    SingleChoicePanel.DataContext = viewModel.SelectedQuestion;
                     // With saved sessions the solution area is shown as soon as the question
                     // loads. Otherwise it starts hidden.
-                    if (viewModel.UseSavedSessions) MultipleChoicePanel.SetAnswerPanelVisible(true);
-                    else MultipleChoicePanel.SetAnswerPanelVisible(false);
-                    MultipleChoicePanel.Visibility = Visibility.Visible;
-                    break;
-                case ContentObjectKind.Secondary:
-                    SingleChoicePanel.DataContext = viewModel.SelectedQuestion;
-                    if (viewModel.UseSavedSessions) SingleChoicePanel.SetActionPanelVisible(true);
-                    else SingleChoicePanel.SetActionPanelVisible(false);
+                    if (viewModel.UseSavedSessions) SingleChoicePanel.SetAnswerPanelVisible(true);
+                    else SingleChoicePanel.SetAnswerPanelVisible(false);
                     SingleChoicePanel.Visibility = Visibility.Visible;
                     break;
+                case ContentObjectKind.Secondary:
+                    MultipleChoicePanel.DataContext = viewModel.SelectedQuestion;
+                    if (viewModel.UseSavedSessions) MultipleChoicePanel.SetActionPanelVisible(true);
+                    else MultipleChoicePanel.SetActionPanelVisible(false);
+                    MultipleChoicePanel.Visibility = Visibility.Visible;
+                    break;
                 case ContentObjectKind.Tertiary:
-                    TrueFalsePanel.DataContext = viewModel.SelectedQuestion;
-                    if (viewModel.UseSavedSessions) TrueFalsePanel.UpdateResponseVisibility(true);
-                    else TrueFalsePanel.UpdateResponseVisibility(false);
-                    TrueFalsePanel.Visibility = Visibility.Visible;
+                    TypedAnswerPanel.DataContext = viewModel.SelectedQuestion;
+                    if (viewModel.UseSavedSessions) TypedAnswerPanel.UpdateResponseVisibility(true);
+                    else TypedAnswerPanel.UpdateResponseVisibility(false);
+                    TypedAnswerPanel.Visibility = Visibility.Visible;
                     break;
                 case ContentObjectKind.Quaternary:
-                    MatchingPanel.DataContext = viewModel.SelectedQuestion;
-                    if (viewModel.UseSavedSessions) MatchingPanel.UpdateAnswerVisibility(true);
-                    else MatchingPanel.UpdateAnswerVisibility(false);
-                    MatchingPanel.Visibility = Visibility.Visible;
+                    PointPanel.DataContext = viewModel.SelectedQuestion;
+                    if (viewModel.UseSavedSessions) PointPanel.UpdateAnswerVisibility(true);
+                    else PointPanel.UpdateAnswerVisibility(false);
+                    PointPanel.Visibility = Visibility.Visible;
                     break;
                 case ContentObjectKind.Quinary:
-                    OrderingPanel.DataContext = viewModel.SelectedQuestion;
-                    if (viewModel.UseSavedSessions) OrderingPanel.ToggleAnswerPanel(true);
-                    else OrderingPanel.ToggleAnswerPanel(false);
-                    OrderingPanel.Visibility = Visibility.Visible;
+                    AreaSelectionPanel.DataContext = viewModel.SelectedQuestion;
+                    if (viewModel.UseSavedSessions) AreaSelectionPanel.ToggleAnswerPanel(true);
+                    else AreaSelectionPanel.ToggleAnswerPanel(false);
+                    AreaSelectionPanel.Visibility = Visibility.Visible;
                     break;
                 case ContentObjectKind.Senary:
-                    EssayPanel.DataContext = viewModel.SelectedQuestion;
-                    if (viewModel.UseSavedSessions) EssayPanel.ToggleToolbar(true);
-                    else EssayPanel.ToggleToolbar(false);
-                    EssayPanel.Visibility = Visibility.Visible;
+                    DragAndDropPanel.DataContext = viewModel.SelectedQuestion;
+                    if (viewModel.UseSavedSessions) DragAndDropPanel.ToggleSolutionPanel(true);
+                    else DragAndDropPanel.ToggleSolutionPanel(false);
+                    DragAndDropPanel.Visibility = Visibility.Visible;
                     break;
             }
         }
@@ -91,17 +91,17 @@ namespace Simulator.Controls.Views.Exam_Screen
             switch (ExamViewModel.Instance.SelectedQuestion.Kind)
             {
                 case ContentObjectKind.Primary:
-                    return MultipleChoicePanel.AnswerPanel.Visibility == Visibility.Visible;
+                    return SingleChoicePanel.AnswerPanel.Visibility == Visibility.Visible;
                 case ContentObjectKind.Secondary:
-                    return SingleChoicePanel.ActionPanel.Visibility == Visibility.Visible;
+                    return MultipleChoicePanel.ActionPanel.Visibility == Visibility.Visible;
                 case ContentObjectKind.Tertiary:
-                    return TrueFalsePanel.ResponsePanel.Visibility == Visibility.Visible;
+                    return TypedAnswerPanel.ResponsePanel.Visibility == Visibility.Visible;
                 case ContentObjectKind.Quaternary:
-                    return MatchingPanel.OverlayPanel.Visibility == Visibility.Visible;
+                    return PointPanel.OverlayPanel.Visibility == Visibility.Visible;
                 case ContentObjectKind.Quinary:
-                    return OrderingPanel.ResultPanel.Visibility == Visibility.Visible;
+                    return AreaSelectionPanel.ResultPanel.Visibility == Visibility.Visible;
                 case ContentObjectKind.Senary:
-                    return EssayPanel.Toolbar.Visibility == Visibility.Visible;
+                    return DragAndDropPanel.SolutionPanel.Visibility == Visibility.Visible;
                 default:
                     return false;
             }
@@ -114,22 +114,22 @@ namespace Simulator.Controls.Views.Exam_Screen
             switch (ExamViewModel.Instance.SelectedQuestion.Kind)
             {
                 case ContentObjectKind.Primary:
-                    MultipleChoicePanel.readNewUserAnswer();
-                    break;
-                case ContentObjectKind.Secondary:
                     SingleChoicePanel.readNewUserAnswer();
                     break;
+                case ContentObjectKind.Secondary:
+                    MultipleChoicePanel.readNewUserAnswer();
+                    break;
                 case ContentObjectKind.Tertiary:
-                    TrueFalsePanel.readNewUserAnswer();
+                    TypedAnswerPanel.readNewUserAnswer();
                     break;
                 case ContentObjectKind.Quaternary:
-                    MatchingPanel.readNewUserAnswer();
+                    PointPanel.readNewUserAnswer();
                     break;
                 case ContentObjectKind.Quinary:
-                    OrderingPanel.readNewUserAnswer();
+                    AreaSelectionPanel.readNewUserAnswer();
                     break;
                 case ContentObjectKind.Senary:
-                    EssayPanel.readNewUserAnswer();
+                    DragAndDropPanel.readNewUserAnswer();
                     break;
             }
 
@@ -156,27 +156,27 @@ namespace Simulator.Controls.Views.Exam_Screen
             switch (ExamViewModel.Instance.SelectedQuestion.Kind)
             {
                 case ContentObjectKind.Primary:
-                    MultipleChoicePanel.ClearAnswers();
-                    break;
-                case ContentObjectKind.Secondary:
                     SingleChoicePanel.ClearAnswers();
                     break;
+                case ContentObjectKind.Secondary:
+                    MultipleChoicePanel.ClearAnswers();
+                    break;
                 case ContentObjectKind.Tertiary:
-                    TrueFalsePanel.ClearAnswer();
+                    TypedAnswerPanel.ClearAnswer();
                     break;
                 case ContentObjectKind.Quaternary:
-                    MatchingPanel.ClearAnswer();
+                    PointPanel.ClearAnswer();
                     break;
                 case ContentObjectKind.Quinary:
-                    OrderingPanel.ClearSelections();
+                    AreaSelectionPanel.ClearSelections();
                     break;
                 case ContentObjectKind.Senary:
-                    EssayPanel.ClearSelectedAnswers();
+                    DragAndDropPanel.ClearSelectedAnswers();
                     break;
             }
         }
 
-        public void ClearCurrentAnswer(object sender, EventArgs e)
+        public void ToggleSolution(object sender, EventArgs e)
         {
             // This only acts on a locked exam that is not replaying saved sessions.
             if (!ExamViewModel.Instance.IsLocked ||
@@ -191,22 +191,22 @@ namespace Simulator.Controls.Views.Exam_Screen
             switch (ExamViewModel.Instance.SelectedQuestion.Kind)
             {
                 case ContentObjectKind.Primary:
-                    MultipleChoicePanel.SetAnswerPanelVisible(null);
+                    SingleChoicePanel.SetAnswerPanelVisible(null);
                     break;
                 case ContentObjectKind.Secondary:
-                    SingleChoicePanel.SetActionPanelVisible(null);
+                    MultipleChoicePanel.SetActionPanelVisible(null);
                     break;
                 case ContentObjectKind.Tertiary:
-                    TrueFalsePanel.UpdateResponseVisibility(null);
+                    TypedAnswerPanel.UpdateResponseVisibility(null);
                     break;
                 case ContentObjectKind.Quaternary:
-                    MatchingPanel.UpdateAnswerVisibility(null);
+                    PointPanel.UpdateAnswerVisibility(null);
                     break;
                 case ContentObjectKind.Quinary:
-                    OrderingPanel.ToggleAnswerPanel(null);
+                    AreaSelectionPanel.ToggleAnswerPanel(null);
                     break;
                 case ContentObjectKind.Senary:
-                    EssayPanel.ToggleToolbar(null);
+                    DragAndDropPanel.ToggleSolutionPanel(null);
                     break;
             }
         }
@@ -214,7 +214,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// <summary>
         /// Opens the calculator dialog.
         /// </summary>
-        public void RequestHelp(object sender, EventArgs e) => DialogService.OpenCalculator();
+        public void OpenCalculator(object sender, EventArgs e) => DialogService.OpenCalculator();
 
         public void OpenDetailsWindow(object sender, EventArgs e)
         {
@@ -235,7 +235,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             }
         }
 
-        public void OnTimeLimitChanged(object sender, EventArgs e)
+        public void OnExhibitsClicked(object sender, EventArgs e)
         {
             const int none = 0;
             // The lifted comparison is false when SelectedQuestion or Statistics is null, for
@@ -247,7 +247,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         }
         
         //Next Exercise
-        public void OnPlayClicked(object sender, EventArgs e)
+        public void OnNextQuestionClicked(object sender, EventArgs e)
         {
             if (ExamViewModel.Instance.SelectedQuestion == null) return;
 
@@ -259,11 +259,11 @@ namespace Simulator.Controls.Views.Exam_Screen
                     : 1000;
 
             // In study mode the first press reveals the solution and the next press moves on;
-            // elsewhere ClearCurrentAnswer shows nothing, so the press moves on at once.
+            // elsewhere ToggleSolution shows nothing, so the press moves on at once.
             if (ExamViewModel.Instance.Config.IsReady &&
                 ExamViewModel.Instance.Config.IsVisible &&
                 ExamViewModel.Instance.IsLocked && !ExamViewModel.Instance.UseSavedSessions &&
-                !IsSolutionVisible()) ClearCurrentAnswer(this, null);
+                !IsSolutionVisible()) ToggleSolution(this, null);
 
             else
             {
@@ -279,7 +279,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         }
 
         //Previous Exercise
-        public void OnResumeClicked(object sender, EventArgs e)
+        public void OnPreviousQuestionClicked(object sender, EventArgs e)
         {
             if (ExamViewModel.Instance.SelectedQuestion == null) return;
 
@@ -303,7 +303,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             ResetAnswers();
         }
 
-        public void OnHintClicked(object sender, EventArgs e)
+        public void OnHelpClicked(object sender, EventArgs e)
         {
             // The section is picked from the question's kind, and Primary and Secondary share one
             // section. SelectedQuestion must not be null.
@@ -333,14 +333,14 @@ namespace Simulator.Controls.Views.Exam_Screen
             }
         }
 
-        public void OnStopClicked(object sender, EventArgs e)
+        public void OnAllQuestionsClicked(object sender, EventArgs e)
         {
             // Save before leaving, because the overview replaces this screen.
             SaveUserAnswer();
             ExamViewModel.Instance.Window.ShowOverview();
         }
 
-        public void OnNextClicked(object sender, EventArgs e) => ExamViewModel.Instance.Window.Finish();
+        public void OnFinishClicked(object sender, EventArgs e) => ExamViewModel.Instance.Window.Finish();
 
         /// <summary>
         /// A letter or digit key picks an option of a choice question.
@@ -350,10 +350,10 @@ namespace Simulator.Controls.Views.Exam_Screen
             switch (ExamViewModel.Instance.SelectedQuestion?.Kind)
             {
                 case ContentObjectKind.Primary:
-                    MultipleChoicePanel.ProcessKeyPress(key);
+                    SingleChoicePanel.ProcessKeyPress(key);
                     break;
                 case ContentObjectKind.Secondary:
-                    SingleChoicePanel.SelectAnswerByKey(key);
+                    MultipleChoicePanel.SelectAnswerByKey(key);
                     break;
             }
         }

@@ -29,7 +29,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// <summary>
         /// Whether the user has marked the area.
         /// </summary>
-        public bool IsCorrectRubberBand
+        public bool IsMarked
         {
             get => isMarked;
             set { isMarked = value; Refresh(); }
@@ -38,7 +38,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// <summary>
         /// False in review: the area shows its mark and cannot be changed.
         /// </summary>
-        public bool IsShowPrimitiveSkinValid
+        public bool IsEditable
         {
             get => isEditable;
             set { isEditable = value; Cursor = value ? Cursors.Hand : Cursors.Arrow; Refresh(); }
@@ -48,7 +48,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         {
             base.OnMouseLeftButtonUp(e);
             if (!isEditable) return;
-            IsCorrectRubberBand = !IsCorrectRubberBand;
+            IsMarked = !IsMarked;
             OnContentChanged?.Invoke(this, EventArgs.Empty);
         }
 

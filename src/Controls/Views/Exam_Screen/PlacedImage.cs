@@ -15,22 +15,22 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// <summary>
         /// Its rectangle in the answer markup, which identifies it.
         /// </summary>
-        public DoubleRect idInDataset;
+        public DoubleRect markupRect;
 
         private DoubleRect bounds;
 
         protected PlacedImage(DoubleRect rect)
         {
-            idInDataset = new DoubleRect(rect);
+            markupRect = new DoubleRect(rect);
             Child = image;
             BorderThickness = new System.Windows.Thickness(1);
-            boundsInStorage = rect;
+            Bounds = rect;
         }
 
         /// <summary>
         /// Its place on the canvas; setting it moves and sizes the element.
         /// </summary>
-        public DoubleRect boundsInStorage
+        public DoubleRect Bounds
         {
             get => bounds;
             set
@@ -72,7 +72,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// <summary>
         /// Highlights the region while a dragged tile is over it.
         /// </summary>
-        public void fadeinspectionhidlight(bool on)
+        public void Highlight(bool on)
         {
             BorderBrush = on ? Brushes.Orange : Brushes.Gray;
             BorderThickness = new System.Windows.Thickness(on ? 3 : 1);

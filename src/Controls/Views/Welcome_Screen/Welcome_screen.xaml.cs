@@ -51,14 +51,14 @@ namespace Simulator.Controls.Views.Welcome_Screen
 		{
 			// LayoutChanged is reached through the type, so it holds this control. Unloaded
 			// removes the handler so the control is not kept alive after leaving the tree.
-			AppSettings.LayoutChanged += this.MainData_ActionAfterChangeLanguage;
+			AppSettings.LayoutChanged += this.AppSettings_LayoutChanged;
 		}
-		private void MainData_ActionAfterChangeLanguage(object sender, EventArgs e)
+		private void AppSettings_LayoutChanged(object sender, EventArgs e)
 		{
 		}
 		private void UserControl_Unloaded(object sender, RoutedEventArgs e)
 		{
-			AppSettings.LayoutChanged -= this.MainData_ActionAfterChangeLanguage;
+			AppSettings.LayoutChanged -= this.AppSettings_LayoutChanged;
 		}
 
 		/// <summary>
@@ -333,7 +333,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 			block.Foreground = new SolidColorBrush(Color.FromArgb(255, 20, 80, 200));
 		}
 
-		private void addressesListOfExamsCtxMenuSortExams_Checked(object sender, RoutedEventArgs e)
+		private void SortByExamNumber_Checked(object sender, RoutedEventArgs e)
 		{
 			// Re-sorts and saves only when the preference actually changes. EXAM_NUMBER orders by
 			// Group ascending, and OrderBy is stable, so ties keep their current order.
@@ -347,7 +347,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 				AppSettings.GetInstance().Save();
 			}
 		}
-		private void addressesListOfExamsCtxMenuSortExams_UnChecked(object sender, RoutedEventArgs e)
+		private void SortByExamNumber_Unchecked(object sender, RoutedEventArgs e)
 		{
 			if (AppSettings.FileSort.LAST_DATE != AppSettings.GetInstance().SortPreference)
 			{

@@ -11,11 +11,11 @@ namespace Simulator.Controls.Views.Exam_Screen
     /// <summary>
     /// Content Panel control.
     /// </summary>
-    public partial class ExamScreen2 : UserControl
+    public partial class TypedAnswerView : UserControl
     {
         #region Constructor
 
-        public ExamScreen2()
+        public TypedAnswerView()
         {
             this.InitializeComponent();
         }
@@ -55,15 +55,15 @@ namespace Simulator.Controls.Views.Exam_Screen
         {
             // LayoutChanged is static, so the handler is removed again on Unloaded. Otherwise the
             // event would keep this control alive, and each reload would add another subscription.
-            AppSettings.LayoutChanged += this.OnOrientationChanged;
+            AppSettings.LayoutChanged += this.AppSettings_LayoutChanged;
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            AppSettings.LayoutChanged -= this.OnOrientationChanged;
+            AppSettings.LayoutChanged -= this.AppSettings_LayoutChanged;
         }
 
-        private void OnOrientationChanged(object sender, EventArgs e)
+        private void AppSettings_LayoutChanged(object sender, EventArgs e)
         {
             this.ApplyLayout();
         }

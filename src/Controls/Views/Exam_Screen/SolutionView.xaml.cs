@@ -17,7 +17,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
     /// <summary>
     /// 試題作答畫面使用者控制項；依試題類型在畫布上繪製正確答案區域
     /// </summary>
-    public partial class ExamScreenView : UserControl {
+    public partial class SolutionView : UserControl {
 
         /// <summary>
         /// This carries the raw wheel delta, where a positive value means scrolling up. WPF reports
@@ -28,7 +28,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
         /// <summary>
         /// 使用者控制項初始化方法
         /// </summary>
-        public ExamScreenView() {
+        public SolutionView() {
             InitializeComponent();
         }
 

@@ -10,11 +10,11 @@ using Control = System.Windows.Controls.Control;
 namespace Simulator.Controls.Views.Exam_Screen
 {
     /// <summary>
-    /// Interaction logic for ExamScreenView2.xaml
+    /// Interaction logic for SingleChoiceView.xaml
     /// </summary>
-    public partial class ExamScreenView2 : UserControl
+    public partial class SingleChoiceView : UserControl
     {
-        public ExamScreenView2()
+        public SingleChoiceView()
         {
             InitializeComponent();
         }

@@ -15,16 +15,16 @@ using System.Windows.Media.Imaging;
 namespace Simulator.Controls.Views.Exam_Screen
 {
     /// <summary>
-    /// Interaction logic for LayoutCanvas.xaml
+    /// Interaction logic for DragAndDropView.xaml
     /// </summary>
-    public partial class ExamAnswerView : UserControl
+    public partial class DragAndDropView : UserControl
     {
         /// <summary>
         /// This is non-null only between picking up a tile and the next mouse-up on the canvas.
         /// </summary>
         public AnswerTile DraggedTile = null;
 
-        public ExamAnswerView()
+        public DragAndDropView()
         {
             InitializeComponent();
         }
@@ -185,29 +185,29 @@ namespace Simulator.Controls.Views.Exam_Screen
                     // Width is the tile position and Height is the region position, as written on
                     // drop. If either one no longer matches a canvas child, the placement is
                     // silently dropped.
-                    AnswerTile newInstance = FindTile(userData.Width);
-                    RegionImage dragableImage2 = FindRegion(userData.Height);
+                    AnswerTile bankTile = FindTile(userData.Width);
+                    RegionImage region = FindRegion(userData.Height);
 
-                    if ((dragableImage2 != null) && (newInstance != null))
+                    if ((region != null) && (bankTile != null))
                     {
                         // The restored placement copies the tile's image into the region's bounds.
                         // Its Tag carries the saved Dimensions, so an unchanged answer serializes
                         // back the same way.
-                        AnswerTile d = new AnswerTile(dragableImage2.boundsInStorage);
-                        d.image.Source = newInstance.image.Source;
-                        d.state = AnswerTile.TileState.animation;
-                        d.Tag = userData;
-                        if (!ExamViewModel.Instance.UseSavedSessions) d.MouseLeftButtonDown += DragableImage_LeftMouseButtonDown;
-                        AnswerCanvas.Children.Add(d);
+                        AnswerTile placedTile = new AnswerTile(region.Bounds);
+                        placedTile.image.Source = bankTile.image.Source;
+                        placedTile.state = AnswerTile.TileState.animation;
+                        placedTile.Tag = userData;
+                        if (!ExamViewModel.Instance.UseSavedSessions) placedTile.MouseLeftButtonDown += DragableImage_LeftMouseButtonDown;
+                        AnswerCanvas.Children.Add(placedTile);
                     }
                 }
 
 
             // Locked sessions always start with the toolbar shown.
             if (ExamViewModel.Instance.IsLocked)
-                Toolbar.Visibility = Visibility.Visible;
+                SolutionPanel.Visibility = Visibility.Visible;
             else
-                Toolbar.Visibility = Visibility.Collapsed;
+                SolutionPanel.Visibility = Visibility.Collapsed;
 
             // The template part exists only once the template is applied. Until then the lookup
             // yields null and the scroll reset is skipped.
@@ -219,13 +219,13 @@ namespace Simulator.Controls.Views.Exam_Screen
         {
             // AppSettings.LayoutChanged is static. Subscribing only while loaded and removing the
             // handler on Unloaded stops layout changes from reaching a view that is off screen.
-            AppSettings.LayoutChanged += this_ss_SizeChanged;
+            AppSettings.LayoutChanged += AppSettings_LayoutChanged;
         }
         private void this_Unloaded(object sender, RoutedEventArgs e)
         {
-            AppSettings.LayoutChanged -= this_ss_SizeChanged;
+            AppSettings.LayoutChanged -= AppSettings_LayoutChanged;
         }
-        private void this_ss_SizeChanged(object sender, EventArgs e)
+        private void AppSettings_LayoutChanged(object sender, EventArgs e)
         {
             ApplyLayout();
 
@@ -289,16 +289,16 @@ namespace Simulator.Controls.Views.Exam_Screen
             // Highlighting reacts only while a drag is in progress.
             if (DraggedTile == null) return;
 
-            RegionImage hui = sender as RegionImage;
-            hui.fadeinspectionhidlight(true);
+            RegionImage region = sender as RegionImage;
+            region.Highlight(true);
         }
 
         private void DragableImage_MouseLeave(object sender, MouseEventArgs e)
         {
             if (DraggedTile == null) return;
 
-            RegionImage hui = sender as RegionImage;
-            hui.fadeinspectionhidlight(false);
+            RegionImage region = sender as RegionImage;
+            region.Highlight(false);
         }
 
         /// <summary>
@@ -307,17 +307,17 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         private void DragableImage_LeftMouseButtonDown(object sender, MouseButtonEventArgs e)
         {
-            AnswerTile d = sender as AnswerTile;
-            if (d.state == AnswerTile.TileState.normal)
+            AnswerTile tile = sender as AnswerTile;
+            if (tile.state == AnswerTile.TileState.normal)
             {
                 // start dragging
-                AnswerTile newInstance = new AnswerTile(d.boundsInStorage);
-                newInstance.image.Source = d.image.Source;
-                newInstance.state = AnswerTile.TileState.normal;
-                newInstance.MouseLeftButtonDown += DragableImage_LeftMouseButtonDown;
-                AnswerCanvas.Children.Add(newInstance);
-                DraggedTile = newInstance;
-                DraggedTile.Tag = d;
+                AnswerTile copy = new AnswerTile(tile.Bounds);
+                copy.image.Source = tile.image.Source;
+                copy.state = AnswerTile.TileState.normal;
+                copy.MouseLeftButtonDown += DragableImage_LeftMouseButtonDown;
+                AnswerCanvas.Children.Add(copy);
+                DraggedTile = copy;
+                DraggedTile.Tag = tile;
                 // Hit testing is turned off so mouse-up and mouse-move reach the canvas and the
                 // regions under the cursor, not the tile being dragged.
                 DraggedTile.IsHitTestVisible = false;
@@ -325,16 +325,16 @@ namespace Simulator.Controls.Views.Exam_Screen
             else
             {
                 // this one is already dragging, stop dragging
-                DraggedTile = d;
+                DraggedTile = tile;
                 // A placed tile's Tag holds its Dimensions, not a tile. It is swapped for the
-                // matching bank tile so the drop code can read idInDataset from it.
-                if (d.Tag is Dimensions)
+                // matching bank tile so the drop code can read markupRect from it.
+                if (tile.Tag is Dimensions)
                 {
-                    AnswerTile otherinstance = FindTile((d.Tag as Dimensions).Width);
-                    DraggedTile.Tag = otherinstance;
+                    AnswerTile bankTile = FindTile((tile.Tag as Dimensions).Width);
+                    DraggedTile.Tag = bankTile;
                 }
                 else
-                    DraggedTile.Tag = d;
+                    DraggedTile.Tag = tile;
                 DraggedTile.IsHitTestVisible = false;
             }
         }
@@ -351,7 +351,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             {
                 if (child is AnswerTile)
                 {
-                    if (data.FindPosition((child as AnswerTile).idInDataset) == id)
+                    if (data.FindPosition((child as AnswerTile).markupRect) == id)
                         return child as AnswerTile;
                 }
             }
@@ -366,7 +366,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             {
                 if (child is RegionImage)
                 {
-                    if (data.FindPosition((child as RegionImage).idInDataset) == id)
+                    if (data.FindPosition((child as RegionImage).markupRect) == id)
                         return child as RegionImage;
                 }
             }
@@ -404,8 +404,8 @@ namespace Simulator.Controls.Views.Exam_Screen
 
                     if (child is RegionImage)
                     {
-                        RegionImage hui = child as RegionImage;
-                        DoubleRect box = hui.boundsInStorage;
+                        RegionImage region = child as RegionImage;
+                        DoubleRect box = region.Bounds;
                         if (box.contains(mousePoint.X, mousePoint.Y))
                         {
                             // drop the element here
@@ -419,7 +419,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
                                 if (child2 is AnswerTile)
                                 {
-                                    DoubleRect box2 = (child2 as AnswerTile).boundsInStorage;
+                                    DoubleRect box2 = (child2 as AnswerTile).Bounds;
                                     // The dragged tile itself is not an earlier placement.
                                     if (child2 != DraggedTile && box2.IsSameAs(box))
                                     {
@@ -434,21 +434,21 @@ namespace Simulator.Controls.Views.Exam_Screen
                             // and FindTile read the fields back in the same meaning.
                             Dimensions moveObject = new Dimensions
                             {
-                                Width = data.FindPosition(draggingElement.idInDataset),
-                                Height = data.FindPosition(new DoubleRect(hui.idInDataset)),
+                                Width = data.FindPosition(draggingElement.markupRect),
+                                Height = data.FindPosition(new DoubleRect(region.markupRect)),
                             };
 
                             // The tile snaps to the region's bounds. The animation state marks it
                             // as placed, which is what readNewUserAnswer collects.
-                            DraggedTile.boundsInStorage = hui.boundsInStorage;
+                            DraggedTile.Bounds = region.Bounds;
                             // place the dragging element in the holder
                             DraggedTile.state = AnswerTile.TileState.animation;
-                            DraggedTile.Tag = (object)moveObject;
+                            DraggedTile.Tag = moveObject;
                             wasRemoved = true;
                         }
                         // Every region's highlight is cleared on drop, whether or not it received
                         // the tile.
-                        hui.fadeinspectionhidlight(false);
+                        region.Highlight(false);
                     }
                 }
             }
@@ -472,37 +472,37 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         }
 
-        internal void ToggleToolbar(bool? _forceShow = null)
+        internal void ToggleSolutionPanel(bool? forceShow = null)
         {
-            // With no argument the toolbar visibility flips. A forced value overrides the flip.
-            var dropArea = Toolbar.Visibility == Visibility.Collapsed;
-            if (_forceShow.HasValue) dropArea = _forceShow.Value;
+            // With no argument the solution panel visibility flips. A forced value overrides the flip.
+            var show = SolutionPanel.Visibility == Visibility.Collapsed;
+            if (forceShow.HasValue) show = forceShow.Value;
 
 
-            if (dropArea)
+            if (show)
             {
                 var vm = DataContext as Question2;
                 if (vm == null) return;
 
-                Toolbar.Visibility = Visibility.Visible;
-                Toolbar.RefreshHint();
+                SolutionPanel.Visibility = Visibility.Visible;
+                SolutionPanel.RefreshHint();
 
-                // The delete and undo buttons and the splitter show only in locked sessions.
+                // The result, answer, explanation and comment show only in locked sessions.
                 if (ExamViewModel.Instance.IsLocked)
                 {
-                    Toolbar.ResultHeader.Visibility = Visibility.Visible;
-                    Toolbar.CorrectAnswer.Visibility = Visibility.Visible;
-                    Toolbar.Explanation.Visibility = Visibility.Visible;
-                    Toolbar.ExplanationHeader.Visibility = Visibility.Visible;
-                    Toolbar.CommentPanel.Visibility = Visibility.Visible;
+                    SolutionPanel.ResultHeader.Visibility = Visibility.Visible;
+                    SolutionPanel.CorrectAnswer.Visibility = Visibility.Visible;
+                    SolutionPanel.Explanation.Visibility = Visibility.Visible;
+                    SolutionPanel.ExplanationHeader.Visibility = Visibility.Visible;
+                    SolutionPanel.CommentPanel.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    Toolbar.ResultHeader.Visibility = Visibility.Collapsed;
-                    Toolbar.CorrectAnswer.Visibility = Visibility.Collapsed;
-                    Toolbar.Explanation.Visibility = Visibility.Collapsed;
-                    Toolbar.ExplanationHeader.Visibility = Visibility.Collapsed;
-                    Toolbar.CommentPanel.Visibility = Visibility.Collapsed;
+                    SolutionPanel.ResultHeader.Visibility = Visibility.Collapsed;
+                    SolutionPanel.CorrectAnswer.Visibility = Visibility.Collapsed;
+                    SolutionPanel.Explanation.Visibility = Visibility.Collapsed;
+                    SolutionPanel.ExplanationHeader.Visibility = Visibility.Collapsed;
+                    SolutionPanel.CommentPanel.Visibility = Visibility.Collapsed;
                 }
             }
             else
@@ -510,7 +510,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // In saved sessions the toolbar cannot be hidden this way.
                 if (!ExamViewModel.Instance.UseSavedSessions)
                 {
-                    Toolbar.Visibility = Visibility.Collapsed;
+                    SolutionPanel.Visibility = Visibility.Collapsed;
                 }
             }
         }
@@ -521,9 +521,9 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (vm != null)
             {
                 readNewUserAnswer();
-                if (Toolbar.Visibility == Visibility.Visible)
+                if (SolutionPanel.Visibility == Visibility.Visible)
                 {
-                    Toolbar.RefreshHint();
+                    SolutionPanel.RefreshHint();
                 }
             }
         }
@@ -548,10 +548,10 @@ namespace Simulator.Controls.Views.Exam_Screen
                 {
                     if (child is AnswerTile)
                     {
-                        AnswerTile otherinstance = child as AnswerTile;
+                        AnswerTile tile = child as AnswerTile;
                         // Only placed tiles count. Bank tiles and a copy still being dragged are
                         // in the normal state.
-                        if (otherinstance.state == AnswerTile.TileState.animation) answers.Add(otherinstance.Tag as Dimensions);
+                        if (tile.state == AnswerTile.TileState.animation) answers.Add(tile.Tag as Dimensions);
                     }
                 }
                 // With no placements the answer and comment are cleared to empty strings rather
@@ -585,9 +585,9 @@ namespace Simulator.Controls.Views.Exam_Screen
                 }
                 readNewUserAnswer();
                 updateSessionItem();
-                if (Toolbar.Visibility == Visibility.Visible)
+                if (SolutionPanel.Visibility == Visibility.Visible)
                 {
-                    Toolbar.RefreshHint();
+                    SolutionPanel.RefreshHint();
                 }
             }
         }

@@ -9,11 +9,11 @@ using System.Windows.Input;
 namespace Simulator.Controls.Views.Exam_Screen
 {
     /// <summary>
-    /// Interaction logic for ExamScreenView4.xaml
+    /// Interaction logic for MultipleChoiceView.xaml
     /// </summary>
-    public partial class ExamScreenView4 : UserControl
+    public partial class MultipleChoiceView : UserControl
     {
-        public ExamScreenView4()
+        public MultipleChoiceView()
         {
             InitializeComponent();
         }
@@ -67,15 +67,15 @@ namespace Simulator.Controls.Views.Exam_Screen
         {
             // LayoutChanged is a static event and keeps this view alive while subscribed. Loaded
             // and Unloaded can each fire more than once, so the add and remove must stay paired.
-            AppSettings.LayoutChanged += OnAppModeChanged;
+            AppSettings.LayoutChanged += AppSettings_LayoutChanged;
         }
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            AppSettings.LayoutChanged -= OnAppModeChanged;
+            AppSettings.LayoutChanged -= AppSettings_LayoutChanged;
         }
 
-        private void OnAppModeChanged(object sender, EventArgs e)
+        private void AppSettings_LayoutChanged(object sender, EventArgs e)
         {
             ApplyLayout();
         }

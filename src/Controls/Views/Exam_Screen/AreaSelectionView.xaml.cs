@@ -15,11 +15,11 @@ using System.Windows.Input;
 namespace Simulator.Controls.Views.Exam_Screen
 {
     /// <summary>
-    /// Interaction logic for ExamScreenView3.xaml
+    /// Interaction logic for AreaSelectionView.xaml
     /// </summary>
-    public partial class ExamScreenView3 : UserControl
+    public partial class AreaSelectionView : UserControl
     {
-        public ExamScreenView3()
+        public AreaSelectionView()
         {
             InitializeComponent();
                       
@@ -75,7 +75,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                         Height = userRubberBandItem.Bounds.Height
                     };
 
-                    // With no saved picks, IsCorrectRubberBand is not set here and keeps the
+                    // With no saved picks, IsMarked is not set here and keeps the
                     // item's own default.
                     if (0 < allRubberBands.Count)
                     {
@@ -86,11 +86,11 @@ namespace Simulator.Controls.Views.Exam_Screen
                         int isInCorrectBand = allRubberBands.Where(x => x.Equals(userRubberBandItem.Bounds) || x.Contains(userRubberBandItem.Bounds) || userRubberBandItem.Bounds.Contains(x)).Count();
                         if (0 < isInCorrectBand)
                         {
-                            rb.IsCorrectRubberBand = true;
+                            rb.IsMarked = true;
                         }
                         else
                         {
-                            rb.IsCorrectRubberBand = false;
+                            rb.IsMarked = false;
                         }
                     }
 
@@ -102,7 +102,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                     rb.OnContentChanged += Rubberbandcanvas_ConteiningRubberbandChanged;
 
                     if (ExamViewModel.Instance.UseSavedSessions)
-                        rb.IsShowPrimitiveSkinValid = false;
+                        rb.IsEditable = false;
                 }
             }
 
@@ -259,7 +259,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                     // The cast relies on every canvas child being a PartialRubberBandItem, as
                     // added in the DataContextChanged handler. Only marked items are saved, and
                     // ActualWidth and ActualHeight are read, so the size is what layout produced.
-                    if (((PartialRubberBandItem)x).IsCorrectRubberBand)
+                    if (((PartialRubberBandItem)x).IsMarked)
                     {
                         var rubberBand = new Rect(Canvas.GetLeft((PartialRubberBandItem)x), Canvas.GetTop((PartialRubberBandItem)x), ((PartialRubberBandItem)x).ActualWidth, ((PartialRubberBandItem)x).ActualHeight);
                         userAnswers.Add(rubberBand);
@@ -288,7 +288,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (dataContext != null)
             {
                 foreach (var x in AnswerCanvas.Children)
-                    ((PartialRubberBandItem)x).IsCorrectRubberBand = false;
+                    ((PartialRubberBandItem)x).IsMarked = false;
                 readNewUserAnswer();
                 updateSessionItem();
                 if (ResultPanel.Visibility == Visibility.Visible)

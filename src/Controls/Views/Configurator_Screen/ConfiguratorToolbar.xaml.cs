@@ -7,19 +7,19 @@ using Simulator.Windows;
 namespace Simulator.Controls.Views.Configurator_Screen
 {
     /// <summary>
-    /// Interaction logic for ConfiguratorView2.xaml
+    /// Interaction logic for ConfiguratorToolbar.xaml
     /// </summary>
-    public partial class ConfiguratorView2 : UserControl
+    public partial class ConfiguratorToolbar : UserControl
     {
         public event EventHandler<EventArgs> Completed;
-        public ConfiguratorView2() => InitializeComponent();
+        public ConfiguratorToolbar() => InitializeComponent();
 
-        private void BackButton_Click(object sender, RoutedEventArgs e) => DialogService.ShowInterfaceWindow(NavigationWindow.Section.StartNewSession);
+        private void HelpButton_Click(object sender, RoutedEventArgs e) => DialogService.ShowInterfaceWindow(NavigationWindow.Section.StartNewSession);
         private void OptionsButton_Click(object sender, RoutedEventArgs e) => DialogService.ShowOptionsWindow();
         /// <summary>
         /// Tells the host that configuration is done; with no subscriber the null-conditional skips
         /// the call, so clicking does nothing.
         /// </summary>
-        private void OLd_ExamConfig_Picker(object sender, RoutedEventArgs e) => Completed?.Invoke(this, EventArgs.Empty);
+        private void StartButton_Click(object sender, RoutedEventArgs e) => Completed?.Invoke(this, EventArgs.Empty);
     }
 }

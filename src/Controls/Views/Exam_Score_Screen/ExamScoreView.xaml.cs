@@ -20,7 +20,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         /// A new DataContext that is an ExamViewModel has its IsBusy cleared; any other
         /// DataContext, or null, is ignored.
         /// </summary>
-        private void ExamScoreScreen_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void ExamScoreView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var DC = DataContext as ExamViewModel;
 
@@ -428,7 +428,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         /// <summary>
         /// Closing the dialog turns off the saved-session flag before hiding the message dialog.
         /// </summary>
-        private void MaterialDialog_System_DialogClosing(object sender, EventArgs e)
+        private void OnCloseRequested(object sender, EventArgs e)
         {
             ExamViewModel.Instance.UseSavedSessions = false;
             ExamViewModel.Instance.Window.HideAppMessageDialog();

@@ -61,8 +61,8 @@ namespace Simulator.Windows {
         /// UI thread, so the controls can be set directly.
         /// </summary>
         private void Worker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
-            ImportProgressWindow.ImportProgressInfo n = e.UserState as ImportProgressWindow.ImportProgressInfo;
-            this.currentFileText.Text = n.FileName;
+            ImportProgressInfo info = e.UserState as ImportProgressInfo;
+            this.currentFileText.Text = info.FileName;
             this.progressBar.Value = e.ProgressPercentage;
         }
         
@@ -109,10 +109,10 @@ namespace Simulator.Windows {
         /// method, and the catch restores it and removes the temporary files.
         /// </summary>
         private Task<ScoreEntry> ImportFileAsync(string sourcePath) => Task.Run<ScoreEntry>(() => {
-            String cur_dir = Directory.GetCurrentDirectory(), tempFile = null, extractedFile = null;
+            String currentDirectory = Directory.GetCurrentDirectory(), tempFile = null, extractedFile = null;
             try {
                 ScoreEntry entry = null;
-                ServiceRecord scenario_file = null;
+                ServiceRecord record = null;
                 // Check File Format
                 // First Step
                 String tempFolder = AppPaths.ExamBaseFolder;
@@ -173,35 +173,35 @@ namespace Simulator.Windows {
                     stream.Close();
                     // If no signature matches, entry stays null and the caller registers nothing.
                     if (-1 != signature.IndexOf(StringHelpers.DecryptAes("jD/TjhWNI2qtbss65JzCHQ=="))) {
-                        FileImporter v61 = new FileImporter() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
-                        entry = v61.ReadSummary();
+                        FileImporter importer = new FileImporter() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = currentDirectory, ActiveBook = record };
+                        entry = importer.ReadSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("gFE6It0yBvPxyq1gVoWgZg=="))) {
-                        DocumentImporter v71 = new DocumentImporter() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
-                        entry = v71.ReadFileSummary();
+                        DocumentImporter importer = new DocumentImporter() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = currentDirectory, ActiveBook = record };
+                        entry = importer.ReadFileSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("u5hSzXNhsYMDXFz76iTbsw=="))) {
-                        ImportPage v81 = new ImportPage() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
-                        entry = v81.ReadSummary();
+                        ImportPage importer = new ImportPage() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = currentDirectory, ActiveBook = record };
+                        entry = importer.ReadSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("1OFSqYalZItHcM/J/DiKXQ=="))) {
-                        ProjectLoader v101 = new ProjectLoader() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
-                        entry = v101.ReadProjectSummary();
+                        ProjectLoader importer = new ProjectLoader() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = currentDirectory, ActiveBook = record };
+                        entry = importer.ReadProjectSummary();
                     }
                     else if (-1 != signature.IndexOf(StringHelpers.DecryptAes("FCuzH6/i8OIEdm8ywfTS1A=="))) {
-                        ProjectFileLoader v111 = new ProjectFileLoader() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = cur_dir, ActiveBook = scenario_file };
-                        entry = v111.ReadProjectSummary();
+                        ProjectFileLoader importer = new ProjectFileLoader() { ExtractedFilePath = extractedFile, SourceFilePath = tempFile, WorkingDirectory = currentDirectory, ActiveBook = record };
+                        entry = importer.ReadProjectSummary();
                     }
                 }
                 FileSystemHelper.DeleteFileSafely(extractedFile);
-                Directory.SetCurrentDirectory(cur_dir);
+                Directory.SetCurrentDirectory(currentDirectory);
                 return entry;
             }
             catch (Exception ex) {
                 // The extracted file's name is relative to the temporary folder, so it goes first.
                 FileSystemHelper.DeleteFileSafely(tempFile);
                 FileSystemHelper.DeleteFileSafely(extractedFile);
-                Directory.SetCurrentDirectory(cur_dir);
+                Directory.SetCurrentDirectory(currentDirectory);
                 Console.Error.WriteLine(ex.Message);
                 return null;
             }

@@ -36,7 +36,7 @@ namespace Simulator.DataClass.File_Formats.Version11
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = sender as BackgroundWorker;
-            ExamDocument cryptKey = new ExamDocument();
+            ExamDocument document = new ExamDocument();
             Exam evaluation = new Exam();
 
             // Clears images left from a previously loaded file before new ones are added.
@@ -62,15 +62,15 @@ namespace Simulator.DataClass.File_Formats.Version11
                 string examValue = BinaryFileHelper.ReadPrefixedString(fs);
                 int examCountValue = ValueConverter.StringToInt(examValue);
                 string settings = BinaryFileHelper.ReadPrefixedString(fs);
-                cryptKey.TestInfo = JsonConvert.DeserializeObject<ItemDetails>(ValueConverter.Base64ToUtf8(settings));
+                document.TestInfo = JsonConvert.DeserializeObject<ItemDetails>(ValueConverter.Base64ToUtf8(settings));
                 string examResultsTemp = BinaryFileHelper.ReadPrefixedString(fs);
-                cryptKey.Exams = JsonConvert.DeserializeObject<ObservableCollection<SceneEntry>>(ValueConverter.Base64ToUtf8(examResultsTemp));
+                document.Exams = JsonConvert.DeserializeObject<ObservableCollection<SceneEntry>>(ValueConverter.Base64ToUtf8(examResultsTemp));
                 string sectionTemp = BinaryFileHelper.ReadPrefixedString(fs);
-                cryptKey.Sections = JsonConvert.DeserializeObject<ObservableCollection<ReferenceLink>>(ValueConverter.Base64ToUtf8(sectionTemp));
+                document.Sections = JsonConvert.DeserializeObject<ObservableCollection<ReferenceLink>>(ValueConverter.Base64ToUtf8(sectionTemp));
                 string examsTemp = BinaryFileHelper.ReadPrefixedString(fs);
-                cryptKey.Questions = JsonConvert.DeserializeObject<ObservableCollection<SectionNode>>(ValueConverter.Base64ToUtf8(examsTemp));
+                document.Questions = JsonConvert.DeserializeObject<ObservableCollection<SectionNode>>(ValueConverter.Base64ToUtf8(examsTemp));
                 string prinEntryTemp = BinaryFileHelper.ReadPrefixedString(fs);
-                cryptKey.Annotations = JsonConvert.DeserializeObject<ObservableCollection<FolderEntry>>(ValueConverter.Base64ToUtf8(prinEntryTemp));
+                document.Annotations = JsonConvert.DeserializeObject<ObservableCollection<FolderEntry>>(ValueConverter.Base64ToUtf8(prinEntryTemp));
 
                 KeyPair institute = null;
 
@@ -114,7 +114,7 @@ namespace Simulator.DataClass.File_Formats.Version11
                     evaluation.SecondaryApiKey.PrivateKey = StringHelpers.DecryptAes("57Vp6TTyYWGVmmB8QTDgPH==");
                 }
 
-                ActiveBook.Sequence = cryptKey.Exams.Count;
+                ActiveBook.Sequence = document.Exams.Count;
                 ActiveBook.Version = entryCoundValue;
 
                 // level1 is the total number of steps used for percentages: two per entry plus one
@@ -193,7 +193,7 @@ namespace Simulator.DataClass.File_Formats.Version11
                     }
 
                     if (sectionResult != null)
-                        cryptKey.Items.Add(sectionResult);
+                        document.Items.Add(sectionResult);
                 }
             }
 
@@ -208,22 +208,22 @@ namespace Simulator.DataClass.File_Formats.Version11
             // The model is rebuilt here and keeps the SecondaryApiKey that decoded the entries in
             // the loop.
             KeyPair secondaryKeys = evaluation.SecondaryApiKey;
-            evaluation = cryptKey.ToTestInfoModel();
+            evaluation = document.ToTestInfoModel();
             evaluation.SecondaryApiKey = secondaryKeys;
             evaluation.Format = ActivationState.Inactive;
-            evaluation.Attachments = cryptKey.BuildPageList();
+            evaluation.Attachments = document.BuildPageList();
 
             List<ContentGroup> entries = new List<ContentGroup>();
             List<QuestionGroup> examGroups = new List<QuestionGroup>();
 
-            foreach (SectionNode exam in cryptKey.Questions)
+            foreach (SectionNode exam in document.Questions)
                 entries.Add(exam.ToRecord());
 
 
-            foreach (FolderEntry exam in cryptKey.Annotations)
+            foreach (FolderEntry exam in document.Annotations)
                 examGroups.Add(exam.ToRecord());
 
-            foreach (var prin in cryptKey.Exams)
+            foreach (var prin in document.Exams)
             {
                 Assessment printEntry = prin.ToRecord();
 
@@ -235,17 +235,17 @@ namespace Simulator.DataClass.File_Formats.Version11
 
                     if (entry != null)
                     {
-                        SectionNode examEntry = cryptKey.Questions.FirstOrDefault(x => x.Id == examGuid);
+                        SectionNode examEntry = document.Questions.FirstOrDefault(x => x.Id == examGuid);
 
                         if (examEntry != null)
                         {
                             foreach (Guid sectionGuid in examEntry.RelatedIds)
                             {
-                                ArticleDocument section = cryptKey.Items.FirstOrDefault(x => x.Id == sectionGuid);
+                                ArticleDocument section = document.Items.FirstOrDefault(x => x.Id == sectionGuid);
 
                                 if (section != null)
                                 {
-                                    Question2 secR = ConvertArticleAsync(evaluation, cryptKey, section).Result;
+                                    Question2 secR = ConvertArticleAsync(evaluation, document, section).Result;
                                     if (secR != null)
                                     {
                                         entry.Answers.Add(secR);
@@ -268,16 +268,16 @@ namespace Simulator.DataClass.File_Formats.Version11
                     }
                     else
                     {
-                        FolderEntry examEntry = cryptKey.Annotations.FirstOrDefault(x => x.Id == examGuid);
+                        FolderEntry examEntry = document.Annotations.FirstOrDefault(x => x.Id == examGuid);
                         QuestionGroup examGroup = examGroups.FirstOrDefault(x => x.Id == examGuid);
 
                         foreach (Guid sectionGuid in examEntry.RelatedIds)
                         {
-                            ArticleDocument section = cryptKey.Items.FirstOrDefault(x => x.Id == sectionGuid);
+                            ArticleDocument section = document.Items.FirstOrDefault(x => x.Id == sectionGuid);
 
                             if (section != null)
                             {
-                                Question2 secR = ConvertArticleAsync(evaluation, cryptKey, section).Result;
+                                Question2 secR = ConvertArticleAsync(evaluation, document, section).Result;
                                 if (secR != null)
                                 {
                                     examGroup.Answers.Add(secR);
@@ -297,11 +297,11 @@ namespace Simulator.DataClass.File_Formats.Version11
                 // Questions linked directly to the exam, outside any group.
                 foreach (Guid sectionGuid in prin.RelatedIds)
                 {
-                    ArticleDocument section = cryptKey.FindItemById(sectionGuid);
+                    ArticleDocument section = document.FindItemById(sectionGuid);
 
                     if (section != null)
                     {
-                        Question2 secR = ConvertArticleAsync(evaluation, cryptKey, section).Result;
+                        Question2 secR = ConvertArticleAsync(evaluation, document, section).Result;
 
                         if (secR != null)
                         {
@@ -321,8 +321,8 @@ namespace Simulator.DataClass.File_Formats.Version11
             RemoveUnusedSectionsAsync(evaluation).Wait();
 
             ActiveBook.UpdatedAt = DateTime.Now;
-            ActiveBook.Group = cryptKey.TestInfo.Description;
-            ActiveBook.Notes = cryptKey.TestInfo.Title;
+            ActiveBook.Group = document.TestInfo.Description;
+            ActiveBook.Notes = document.TestInfo.Title;
 
             // Inserts the project record for this owner the first time and updates it afterwards.
             Simulator.DataClasses.ServiceRecord iDResult = Simulator.Repos.ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
@@ -358,7 +358,7 @@ namespace Simulator.DataClass.File_Formats.Version11
             });
         }
 
-        private Task<Question2> ConvertArticleAsync(Exam eval, ExamDocument cryptKey, ArticleDocument examResult)
+        private Task<Question2> ConvertArticleAsync(Exam eval, ExamDocument document, ArticleDocument examResult)
         {
             return Task.Run(() =>
             {
@@ -366,7 +366,7 @@ namespace Simulator.DataClass.File_Formats.Version11
 
                 if (sectionResult != null)
                 {
-                    sectionResult.Section = GetSectionAsync(eval, cryptKey, examResult.ProjectId).Result;
+                    sectionResult.Section = GetSectionAsync(eval, document, examResult.ProjectId).Result;
                     return sectionResult;
                 }
 
@@ -374,7 +374,7 @@ namespace Simulator.DataClass.File_Formats.Version11
             });
         }
 
-        private Task<ExamSection> GetSectionAsync(Exam eval, ExamDocument cryptKey, Guid guid)
+        private Task<ExamSection> GetSectionAsync(Exam eval, ExamDocument document, Guid guid)
         {
             return Task.Run(() =>
             {
@@ -384,7 +384,7 @@ namespace Simulator.DataClass.File_Formats.Version11
 
                 if (section == null)
                 {
-                    ReferenceLink imSection = cryptKey.FindOrCreateSection(guid);
+                    ReferenceLink imSection = document.FindOrCreateSection(guid);
                     section = imSection.ToLinkData();
                     eval.Attachments.Add(section);
                 }

@@ -30,12 +30,12 @@ namespace Simulator.DataClass.File_Formats.Version6
         {
 
             System.ComponentModel.BackgroundWorker _worker = sender as System.ComponentModel.BackgroundWorker;
-            ExamDocumentV6 mk = new ExamDocumentV6();
-            Exam _retObj = new Exam();
+            ExamDocumentV6 document = new ExamDocumentV6();
+            Exam exam = new Exam();
             List<ImageResource> images = new List<ImageResource>();
             DataClasses.ImageStore.clear();
             App Current = (App)Application.Current;
-            mk.Service.Initialize(ActiveBook.RecordId);
+            document.Service.Initialize(ActiveBook.RecordId);
             int _filepos = 0;
             int _step = 0;
             using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
@@ -52,10 +52,10 @@ namespace Simulator.DataClass.File_Formats.Version6
                 string _jsonParams = ServiceClasses.BinaryFileHelper.ReadPrefixedString(file);
                 string _jsonLst = ServiceClasses.BinaryFileHelper.ReadPrefixedString(file);
                 string _jsonLst2 = ServiceClasses.BinaryFileHelper.ReadPrefixedString(file);
-                mk.TestInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonParams));
-                mk.Exams = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CaseStudyRecord>>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonLst));
-                mk.Sections = Newtonsoft.Json.JsonConvert.DeserializeObject<List<QuestionSection>>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonLst2));
-                ActiveBook.Sequence = mk.Exams.Count;
+                document.TestInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonParams));
+                document.Exams = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CaseStudyRecord>>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonLst));
+                document.Sections = Newtonsoft.Json.JsonConvert.DeserializeObject<List<QuestionSection>>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonLst2));
+                ActiveBook.Sequence = document.Exams.Count;
                 ActiveBook.Version = _totalTest;
                 // Progress steps total two per question plus one per picture; the second pass over
                 // questions adds its own ticks. Example: 10 questions and 4 pictures give 24
@@ -87,7 +87,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                     if (mt.Section != null)
                     {
                         int sectionId = mt.Section.Id;
-                        foreach (QuestionSection sc in mk.Sections)
+                        foreach (QuestionSection sc in document.Sections)
                         {
                             if (sc.Id == sectionId)
                             {
@@ -96,9 +96,9 @@ namespace Simulator.DataClass.File_Formats.Version6
                             }
                         }
                     }
-                    else if (mk.Sections != null && 0 < mk.Sections.Count)
-                        mt.Section = mk.Sections.First();
-                    mk.Items.Add(mt);
+                    else if (document.Sections != null && 0 < document.Sections.Count)
+                        mt.Section = document.Sections.First();
+                    document.Items.Add(mt);
                 }
                 for (int y = 0; y < _totalParticipants; y++)
                 {
@@ -121,24 +121,24 @@ namespace Simulator.DataClass.File_Formats.Version6
             // Picture placeholders "[@_name_@]" become "[@_img_key_@]" so texts point at the keys
             // just issued by the image store. This must run after all pictures are read.
             foreach (ImageResource pic in images)
-                mk.TestInfo.Description = mk.TestInfo.Description.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
-            _retObj = mk.ToTestInfoModel();
-            _retObj.Attachments = mk.BuildPageList(mk.Service);
+                document.TestInfo.Description = document.TestInfo.Description.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
+            exam = document.ToTestInfoModel();
+            exam.Attachments = document.BuildPageList(document.Service);
             #region TestLetLogoAndBg
             // An exception while building case studies and testlets fails the import.
             {
-                foreach (CaseStudyRecord tl in mk.Exams)
+                foreach (CaseStudyRecord tl in document.Exams)
                 {
                     foreach (ImageResource pic in images)
                         tl.CaseStudyText = tl.CaseStudyText.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
 
-                    Assessment tc = tl.ToModel(mk.Service);
+                    Assessment tc = tl.ToModel(document.Service);
                     object _o = null;
 
                     // A testlet is built when the case study has visible text after stripping
                     // HTML, or when one of its questions has its own case-study text; otherwise
                     // questions go straight into the assessment.
-                    if (!string.IsNullOrEmpty(ServiceClasses.StringHelpers.StripHtml(tl.CaseStudyText).Trim()) || mk.Items.Where(x => x.ExamId == tl.Id && !string.IsNullOrEmpty(x.CleanCaseStudy)).Count() != 0)
+                    if (!string.IsNullOrEmpty(ServiceClasses.StringHelpers.StripHtml(tl.CaseStudyText).Trim()) || document.Items.Where(x => x.ExamId == tl.Id && !string.IsNullOrEmpty(x.CleanCaseStudy)).Count() != 0)
                     {
                         ContentGroup _dexTest = new ContentGroup()
                         {
@@ -152,7 +152,7 @@ namespace Simulator.DataClass.File_Formats.Version6
 
                         foreach (int i in tl.QuestionIds)
                         {
-                            ExamQuestion mt = mk.Items.FirstOrDefault(x => x.Id == i);
+                            ExamQuestion mt = document.Items.FirstOrDefault(x => x.Id == i);
                             if (mt != null)
                             {
                                 foreach (ImageResource pic in images)
@@ -180,7 +180,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                     // question with that id was loaded.
                     foreach (int i in tl.QuestionIds)
                     {
-                        ExamQuestion mt = mk.Items.FirstOrDefault(x => x.Id == i);
+                        ExamQuestion mt = document.Items.FirstOrDefault(x => x.Id == i);
                         if (mt != null)
                         {
                             foreach (ImageResource pic in images)
@@ -193,14 +193,14 @@ namespace Simulator.DataClass.File_Formats.Version6
                                     sp.Text = sp.Text.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
                                 }
                             }
-                            Question2 st = mt.ToModel(mk.Service);
+                            Question2 st = mt.ToModel(document.Service);
                             st.ExamId = tc.Id;
                             if (_o is ContentGroup)
                                 st.TestletId = (_o as ContentGroup).Id;
                             // This reads mt.Section.Id without a null check, so a question still
                             // without a section (no sections in the file) throws here and fails the
                             // import.
-                            QuestionSection ch = mk.Sections.FirstOrDefault(x => x.Id == mt.Section.Id);
+                            QuestionSection ch = document.Sections.FirstOrDefault(x => x.Id == mt.Section.Id);
                             if (ch != null)
                                 st.Section = ch.ToModel();
                             // Questions go into the assessment when there is no testlet, otherwise
@@ -216,13 +216,13 @@ namespace Simulator.DataClass.File_Formats.Version6
                     if (_o is ContentGroup)
                         tc.Items.Add(_o as ContentGroup);
                     #endregion
-                    _retObj.Questions.Add(tc);
+                    exam.Questions.Add(tc);
                 }
             }
             #endregion
             ActiveBook.UpdatedAt = DateTime.Now;
-            ActiveBook.Group = mk.TestInfo.Number;
-            ActiveBook.Notes = mk.TestInfo.Name;
+            ActiveBook.Group = document.TestInfo.Number;
+            ActiveBook.Notes = document.TestInfo.Name;
             // The project record is added when the owner has no stored record and updated
             // otherwise; the calls block this worker thread until the store finishes.
             ServiceRecord prjPrev = Repos.ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
@@ -230,11 +230,11 @@ namespace Simulator.DataClass.File_Formats.Version6
                 Repos.ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
                 Repos.ProjectRepository.UpdateAsync(ActiveBook).Wait();
-            ServiceClasses.PlaceholderData.SaveBindings(mk.Service.Records);
+            ServiceClasses.PlaceholderData.SaveBindings(document.Service.Records);
             // The Finish code is negative so the progress handler can tell it apart from a real
             // percentage and leave the bar as it is.
             _worker.ReportProgress((int)(ProgressCode.Finish));
-            e.Result = _retObj;
+            e.Result = exam;
         }
         /// <summary>
         /// Reads only the header and first two JSON blocks to summarise a file without importing

@@ -47,11 +47,11 @@ namespace Simulator.DataClass.File_Formats.Version7
         private void ImportWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             var backWorker = sender as BackgroundWorker;
-            var li =new ExamDocumentV7();
+            var document = new ExamDocumentV7();
             var exam = new Exam();
             var images = new List<ImageFile>();
             ImageStore.clear();
-            li.Service.Initialize(ActiveBook.RecordId);
+            document.Service.Initialize(ActiveBook.RecordId);
             var totalSteps = 0;
             var cee = 0;
             using (FileStream rocStream =
@@ -75,19 +75,19 @@ namespace Simulator.DataClass.File_Formats.Version7
                 var testInfoData = BinaryFileHelper.ReadPrefixedString(rocStream);
                 var caseStudiesData = BinaryFileHelper.ReadPrefixedString(rocStream);
                 var sectionsData = BinaryFileHelper.ReadPrefixedString(rocStream);
-                li.TestInfo =
+                document.TestInfo =
                     Newtonsoft.Json.JsonConvert.
                         DeserializeObject<ExamFile>(
                             ValueConverter.Base64ToUtf8(testInfoData));
-                li.Exams =
+                document.Exams =
                     Newtonsoft.Json.JsonConvert.
                         DeserializeObject<List<CaseStudyFile>>(
                             ValueConverter.Base64ToUtf8(caseStudiesData));
-                li.Sections =
+                document.Sections =
                     Newtonsoft.Json.JsonConvert.
                         DeserializeObject<List<SectionFile>>(
                             ValueConverter.Base64ToUtf8(sectionsData));
-                ActiveBook.Sequence = li.Exams.Count;
+                ActiveBook.Sequence = document.Exams.Count;
                 ActiveBook.Version = questionCount;
                 KeyPair keyPair = null;
                 // A key pair is looked up only when the licence refresh succeeds and the file key
@@ -214,7 +214,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                     if (question.Section != null)
                     {
                         var sectionId = question.Section.Id;
-                        foreach (var section in li.Sections)
+                        foreach (var section in document.Sections)
                         {
                             if (section.Id == sectionId)
                             {
@@ -223,10 +223,10 @@ namespace Simulator.DataClass.File_Formats.Version7
                             }
                         }
                     }
-                    else if (li.Sections != null && 0 < li.Sections.Count)
-                        question.Section = li.Sections.First();
+                    else if (document.Sections != null && 0 < document.Sections.Count)
+                        question.Section = document.Sections.First();
 
-                    li.Items.Add(question);
+                    document.Items.Add(question);
                 }
 
                 // Any image that fails to read or decode is skipped without reporting progress. In
@@ -265,8 +265,8 @@ namespace Simulator.DataClass.File_Formats.Version7
             // Placeholders are rewritten only after all images are loaded. For example, an image
             // named fig1 with key 7 turns "[@_fig1_@]" into "[@_img_7_@]".
             foreach (var image in images)
-                li.TestInfo.Description =
-                    li.TestInfo.Description.Replace(
+                document.TestInfo.Description =
+                    document.TestInfo.Description.Replace(
                         "[@_" + image.Name + "_@]",
                         "[@_img_" + image.Key.ToString() +
                         "_@]");
@@ -274,12 +274,12 @@ namespace Simulator.DataClass.File_Formats.Version7
             // The model is rebuilt here and keeps the key pair resolved above. An error while
             // building the case studies fails the import.
             KeyPair secondaryKeys = exam.SecondaryApiKey;
-            exam = li.ToTestInfoModel();
+            exam = document.ToTestInfoModel();
             exam.SecondaryApiKey = secondaryKeys;
             exam.Attachments =
-                li.BuildPageList(li.Service);
+                document.BuildPageList(document.Service);
             {
-                foreach (var caseStudy in li.Exams)
+                foreach (var caseStudy in document.Exams)
                 {
                     foreach (var image in images)
                         caseStudy.CaseText =
@@ -289,7 +289,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                                           + "_@]");
                     var assessment =
                         caseStudy.ToModel(
-                            li.Service);
+                            document.Service);
                     object container = null;
                     // A testlet is built when the case text has visible content once HTML is
                     // stripped, or when any question tied to this case study carries its own
@@ -297,7 +297,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                     if (!string.IsNullOrEmpty(
                             StringHelpers.StripHtml(
                                 caseStudy.CaseText).Trim()) ||
-                        li.Items
+                        document.Items
                             .Where(x => x.ExamId ==
                                         caseStudy.Id &&
                                         !string.IsNullOrEmpty(x.CaseStudy))
@@ -318,7 +318,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                         foreach (var questionId in caseStudy.QuestionIds)
                         {
                             var question =
-                                li.Items
+                                document.Items
                                     .FirstOrDefault(
                                         x => x.Id == questionId);
                             if (question != null)
@@ -356,7 +356,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                     foreach (var questionId in caseStudy.QuestionIds)
                     {
                         var question =
-                            li.Items
+                            document.Items
                                 .FirstOrDefault(
                                     x => x.Id == questionId);
                         if (question != null)
@@ -386,7 +386,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                             }
                             var model =
                                 question.ToModel(
-                                    li.Service);
+                                    document.Service);
                             model.ExamId =
                                 assessment.Id;
                             // A question gets a TestletId only when it sits inside a testlet.
@@ -396,7 +396,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                                     (container as ContentGroup).Id;
 
                             var matchedSection =
-                                li.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
+                                document.Sections.FirstOrDefault(x => x.Id == question.Section.Id);
                             if (matchedSection != null) model.Section = matchedSection.ToModel();
                             if (container as Assessment != null)
                                 (container as Assessment).Questions.Add(model);
@@ -417,8 +417,8 @@ namespace Simulator.DataClass.File_Formats.Version7
             }
 
             ActiveBook.UpdatedAt = DateTime.Now;
-            ActiveBook.Group = li.TestInfo.Number;
-            ActiveBook.Notes = li.TestInfo.Name;
+            ActiveBook.Group = document.TestInfo.Number;
+            ActiveBook.Notes = document.TestInfo.Name;
             // The record is upserted by owner: it is added when none exists and updated otherwise.
             // The calls block on the worker thread.
             var existingRecord =
@@ -427,7 +427,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                 ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
                 ProjectRepository.UpdateAsync(ActiveBook).Wait();
-            PlaceholderData.SaveBindings(li.Service.Records);
+            PlaceholderData.SaveBindings(document.Service.Records);
 
             // Finish leaves the bar as it is. Completion handling happens in RunWorkerCompleted.
             backWorker.ReportProgress((int)ProgressSignal.Finish);

@@ -51,14 +51,14 @@ namespace Simulator.DataClass.File_Formats.Version8
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
             System.ComponentModel.BackgroundWorker worker = sender as BackgroundWorker;
-            ExamDocumentV8 wrapper = new ExamDocumentV8();
+            ExamDocumentV8 document = new ExamDocumentV8();
             Exam file_container = new Exam();
             List<ImageAsset> mediaFiles = new List<ImageAsset>();
 
             ImageStore.clear();
 
             App app = (App)Application.Current;
-            wrapper.Service.Initialize(ActiveBook.RecordId);
+            document.Service.Initialize(ActiveBook.RecordId);
 
             int writingProcess = 0;
             int db = 0;
@@ -82,12 +82,12 @@ namespace Simulator.DataClass.File_Formats.Version8
                 string filesString = BinaryFileHelper.ReadPrefixedString(fs);
                 string fileRelationsString = BinaryFileHelper.ReadPrefixedString(fs);
 
-                wrapper.TestInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ValueConverter.Base64ToUtf8(userOptionsString));
-                wrapper.Exams = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ExamDto>>(ValueConverter.Base64ToUtf8(filesString));
-                wrapper.Sections = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SectionDto>>(ValueConverter.Base64ToUtf8(fileRelationsString));
+                document.TestInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ValueConverter.Base64ToUtf8(userOptionsString));
+                document.Exams = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ExamDto>>(ValueConverter.Base64ToUtf8(filesString));
+                document.Sections = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SectionDto>>(ValueConverter.Base64ToUtf8(fileRelationsString));
 
 
-                ActiveBook.Sequence = wrapper.Exams.Count;
+                ActiveBook.Sequence = document.Exams.Count;
                 ActiveBook.Version = DbStartPos;
                 
                 Simulator.DataClasses.KeyPair GlobalSettingsDataBase = null;
@@ -187,7 +187,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                         if(decomp.Section != null)
                         {
                             Int32 ggg = decomp.Section.Id;
-                            foreach(SectionDto _fcc in wrapper.Sections)
+                            foreach(SectionDto _fcc in document.Sections)
                             {
                                 if(_fcc.Id == ggg)
                                 {
@@ -200,11 +200,11 @@ namespace Simulator.DataClass.File_Formats.Version8
                         {
                             // A question with no section falls back to the first section, if there
                             // is one.
-                            if(wrapper.Sections != null && 0 < wrapper.Sections.Count)
-                                decomp.Section = wrapper.Sections.First();
+                            if(document.Sections != null && 0 < document.Sections.Count)
+                                decomp.Section = document.Sections.First();
                         }
                     }
-                    wrapper.Items.Add(decomp);
+                    document.Items.Add(decomp);
                 }
                 int ig = 0;
                 while (ig < DbStartPos2)
@@ -230,7 +230,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                         if(mf.ImageName.Substring(0, 4) == "QST:")
                         {
                             int IdemX = ValueConverter.StringToInt(mf.ImageName.Replace("QST:", ""));
-                            QuestionDto cap = wrapper.Items.FirstOrDefault(x => x.Id == IdemX);
+                            QuestionDto cap = document.Items.FirstOrDefault(x => x.Id == IdemX);
                             if(cap != null)
                             {
                                 cap.LinkedIds.Add(mf.MappedId);
@@ -248,30 +248,30 @@ namespace Simulator.DataClass.File_Formats.Version8
             // "QST:12" stored as image 3 turns "[@_QST:12_@]" into "[@_img_3_@]".
             foreach (ImageAsset mi in mediaFiles)
             {
-                wrapper.TestInfo.Description = wrapper.TestInfo.Description.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
+                document.TestInfo.Description = document.TestInfo.Description.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
             }
 
             // The model is rebuilt here and keeps the key pair set above.
             KeyPair secondaryKeys = file_container.SecondaryApiKey;
-            file_container = wrapper.ToTestInfoModel();
+            file_container = document.ToTestInfoModel();
             file_container.SecondaryApiKey = secondaryKeys;
 
-            file_container.Attachments = wrapper.BuildPageList(wrapper.Service);
+            file_container.Attachments = document.BuildPageList(document.Service);
 
             // An exception in this loop fails the import.
             {
-                foreach (ExamDto fc in wrapper.Exams)
+                foreach (ExamDto fc in document.Exams)
                 {
                     foreach (ImageAsset mi in mediaFiles)
                     {
                         fc.CaseStudy = fc.CaseStudy.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
                     }
-                    Simulator.DataClasses.Assessment fileJI = fc.ToAssessment(wrapper.Service);
+                    Simulator.DataClasses.Assessment fileJI = fc.ToAssessment(document.Service);
                     object fileJI2 = null;
                     // A testlet is built when the exam has a case study with visible text once
                     // HTML is stripped, or when any of its questions has a case title.
                     if (!String.IsNullOrEmpty(StringHelpers.StripHtml(fc.CaseStudy).Trim()) || 
-                        wrapper.Items.Where(x => x.ExamId == fc.Id &&
+                        document.Items.Where(x => x.ExamId == fc.Id &&
                                                  !String.IsNullOrEmpty(x.CaseStudyText)).Count() != 0)
                     {
                         ContentGroup pc = new ContentGroup()
@@ -289,7 +289,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 
                         foreach (Int32 pmi in fc.Questions)
                         {
-                            QuestionDto _pri2 = wrapper.Items.Where(x => x.Id == pmi).FirstOrDefault();
+                            QuestionDto _pri2 = document.Items.Where(x => x.Id == pmi).FirstOrDefault();
                             if (_pri2 != null)
                             {
                                 foreach (ImageAsset mi in mediaFiles)
@@ -321,7 +321,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                     // still advance progress.
                     foreach (Int32 pmi in fc.Questions)
                     {
-                        QuestionDto _pri2 = wrapper.Items.Where(x => x.Id == pmi).FirstOrDefault();
+                        QuestionDto _pri2 = document.Items.Where(x => x.Id == pmi).FirstOrDefault();
                         if (_pri2 != null)
                         {
                             #region Замена параметров
@@ -337,13 +337,13 @@ namespace Simulator.DataClass.File_Formats.Version8
                                 }
                             }
 
-                            Question2 pfcx = _pri2.ToQuestion(wrapper.Service);
+                            Question2 pfcx = _pri2.ToQuestion(document.Service);
                             pfcx.ExamId = fileJI.Id;
                             if (fileJI2 is ContentGroup) pfcx.TestletId = (fileJI2 as ContentGroup).Id;
 
                             // If the question's section is not in the section list, the question
                             // keeps no section.
-                            SectionDto pns = wrapper.Sections.FirstOrDefault(x => x.Id == _pri2.Section.Id);
+                            SectionDto pns = document.Sections.FirstOrDefault(x => x.Id == _pri2.Section.Id);
                             if (pns != null) pfcx.Section = pns.ToExamSection();
 
                             #endregion
@@ -363,9 +363,9 @@ namespace Simulator.DataClass.File_Formats.Version8
             ActiveBook.UpdatedAt = DateTime.Now;
 
 
-            ActiveBook.Group = wrapper.TestInfo.Number;
+            ActiveBook.Group = document.TestInfo.Number;
 
-            ActiveBook.Notes = wrapper.TestInfo.Name;
+            ActiveBook.Notes = document.TestInfo.Name;
 
 
             // Insert-or-update of the session record, keyed by owner. Both calls block the worker
@@ -382,7 +382,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 
 
 
-            Simulator.ServiceClasses.PlaceholderData.SaveBindings(wrapper.Service.Records);
+            Simulator.ServiceClasses.PlaceholderData.SaveBindings(document.Service.Records);
 
             // The Finish code is ignored by the progress handler, so the bar keeps its last width.
             worker.ReportProgress((int)ProgressCode.Finish);

@@ -34,7 +34,7 @@ namespace Simulator.DataClass.File_Formats
         /// Registry of identifiers.
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]
-        public Simulator.ServiceClasses.GuidRegistry Service = new Simulator.ServiceClasses.GuidRegistry();
+        public Simulator.ServiceClasses.GuidRegistry Registry = new Simulator.ServiceClasses.GuidRegistry();
         #endregion
 
         #region V6 group "V8"

@@ -32,7 +32,7 @@ namespace Simulator.DataClass.File_Formats
         /// Registry of identifiers.
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]
-        public Simulator.ServiceClasses.GuidRegistry Service = new Simulator.ServiceClasses.GuidRegistry();
+        public Simulator.ServiceClasses.GuidRegistry Registry = new Simulator.ServiceClasses.GuidRegistry();
 
         /// <summary>
         /// Create a collection of sections.

@@ -61,7 +61,7 @@ namespace Simulator.DataClass.File_Formats {
 		/// <summary>
 		/// Not serialized, so after deserialization it always holds a fresh, empty registry.
 		/// </summary>
-		[JsonIgnore] public GuidRegistry Context = new GuidRegistry ();
+		[JsonIgnore] public GuidRegistry Registry = new GuidRegistry ();
 		#endregion
 	}
 }

@@ -43,7 +43,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
             // The storage context must be set up for the active record before any ToModel call
             // below uses it.
-            context.Context.Initialize(ActiveBook.RecordId);
+            context.Registry.Initialize(ActiveBook.RecordId);
             Int32 max = 0, cur = 0;
 
             using (FileStream fileStream = new FileStream(this.ExtractedFilePath, FileMode.Open, FileAccess.ReadWrite))
@@ -288,7 +288,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             Business = context.CreateHeaderData();
             Business.SecondaryApiKey = secondaryKeys;
             Business.Format = Simulator.DataClasses.ActivationState.Inactive;
-            Business.Attachments = context.ToSessionItems(context.Context);
+            Business.Attachments = context.ToSessionItems(context.Registry);
 
             List<Simulator.DataClasses.ContentGroup> cat_entities = new List<Simulator.DataClasses.ContentGroup>();
             List<Simulator.DataClasses.QuestionGroup> gr_entities = new List<Simulator.DataClasses.QuestionGroup>();
@@ -313,7 +313,7 @@ namespace Simulator.DataClass.File_Formats.Version10
                     }
                 }
 
-                Simulator.DataClasses.ContentGroup cat_entity = cat.ToModel(context.Context);
+                Simulator.DataClasses.ContentGroup cat_entity = cat.ToModel(context.Registry);
 
                 foreach (Int32 doc_id in cat.Indices)
                 {
@@ -331,7 +331,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
             foreach (SceneRecord user in context.Markers)
             {
-                Simulator.DataClasses.Assessment user_entity = user.ToModel(context.Context);
+                Simulator.DataClasses.Assessment user_entity = user.ToModel(context.Registry);
 
                 foreach (Int32 category_id in user.PrimaryIndices)
                 {
@@ -351,7 +351,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
                                 if (ent != null)
                                 {
-                                    Simulator.DataClasses.Question2 entry = ent.ToModel(context.Context);
+                                    Simulator.DataClasses.Question2 entry = ent.ToModel(context.Registry);
                                     entry.TestletId = category_entity.Id;
                                     entry.ExamId = user_entity.Id;
 
@@ -386,7 +386,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
                                 if (ent != null)
                                 {
-                                    Simulator.DataClasses.Question2 entry = ent.ToModel(context.Context);
+                                    Simulator.DataClasses.Question2 entry = ent.ToModel(context.Registry);
                                     entry.TestletId = group_entity.Id;
                                     entry.ExamId = user_entity.Id;
 
@@ -414,7 +414,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
                     if (ent != null)
                     {
-                        Simulator.DataClasses.Question2 entry = ent.ToModel(context.Context);
+                        Simulator.DataClasses.Question2 entry = ent.ToModel(context.Registry);
                         entry.ExamId = user_entity.Id;
 
                         if (entry != null)
@@ -447,7 +447,7 @@ namespace Simulator.DataClass.File_Formats.Version10
                 ProjectRepository.InsertAsync(ActiveBook).Wait();
             else ProjectRepository.UpdateAsync(ActiveBook).Wait();
 
-            PlaceholderData.SaveBindings(context.Context.Records);
+            PlaceholderData.SaveBindings(context.Registry.Records);
 
             worker.ReportProgress((int)ProgressCode.Finish);
             e.Result = Business;

@@ -35,7 +35,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             List<ImageResource> images = new List<ImageResource>();
             DataClasses.ImageStore.clear();
             App Current = (App)Application.Current;
-            document.Service.Initialize(ActiveBook.RecordId);
+            document.Registry.Initialize(ActiveBook.RecordId);
             int _filepos = 0;
             int _step = 0;
             using (System.IO.FileStream file = new System.IO.FileStream(ExtractedFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
@@ -123,7 +123,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             foreach (ImageResource pic in images)
                 document.TestInfo.Description = document.TestInfo.Description.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
             exam = document.ToTestInfoModel();
-            exam.Attachments = document.BuildPageList(document.Service);
+            exam.Attachments = document.BuildPageList(document.Registry);
             #region TestLetLogoAndBg
             // An exception while building case studies and testlets fails the import.
             {
@@ -132,7 +132,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                     foreach (ImageResource pic in images)
                         tl.CaseStudyText = tl.CaseStudyText.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
 
-                    Assessment tc = tl.ToModel(document.Service);
+                    Assessment tc = tl.ToModel(document.Registry);
                     object _o = null;
 
                     // A testlet is built when the case study has visible text after stripping
@@ -193,7 +193,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                                     sp.Text = sp.Text.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
                                 }
                             }
-                            Question2 st = mt.ToModel(document.Service);
+                            Question2 st = mt.ToModel(document.Registry);
                             st.ExamId = tc.Id;
                             if (_o is ContentGroup)
                                 st.TestletId = (_o as ContentGroup).Id;
@@ -230,7 +230,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                 Repos.ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
                 Repos.ProjectRepository.UpdateAsync(ActiveBook).Wait();
-            ServiceClasses.PlaceholderData.SaveBindings(document.Service.Records);
+            ServiceClasses.PlaceholderData.SaveBindings(document.Registry.Records);
             // The Finish code is negative so the progress handler can tell it apart from a real
             // percentage and leave the bar as it is.
             _worker.ReportProgress((int)(ProgressCode.Finish));

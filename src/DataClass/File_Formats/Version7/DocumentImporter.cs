@@ -51,7 +51,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             var exam = new Exam();
             var images = new List<ImageFile>();
             ImageStore.clear();
-            document.Service.Initialize(ActiveBook.RecordId);
+            document.Registry.Initialize(ActiveBook.RecordId);
             var totalSteps = 0;
             var cee = 0;
             using (FileStream rocStream =
@@ -277,7 +277,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             exam = document.ToTestInfoModel();
             exam.SecondaryApiKey = secondaryKeys;
             exam.Attachments =
-                document.BuildPageList(document.Service);
+                document.BuildPageList(document.Registry);
             {
                 foreach (var caseStudy in document.Exams)
                 {
@@ -289,7 +289,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                                           + "_@]");
                     var assessment =
                         caseStudy.ToModel(
-                            document.Service);
+                            document.Registry);
                     object container = null;
                     // A testlet is built when the case text has visible content once HTML is
                     // stripped, or when any question tied to this case study carries its own
@@ -386,7 +386,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                             }
                             var model =
                                 question.ToModel(
-                                    document.Service);
+                                    document.Registry);
                             model.ExamId =
                                 assessment.Id;
                             // A question gets a TestletId only when it sits inside a testlet.
@@ -427,7 +427,7 @@ namespace Simulator.DataClass.File_Formats.Version7
                 ProjectRepository.InsertAsync(ActiveBook).Wait();
             else
                 ProjectRepository.UpdateAsync(ActiveBook).Wait();
-            PlaceholderData.SaveBindings(document.Service.Records);
+            PlaceholderData.SaveBindings(document.Registry.Records);
 
             // Finish leaves the bar as it is. Completion handling happens in RunWorkerCompleted.
             backWorker.ReportProgress((int)ProgressSignal.Finish);

@@ -58,7 +58,7 @@ namespace Simulator.DataClass.File_Formats.Version8
             ImageStore.clear();
 
             App app = (App)Application.Current;
-            document.Service.Initialize(ActiveBook.RecordId);
+            document.Registry.Initialize(ActiveBook.RecordId);
 
             int writingProcess = 0;
             int db = 0;
@@ -256,7 +256,7 @@ namespace Simulator.DataClass.File_Formats.Version8
             file_container = document.ToTestInfoModel();
             file_container.SecondaryApiKey = secondaryKeys;
 
-            file_container.Attachments = document.BuildPageList(document.Service);
+            file_container.Attachments = document.BuildPageList(document.Registry);
 
             // An exception in this loop fails the import.
             {
@@ -266,7 +266,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                     {
                         fc.CaseStudy = fc.CaseStudy.Replace("[@_" + mi.ImageName + "_@]", "[@_img_" + mi.MappedId.ToString() + "_@]");
                     }
-                    Simulator.DataClasses.Assessment fileJI = fc.ToAssessment(document.Service);
+                    Simulator.DataClasses.Assessment fileJI = fc.ToAssessment(document.Registry);
                     object fileJI2 = null;
                     // A testlet is built when the exam has a case study with visible text once
                     // HTML is stripped, or when any of its questions has a case title.
@@ -337,7 +337,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                                 }
                             }
 
-                            Question2 pfcx = _pri2.ToQuestion(document.Service);
+                            Question2 pfcx = _pri2.ToQuestion(document.Registry);
                             pfcx.ExamId = fileJI.Id;
                             if (fileJI2 is ContentGroup) pfcx.TestletId = (fileJI2 as ContentGroup).Id;
 
@@ -382,7 +382,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 
 
 
-            Simulator.ServiceClasses.PlaceholderData.SaveBindings(document.Service.Records);
+            Simulator.ServiceClasses.PlaceholderData.SaveBindings(document.Registry.Records);
 
             // The Finish code is ignored by the progress handler, so the bar keeps its last width.
             worker.ReportProgress((int)ProgressCode.Finish);

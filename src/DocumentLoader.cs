@@ -193,9 +193,9 @@ namespace Simulator
                         record = new ServiceRecord
                         {
                             RecordId = Guid.NewGuid(),
-                            Owner = fileHash,
+                            FileHash = fileHash,
                             Name = MakeUniqueFileName(Path.GetFileName(filePath)),
-                            Code = filePath
+                            SourcePath = filePath
                         };
                     }
                     else
@@ -206,9 +206,9 @@ namespace Simulator
                             record = new ServiceRecord
                             {
                                 RecordId = Guid.NewGuid(),
-                                Owner = fileHash,
+                                FileHash = fileHash,
                                 Name = MakeUniqueFileName(Path.GetFileName(filePath)),
-                                Code = filePath
+                                SourcePath = filePath
                             };
                         }
                         else record = storedRecord;
@@ -225,15 +225,15 @@ namespace Simulator
                         record = new ServiceRecord
                         {
                             RecordId = Guid.NewGuid(),
-                            Owner = FileSystemHelper.Md5OfFile(filePath),
+                            FileHash = FileSystemHelper.Md5OfFile(filePath),
                             Name = Path.GetFileName(filePath),
-                            Code = filePath
+                            SourcePath = filePath
                         };
                     }
                     else record = existingRecord;
                 }
 
-                ExamViewModel.Instance.Subtitle = record.Owner;
+                ExamViewModel.Instance.Subtitle = record.FileHash;
                 ExamViewModel.Instance.StatusText = filePath;
 
                 worker.ReportProgress((int)ProgressCode.Start);

@@ -5,9 +5,9 @@ namespace Simulator.DataClasses {
 
         public Guid Id { get; set; }
         public Guid SessionId { get; set; }
-        public Guid ParticipantId { get; set; }
-        public bool IsFinished { get; set; }
-        public string StudentName { get; set; }
+        public Guid QuestionId { get; set; }
+        public bool IsMarked { get; set; }
+        public string Answer { get; set; }
         public double Score { get; set; }
     
         /// <summary>

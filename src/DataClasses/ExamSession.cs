@@ -92,11 +92,11 @@ namespace Simulator.DataClasses {
         }
 
         /// <summary>
-        /// Returns the first attempt for the participant, or null when there is none. Throws if
+        /// Returns the first attempt for the question, or null when there is none. Throws if
         /// Attempts is null.
         /// </summary>
-        public ExamAttempt FindAttempt(Guid participantId) {
-            return Attempts.FirstOrDefault(x => x.ParticipantId.Equals(participantId));
+        public ExamAttempt FindAttempt(Guid questionId) {
+            return Attempts.FirstOrDefault(x => x.QuestionId.Equals(questionId));
         }
     }
 }

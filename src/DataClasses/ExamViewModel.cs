@@ -106,7 +106,7 @@ namespace Simulator.DataClasses
         public async Task SortExams(AppSettings.FileSort sort)
         {
             var records = await ProjectRepository.GetAllAsync();
-            if (sort == AppSettings.FileSort.EXAM_NUMBER) Exams = new ObservableCollection<ServiceRecord>(records.OrderBy(x => x.Group));
+            if (sort == AppSettings.FileSort.EXAM_NUMBER) Exams = new ObservableCollection<ServiceRecord>(records.OrderBy(x => x.ExamNumber));
             else Exams = new ObservableCollection<ServiceRecord>(records.OrderByDescending(x => x.UpdatedAt));
         }
         public ExamSession CurrentSession { get; set; }
@@ -240,7 +240,7 @@ namespace Simulator.DataClasses
         /// </summary>
         public void StartSession(ServiceRecord record, Exam exam, List<Guid> itemNumbers, string title, ExamSession.ExamMode mode, ExamSnapshot snapshot)
         {
-            var project = ProjectRepository.GetByHashAsync(record.Owner).Result;
+            var project = ProjectRepository.GetByHashAsync(record.FileHash).Result;
             var examId = Guid.NewGuid();
             if (SessionRepository.InsertAsync(new ExamSession()
             {
@@ -261,10 +261,10 @@ namespace Simulator.DataClasses
                     {
                         Id = Guid.NewGuid(),
                         SessionId = examId,
-                        ParticipantId = participantId,
+                        QuestionId = participantId,
                         Score = 0,
-                        StudentName = "",
-                        IsFinished = false
+                        Answer = "",
+                        IsMarked = false
                     }));
                 }
                 // All attempt inserts must finish before the session is read back, or
@@ -319,8 +319,8 @@ namespace Simulator.DataClasses
                     ExamAttempt attempt = this.CurrentSession.FindAttempt(question.Id);
                     if (attempt != null)
                     {
-                        attempt.StudentName = question.Comment;
-                        attempt.IsFinished = question.IsDirty;
+                        attempt.Answer = question.Comment;
+                        attempt.IsMarked = question.IsDirty;
                         attempt.Score = score;
                         SessionItemRepository.UpdateAsync(attempt).Wait();
                     }

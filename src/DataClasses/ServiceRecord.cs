@@ -10,7 +10,7 @@ namespace Simulator.DataClasses
     {
         public Guid RecordId { get; set; }
         public string Name { get; set; }
-        public string Code { get; set; }
+        public string SourcePath { get; set; }
 
         /// <summary>
         /// Only Category raises change notification; other properties change silently for bound
@@ -19,12 +19,12 @@ namespace Simulator.DataClasses
         public string Category { get => category; set => this.SetProperty(ref category, value, nameof(Category)); }
 
         string category = "";
-        public string Owner { get; set; }
-        public string Group { get; set; }
-        public string Notes { get; set; }
-        public int Priority { get; set; }
-        public int Version { get; set; }
-        public int Sequence { get; set; }
+        public string FileHash { get; set; }
+        public string ExamNumber { get; set; }
+        public string ExamName { get; set; }
+        public int Score { get; set; }
+        public int QuestionCount { get; set; }
+        public int ExamCount { get; set; }
         public DateTime CreatedAt { get; set; }
         public DateTime UpdatedAt { get; set; }
     }

@@ -29,15 +29,15 @@ namespace Simulator.Repos
             {
                 RecordId = DataRowExtensions.GetGuid(dRow, 0),
                 Name = DataRowExtensions.GetString(dRow, 1),
-                Code = DataRowExtensions.GetString(dRow, 2),
-                Owner = DataRowExtensions.GetString(dRow, 3),
-                Notes = DataRowExtensions.GetString(dRow, 4),
-                Group = DataRowExtensions.GetString(dRow, 5),
-                Version = DataRowExtensions.GetInt(dRow, 6),
-                Sequence = DataRowExtensions.GetInt(dRow, 7),
+                SourcePath = DataRowExtensions.GetString(dRow, 2),
+                FileHash = DataRowExtensions.GetString(dRow, 3),
+                ExamName = DataRowExtensions.GetString(dRow, 4),
+                ExamNumber = DataRowExtensions.GetString(dRow, 5),
+                QuestionCount = DataRowExtensions.GetInt(dRow, 6),
+                ExamCount = DataRowExtensions.GetInt(dRow, 7),
                 UpdatedAt = UnixTime.UnixToDateTime(DataRowExtensions.GetLong(dRow, 8)),
                 CreatedAt = UnixTime.UnixToDateTime(DataRowExtensions.GetLong(dRow, 9)),
-                Priority = DataRowExtensions.GetInt(dRow, 10),
+                Score = DataRowExtensions.GetInt(dRow, 10),
             };
 
             return examFile;
@@ -148,15 +148,15 @@ namespace Simulator.Repos
                 return await SqliteDatabase.Instance.ExecuteWithParametersAsync(sql, new NameValueCollection {
                     {"@id", examFile.RecordId.ToString()},
                     {"@name", examFile.Name},
-                    {"@path", examFile.Code},
-                    {"@hash", examFile.Owner},
-                    {"@exam_name", examFile.Notes},
-                    {"@exam_number", examFile.Group},
-                    {"@exam_qst", examFile.Version.ToString()},
-                    {"@exam_exm", examFile.Sequence.ToString() },
+                    {"@path", examFile.SourcePath},
+                    {"@hash", examFile.FileHash},
+                    {"@exam_name", examFile.ExamName},
+                    {"@exam_number", examFile.ExamNumber},
+                    {"@exam_qst", examFile.QuestionCount.ToString()},
+                    {"@exam_exm", examFile.ExamCount.ToString() },
                     {"@accessed_at", UnixTime.DateTimeToUnix(examFile.UpdatedAt).ToString()},
                     {"@added_at", UnixTime.DateTimeToUnix(examFile.CreatedAt).ToString()},
-                    {"@score", examFile.Priority.ToString()},
+                    {"@score", examFile.Score.ToString()},
                 });
             });
         }
@@ -180,15 +180,15 @@ namespace Simulator.Repos
                 return await SqliteDatabase.Instance.ExecuteWithParametersAsync(sql, new NameValueCollection {
                     {"@id", examFile.RecordId.ToString()},
                     {"@name", examFile.Name},
-                    {"@path", examFile.Code},
-                    {"@hash", examFile.Owner},
-                    {"@exam_name", examFile.Notes},
-                    {"@exam_number", examFile.Group},
-                    {"@exam_qst", examFile.Version.ToString()},
-                    {"@exam_exm", examFile.Sequence.ToString() },
+                    {"@path", examFile.SourcePath},
+                    {"@hash", examFile.FileHash},
+                    {"@exam_name", examFile.ExamName},
+                    {"@exam_number", examFile.ExamNumber},
+                    {"@exam_qst", examFile.QuestionCount.ToString()},
+                    {"@exam_exm", examFile.ExamCount.ToString() },
                     {"@accessed_at", UnixTime.DateTimeToUnix(examFile.UpdatedAt).ToString()},
                     {"@added_at", UnixTime.DateTimeToUnix(examFile.CreatedAt).ToString()},
-                    {"@score", examFile.Priority.ToString()},
+                    {"@score", examFile.Score.ToString()},
                 });
             });
         }

@@ -15,8 +15,7 @@ namespace Simulator.Repos
     {
         /// <summary>
         /// Reads columns by position, so the order must match the SELECT lists below: id,
-        /// session_id, question_id, answer, score, marked. ParticipantId carries question_id and
-        /// StudentName carries answer.
+        /// session_id, question_id, answer, score, marked.
         /// </summary>
         private static ExamAttempt MapRow(DataRow row)
         {
@@ -24,10 +23,10 @@ namespace Simulator.Repos
             {
                 Id = DataRowExtensions.GetGuid(row, 0),
                 SessionId = DataRowExtensions.GetGuid(row, 1),
-                ParticipantId = DataRowExtensions.GetGuid(row, 2),
-                StudentName = DataRowExtensions.GetString(row, 3),
+                QuestionId = DataRowExtensions.GetGuid(row, 2),
+                Answer = DataRowExtensions.GetString(row, 3),
                 Score = DataRowExtensions.GetInt(row, 4),
-                IsFinished = DataRowExtensions.GetBool(row, 5)
+                IsMarked = DataRowExtensions.GetBool(row, 5)
             };
 
             return item;
@@ -93,8 +92,8 @@ namespace Simulator.Repos
         });
 
         /// <summary>
-        /// ParticipantId is written to question_id and StudentName to answer, which matches how
-        /// MapRow reads them back. A null StudentName is stored as an empty string, so it reads
+        /// QuestionId is written to question_id and Answer to answer, which matches how
+        /// MapRow reads them back. A null Answer is stored as an empty string, so it reads
         /// back as that rather than null.
         /// </summary>
         public static Task<bool> InsertAsync(ExamAttempt item) => Task.Run(async () =>
@@ -104,10 +103,10 @@ namespace Simulator.Repos
             {
                 { "@id", item.Id.ToString() },
                 { "@session_id", item.SessionId.ToString() },
-                { "@question_id", item.ParticipantId.ToString() },
-                { "@answer", (item.StudentName?.ToString() ?? "") },
+                { "@question_id", item.QuestionId.ToString() },
+                { "@answer", (item.Answer?.ToString() ?? "") },
                 { "@score", item.Score.ToString() },
-                { "@marked", item.IsFinished ? "1" : "0" },
+                { "@marked", item.IsMarked ? "1" : "0" },
             });
         });
 
@@ -122,10 +121,10 @@ namespace Simulator.Repos
             {
                 { "@id", item.Id.ToString() },
                 { "@session_id", item.SessionId.ToString() },
-                { "@question_id", item.ParticipantId.ToString() },
-                { "@answer", (item.StudentName?.ToString() ?? "") },
+                { "@question_id", item.QuestionId.ToString() },
+                { "@answer", (item.Answer?.ToString() ?? "") },
                 { "@score", item.Score.ToString() },
-                { "@marked", item.IsFinished ? "1" : "0" },
+                { "@marked", item.IsMarked ? "1" : "0" },
             });
         });
 

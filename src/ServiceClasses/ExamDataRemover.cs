@@ -6,9 +6,9 @@ namespace Simulator.ServiceClasses {
     public class ExamDataRemover {
 
         public static bool DeleteExam(ServiceRecord record) {
-            FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(record.Owner));
+            FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(record.FileHash));
 
-            FileSystemHelper.DeleteFileSafely(AppPaths.ConfFilePath(record.Owner));
+            FileSystemHelper.DeleteFileSafely(AppPaths.ConfFilePath(record.FileHash));
 
             SessionItemRepository.DeleteByFileIdAsync(record.RecordId).Wait();
             SessionRepository.DeleteByFileIdAsync(record.RecordId).Wait();

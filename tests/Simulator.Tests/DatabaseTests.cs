@@ -28,10 +28,10 @@ namespace Simulator.Tests
         {
             using (TestDatabase.Open())
             {
-                ServiceRecord record = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "exam.vcex", Owner = "0123abcd", Notes = "Exam", Version = 12 };
+                ServiceRecord record = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "exam.vcex", FileHash = "0123abcd", ExamName = "Exam", QuestionCount = 12 };
                 Assert.True(ProjectRepository.InsertAsync(record).Result);
 
-                Assert.Equal(12, ProjectRepository.GetByHashAsync("0123abcd").Result.Version);
+                Assert.Equal(12, ProjectRepository.GetByHashAsync("0123abcd").Result.QuestionCount);
                 Assert.Equal(record.RecordId, ProjectRepository.GetByNameAsync("exam.vcex").Result.RecordId);
                 Assert.Equal("exam.vcex", ProjectRepository.GetAllAsync().Result.Single().Name);
                 Assert.Null(ProjectRepository.GetByNameAsync("other.vcex").Result);
@@ -43,7 +43,7 @@ namespace Simulator.Tests
             ExamSession session = new ExamSession { ExamId = Guid.NewGuid(), SessionId = exam.RecordId, Setup = exam, State = state, StartedAt = DateTime.Now, Title = "Candidate", Owner = "{}" };
             Assert.True(SessionRepository.InsertAsync(session).Result);
             foreach (Guid question in questions)
-                Assert.True(SessionItemRepository.InsertAsync(new ExamAttempt { Id = Guid.NewGuid(), SessionId = session.ExamId, ParticipantId = question }).Result);
+                Assert.True(SessionItemRepository.InsertAsync(new ExamAttempt { Id = Guid.NewGuid(), SessionId = session.ExamId, QuestionId = question }).Result);
             return session;
         }
 
@@ -52,7 +52,7 @@ namespace Simulator.Tests
         {
             using (TestDatabase.Open())
             {
-                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "hash" };
+                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), FileHash = "hash" };
                 ExamSession saved = AddSession(exam, ExamSession.SessionState.SavedSession, Guid.NewGuid());
                 ExamSession finished = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid(), Guid.NewGuid());
                 ExamSession other = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid());
@@ -77,22 +77,22 @@ namespace Simulator.Tests
         {
             using (TestDatabase.Open())
             {
-                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "a.vcex", Owner = Guid.NewGuid().ToString("N") };
-                ServiceRecord kept = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "b.vcex", Owner = Guid.NewGuid().ToString("N") };
+                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "a.vcex", FileHash = Guid.NewGuid().ToString("N") };
+                ServiceRecord kept = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "b.vcex", FileHash = Guid.NewGuid().ToString("N") };
                 ProjectRepository.InsertAsync(exam).Wait();
                 ProjectRepository.InsertAsync(kept).Wait();
                 ExamSession session = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid());
                 ExamSession keptSession = AddSession(kept, ExamSession.SessionState.FinishedSession, Guid.NewGuid());
-                File.WriteAllText(AppPaths.DataFilePath(exam.Owner), "data");
-                File.WriteAllText(AppPaths.ConfFilePath(exam.Owner), "{}");
+                File.WriteAllText(AppPaths.DataFilePath(exam.FileHash), "data");
+                File.WriteAllText(AppPaths.ConfFilePath(exam.FileHash), "{}");
 
                 Assert.True(ExamDataRemover.DeleteExam(exam));
 
                 Assert.Null(ProjectRepository.GetByIdAsync(exam.RecordId).Result);
                 Assert.Null(SessionRepository.GetByIdAsync(session.ExamId).Result);
                 Assert.Empty(SessionItemRepository.GetBySessionAsync(session.ExamId).Result);
-                Assert.False(File.Exists(AppPaths.DataFilePath(exam.Owner)));
-                Assert.False(File.Exists(AppPaths.ConfFilePath(exam.Owner)));
+                Assert.False(File.Exists(AppPaths.DataFilePath(exam.FileHash)));
+                Assert.False(File.Exists(AppPaths.ConfFilePath(exam.FileHash)));
                 Assert.NotNull(ProjectRepository.GetByIdAsync(kept.RecordId).Result);
                 Assert.Single(SessionItemRepository.GetBySessionAsync(keptSession.ExamId).Result);
             }

@@ -21,7 +21,7 @@ namespace Simulator.Tests
             {
                 using (TestDatabase.Open())
                 {
-                    ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "hash" };
+                    ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), FileHash = "hash" };
                     ProjectRepository.InsertAsync(exam).Wait();
                     ExamViewModel viewModel = SessionStartTests.NewViewModel(exam);
 
@@ -56,24 +56,24 @@ namespace Simulator.Tests
         {
             using (TestDatabase.Open())
             {
-                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "hash" };
+                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), FileHash = "hash" };
                 ProjectRepository.InsertAsync(exam).Wait();
                 ExamViewModel viewModel = SessionStartTests.NewViewModel(exam);
                 Guid answered = Guid.NewGuid(), open = Guid.NewGuid();
                 viewModel.StartSession(exam, null, new List<Guid> { answered, open }, "Candidate", ExamSession.ExamMode.VirtualExam, new ExamSnapshot());
                 ExamAttempt attempt = viewModel.CurrentSession.FindAttempt(answered);
-                attempt.StudentName = "AC";
-                attempt.IsFinished = true;
+                attempt.Answer = "AC";
+                attempt.IsMarked = true;
                 SessionItemRepository.UpdateAsync(attempt).Wait();
                 viewModel.KeepSession(60);
 
                 viewModel.LoadSessions().Wait();
                 List<ExamAttempt> resumed = SessionItemRepository.GetBySessionAsync(viewModel.SavedSessions.Single().ExamId).Result;
 
-                ExamAttempt readAnswered = resumed.Single(x => x.ParticipantId == answered);
-                Assert.Equal(("AC", true), (readAnswered.StudentName, readAnswered.IsFinished));
-                ExamAttempt readOpen = resumed.Single(x => x.ParticipantId == open);
-                Assert.Equal(("", false), (readOpen.StudentName, readOpen.IsFinished));
+                ExamAttempt readAnswered = resumed.Single(x => x.QuestionId == answered);
+                Assert.Equal(("AC", true), (readAnswered.Answer, readAnswered.IsMarked));
+                ExamAttempt readOpen = resumed.Single(x => x.QuestionId == open);
+                Assert.Equal(("", false), (readOpen.Answer, readOpen.IsMarked));
             }
         }
     }

@@ -26,7 +26,7 @@ namespace Simulator.Tests
         {
             using (TestDatabase.Open())
             {
-                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "a.vcex", Owner = "aaaa" };
+                ServiceRecord exam = new ServiceRecord { RecordId = Guid.NewGuid(), Name = "a.vcex", FileHash = "aaaa" };
                 ProjectRepository.InsertAsync(exam).Wait();
                 ExamViewModel viewModel = NewViewModel(exam);
                 List<Guid> questions = new List<Guid> { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
@@ -35,7 +35,7 @@ namespace Simulator.Tests
                 viewModel.StartSession(exam, null, questions, "Candidate", ExamSession.ExamMode.VirtualExam, new ExamSnapshot());
 
                 Assert.Equal(exam.RecordId, viewModel.CurrentSession.SessionId);
-                Assert.Equal(questions.OrderBy(x => x), viewModel.CurrentSession.Attempts.Select(x => x.ParticipantId).OrderBy(x => x));
+                Assert.Equal(questions.OrderBy(x => x), viewModel.CurrentSession.Attempts.Select(x => x.QuestionId).OrderBy(x => x));
                 Assert.NotNull(viewModel.CurrentSession.FindAttempt(questions[1]));
                 // The time spent in the exam counts from this start, not from an earlier exam's.
                 Assert.InRange(DateTime.Now - viewModel.ExamStartedAt, TimeSpan.Zero, TimeSpan.FromMinutes(1));
@@ -53,8 +53,8 @@ namespace Simulator.Tests
         {
             using (TestDatabase.Open())
             {
-                ServiceRecord kept = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "kept" };
-                ServiceRecord gone = new ServiceRecord { RecordId = Guid.NewGuid(), Owner = "gone" };
+                ServiceRecord kept = new ServiceRecord { RecordId = Guid.NewGuid(), FileHash = "kept" };
+                ServiceRecord gone = new ServiceRecord { RecordId = Guid.NewGuid(), FileHash = "gone" };
                 DatabaseTests.AddSession(kept, ExamSession.SessionState.SavedSession);
                 DatabaseTests.AddSession(gone, ExamSession.SessionState.SavedSession);
                 DatabaseTests.AddSession(gone, ExamSession.SessionState.FinishedSession);

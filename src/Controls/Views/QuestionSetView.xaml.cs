@@ -48,11 +48,11 @@ namespace Simulator.Controls.Views
         {
             List<object> objs = new List<object>();
             // These are the stored attempts for the current exam. An attempt matches a question
-            // when its ParticipantId equals the question Id.
+            // when its QuestionId equals the question Id.
             List<DataClasses.ExamAttempt> usedFiles = Repos.SessionItemRepository.GetBySessionAsync(
                 DataClasses.ExamViewModel.Instance.CurrentSession.ExamId
             ).Result;
-            List<Guid> used = usedFiles.Select(x => x.ParticipantId).ToList();
+            List<Guid> used = usedFiles.Select(x => x.QuestionId).ToList();
             // The resumed session keeps its attempts, so answers, marks and scores are stored.
             DataClasses.ExamViewModel.Instance.CurrentSession.Attempts = usedFiles;
             // The time spent in the exam goes on from the seconds it had when saved.
@@ -72,9 +72,9 @@ namespace Simulator.Controls.Views
                             // Only questions with a stored attempt are rebuilt, so the attempt
                             // lookup below always finds one.
                             if (!used.Contains(question.Id)) continue;
-                            DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.ParticipantId == question.Id);
-                            question.UserAnswer = (attempt != null) ? attempt.StudentName : "";
-                            question.IsDirty = (attempt != null) ? attempt.IsFinished : false;
+                            DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
+                            question.UserAnswer = (attempt != null) ? attempt.Answer : "";
+                            question.IsDirty = (attempt != null) ? attempt.IsMarked : false;
                             // The stored answer is also copied into Comment, which is what
                             // finishing stores again.
                             question.Comment = question.UserAnswer;
@@ -92,9 +92,9 @@ namespace Simulator.Controls.Views
                         foreach (DataClasses.Question2 question in (objx as DataClasses.QuestionGroup).Answers)
                         {
                             if (!used.Contains(question.Id)) continue;
-                            DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.ParticipantId == question.Id);
-                            question.UserAnswer = (attempt != null) ? attempt.StudentName : "";
-                            question.IsDirty = (attempt != null) ? attempt.IsFinished : false;
+                            DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
+                            question.UserAnswer = (attempt != null) ? attempt.Answer : "";
+                            question.IsDirty = (attempt != null) ? attempt.IsMarked : false;
                             question.Comment = question.UserAnswer;
                             obj.Answers.Add(question);
                         }
@@ -111,9 +111,9 @@ namespace Simulator.Controls.Views
                     foreach (DataClasses.Question2 question in qset.Questions)
                     {
                         if (!used.Contains(question.Id)) continue;
-                        DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.ParticipantId == question.Id);
-                        question.UserAnswer = (attempt != null) ? attempt.StudentName : "";
-                        question.IsDirty = (attempt != null) ? attempt.IsFinished : false;
+                        DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
+                        question.UserAnswer = (attempt != null) ? attempt.Answer : "";
+                        question.IsDirty = (attempt != null) ? attempt.IsMarked : false;
                         question.Comment = question.UserAnswer;
                         obj.Answers.Add(question);
                     }

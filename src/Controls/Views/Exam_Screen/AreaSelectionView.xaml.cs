@@ -307,7 +307,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 var sessionItemData = ExamViewModel.Instance.CurrentSession.FindAttempt(session.Id);
                 if (sessionItemData != null)
                 {
-                    sessionItemData.StudentName = session.UserAnswer;
+                    sessionItemData.Answer = session.UserAnswer;
                     SessionItemRepository.UpdateAsync(sessionItemData);
                 }
             }

@@ -600,8 +600,8 @@ namespace Simulator.Controls.Views.Exam_Screen
                 ExamAttempt item = ExamViewModel.Instance.CurrentSession.FindAttempt(vm.Id);
                 if (item != null)
                 {
-                    // The session item keeps the answer JSON in StudentName.
-                    item.StudentName = vm.UserAnswer;
+                    // The session item keeps the answer JSON in Answer.
+                    item.Answer = vm.UserAnswer;
                     SessionItemRepository.UpdateAsync(item);
                 }
             }

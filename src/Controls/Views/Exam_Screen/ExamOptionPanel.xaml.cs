@@ -55,7 +55,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             // Without a matching attempt the toggle is not stored.
             if (sessionItem != null)
             {
-                sessionItem.IsFinished = ExamViewModel.Instance.SelectedQuestion.IsDirty;
+                sessionItem.IsMarked = ExamViewModel.Instance.SelectedQuestion.IsDirty;
 
                 SessionItemRepository.UpdateAsync(sessionItem); 
             }

@@ -190,8 +190,8 @@ namespace Simulator.Controls.Views.Exam_Screen {
             if (question != null) {
                 ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(question.Id);
                 if (sessionItem != null) {
-                    // The session record's StudentName receives the answer text.
-                    sessionItem.StudentName = question.UserAnswer;
+                    // The session record's Answer receives the answer text.
+                    sessionItem.Answer = question.UserAnswer;
                     SessionItemRepository.UpdateAsync(sessionItem);
                 }
             }

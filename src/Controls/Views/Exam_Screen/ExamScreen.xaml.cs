@@ -138,7 +138,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             var result = ExamViewModel.Instance.CurrentSession.FindAttempt(ExamViewModel.Instance.SelectedQuestion.Id);
             if (result != null)
             {
-                result.StudentName = ExamViewModel.Instance.SelectedQuestion.Comment;
+                result.Answer = ExamViewModel.Instance.SelectedQuestion.Comment;
                 // The update is started without being awaited, so this method returns before the
                 // store is written.
                 SessionItemRepository.UpdateAsync(result);

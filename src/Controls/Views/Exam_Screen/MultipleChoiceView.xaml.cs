@@ -403,7 +403,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(vm.Id);
                 if (sessionItem != null)
                 {
-                    sessionItem.StudentName = vm.Comment;
+                    sessionItem.Answer = vm.Comment;
                     SessionItemRepository.UpdateAsync(sessionItem);
                 }
             }

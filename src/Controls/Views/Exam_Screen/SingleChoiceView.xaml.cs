@@ -392,10 +392,10 @@ namespace Simulator.Controls.Views.Exam_Screen
                 ExamAttempt esi = ExamViewModel.Instance.CurrentSession.FindAttempt(iQuestion.Id);
                 if (esi != null)
                 {
-                    // The chosen option's import-order letter is stored in StudentName, as
+                    // The chosen option's import-order letter is stored in Answer, as
                     // ExamScreen.SaveUserAnswer stores it. If the session has no item for this
                     // question, nothing is saved.
-                    esi.StudentName = iQuestion.Comment;
+                    esi.Answer = iQuestion.Comment;
                     // This update is not awaited, so the UI carries on without waiting for the
                     // save.
                     SessionItemRepository.UpdateAsync(esi);

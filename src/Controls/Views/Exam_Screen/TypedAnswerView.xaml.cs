@@ -248,7 +248,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(od.Id);
                 if (sessionItem != null)
                 {
-                    sessionItem.StudentName = od.UserAnswer;
+                    sessionItem.Answer = od.UserAnswer;
                     SessionItemRepository.UpdateAsync(sessionItem);
                 }
             }

@@ -71,7 +71,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 			{
 				ServiceRecord forControl = hlpObject as ServiceRecord;
 				ExamViewModel.Instance.CurrentAction = ExamViewModel.Actions.Exam;
-				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath(forControl.Owner));
+				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath(forControl.FileHash));
 			}
 			else if ((hlpObject as ExamSession) is ExamSession)
 			{
@@ -81,7 +81,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 				// all set before ExamStart is called.
 				ExamViewModel.Instance.IsLocked = (forControl.Mode == ExamSession.ExamMode.PreparationExam);
 				ExamViewModel.Instance.CurrentAction = ExamViewModel.Actions.RestoreSession;
-				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath(forControl.Setup.Owner));
+				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath(forControl.Setup.FileHash));
 			}
 		}
 
@@ -221,14 +221,14 @@ namespace Simulator.Controls.Views.Welcome_Screen
 					if (tmpLb.SelectedItem is ServiceRecord)
 					{
 						data.CurrentAction = ExamViewModel.Actions.Exam;
-						data.Window.ExamStart(AppPaths.DataFilePath((tmpLb.SelectedItem as ServiceRecord).Owner));
+						data.Window.ExamStart(AppPaths.DataFilePath((tmpLb.SelectedItem as ServiceRecord).FileHash));
 					}
 					else if (tmpLb.SelectedItem is ExamSession)
 					{
 						data.CurrentSession = tmpLb.SelectedItem as ExamSession;
 						data.IsLocked = (data.CurrentSession.Mode == ExamSession.ExamMode.PreparationExam);
 						data.CurrentAction = ExamViewModel.Actions.RestoreSession;
-						data.Window.ExamStart(AppPaths.DataFilePath((data.CurrentSession).Setup.Owner));
+						data.Window.ExamStart(AppPaths.DataFilePath((data.CurrentSession).Setup.FileHash));
 					}
 				}
                 var tmpTb = currentControlForConnectToServer as TextBlock;
@@ -237,14 +237,14 @@ namespace Simulator.Controls.Views.Welcome_Screen
 					if (tmpTb.Tag is ServiceRecord)
 					{
 						data.CurrentAction = ExamViewModel.Actions.Exam;
-						data.Window.ExamStart(AppPaths.DataFilePath((tmpTb.Tag as ServiceRecord).Owner));
+						data.Window.ExamStart(AppPaths.DataFilePath((tmpTb.Tag as ServiceRecord).FileHash));
 					}
 					else if (tmpTb.Tag is ExamSession)
 					{
 						data.CurrentSession = tmpTb.Tag as ExamSession;
 						data.IsLocked = (data.CurrentSession.Mode == ExamSession.ExamMode.PreparationExam);
 						data.CurrentAction = ExamViewModel.Actions.RestoreSession;
-						data.Window.ExamStart(AppPaths.DataFilePath((data.CurrentSession).Setup.Owner));
+						data.Window.ExamStart(AppPaths.DataFilePath((data.CurrentSession).Setup.FileHash));
 					}
 				}
 			}
@@ -264,7 +264,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
             ChoiceDialog msg = new ChoiceDialog(
                 ExamViewModel.Instance.Window,
                 Properties.Resources.Question_RemoveSession,
-                delElement.StartedAt.ToShortDateString() + ": " + delElement.Setup.Notes,
+                delElement.StartedAt.ToShortDateString() + ": " + delElement.Setup.ExamName,
                 new string[] { Properties.Resources.Button_Yes, Properties.Resources.Button_No });
             msg.ShowDialog();
             if (msg.SelectedIndex == 0)
@@ -290,7 +290,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
             ChoiceDialog msg = new ChoiceDialog(
                 ExamViewModel.Instance.Window,
                 Properties.Resources.Question_RemoveSession,
-                delElement.StartedAt.ToShortDateString() + ": " + delElement.Setup.Notes,
+                delElement.StartedAt.ToShortDateString() + ": " + delElement.Setup.ExamName,
                 new string[] { Properties.Resources.Button_Yes, Properties.Resources.Button_No });
             msg.ShowDialog();
             if (msg.SelectedIndex == 0)
@@ -308,14 +308,14 @@ namespace Simulator.Controls.Views.Welcome_Screen
 			if (block.Tag is ServiceRecord)
 			{
 				data.CurrentAction = ExamViewModel.Actions.Exam;
-				data.Window.ExamStart(AppPaths.DataFilePath((block.Tag as ServiceRecord).Owner));
+				data.Window.ExamStart(AppPaths.DataFilePath((block.Tag as ServiceRecord).FileHash));
 			}
 			else if (block.Tag is ExamSession)
 			{
 				data.CurrentSession = block.Tag as ExamSession;
 				data.IsLocked = (data.CurrentSession.Mode == ExamSession.ExamMode.PreparationExam);
 				data.CurrentAction = ExamViewModel.Actions.RestoreSession;
-				data.Window.ExamStart(AppPaths.DataFilePath((data.CurrentSession).Setup.Owner));
+				data.Window.ExamStart(AppPaths.DataFilePath((data.CurrentSession).Setup.FileHash));
 			}
 		}
 		private void ListboxItemTextBlockLastSessions_MouseEnter(object sender, MouseEventArgs e)
@@ -340,7 +340,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 			if (AppSettings.FileSort.EXAM_NUMBER != AppSettings.GetInstance().SortPreference)
 			{
 				AppSettings.GetInstance().SortPreference = AppSettings.FileSort.EXAM_NUMBER;
-				ExamViewModel.Instance.Exams = new System.Collections.ObjectModel.ObservableCollection<ServiceRecord>(ExamViewModel.Instance.Exams.OrderBy(x => x.Group).ToList());
+				ExamViewModel.Instance.Exams = new System.Collections.ObjectModel.ObservableCollection<ServiceRecord>(ExamViewModel.Instance.Exams.OrderBy(x => x.ExamNumber).ToList());
 				object tmp = this.DataContext;
 				this.DataContext = null; //(used for reinitialization)
 				this.DataContext = tmp;
@@ -387,7 +387,7 @@ namespace Simulator.Controls.Views.Welcome_Screen
 				AppSettings.GetInstance().SortPreference = AppSettings.FileSort.EXAM_NUMBER;
 				// Replaces Exams with a new sorted collection rather than reordering the existing
 				// one in place.
-				ExamViewModel.Instance.Exams = new System.Collections.ObjectModel.ObservableCollection<ServiceRecord>(ExamViewModel.Instance.Exams.OrderBy(x => x.Group).ToList());
+				ExamViewModel.Instance.Exams = new System.Collections.ObjectModel.ObservableCollection<ServiceRecord>(ExamViewModel.Instance.Exams.OrderBy(x => x.ExamNumber).ToList());
 				AppSettings.GetInstance().Save();
 			}
 		}
@@ -443,14 +443,14 @@ namespace Simulator.Controls.Views.Welcome_Screen
 			if (item.Tag is ServiceRecord)
 			{
 				ExamViewModel.Instance.CurrentAction = ExamViewModel.Actions.Exam;
-				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath((item.Tag as ServiceRecord).Owner));
+				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath((item.Tag as ServiceRecord).FileHash));
 			}
 			else if (item.Tag is ExamSession)
 			{
 				ExamViewModel.Instance.CurrentSession = item.Tag as ExamSession;
 				ExamViewModel.Instance.IsLocked = (ExamViewModel.Instance.CurrentSession.Mode == ExamSession.ExamMode.PreparationExam);
 				ExamViewModel.Instance.CurrentAction = ExamViewModel.Actions.RestoreSession;
-				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath(ExamViewModel.Instance.CurrentSession.Setup.Owner));
+				ExamViewModel.Instance.Window.ExamStart(AppPaths.DataFilePath(ExamViewModel.Instance.CurrentSession.Setup.FileHash));
 			}
         }
 

@@ -433,15 +433,15 @@ namespace Simulator.DataClass.File_Formats.Version10
             }
 
             ActiveBook.UpdatedAt = DateTime.Now;
-            ActiveBook.Sequence = context.Markers.Count;
-            ActiveBook.Version = context.Groups.Count;
-            ActiveBook.Group = context.Header.Heading;
-            ActiveBook.Notes = context.Header.Title;
+            ActiveBook.ExamCount = context.Markers.Count;
+            ActiveBook.QuestionCount = context.Groups.Count;
+            ActiveBook.ExamNumber = context.Header.Heading;
+            ActiveBook.ExamName = context.Header.Title;
 
             // The stored record is looked up by Owner. It is added when none exists and updated
             // otherwise.
             Simulator.DataClasses.ServiceRecord dbo = ProjectRepository.GetByHashAsync(
-                ActiveBook.Owner).Result;
+                ActiveBook.FileHash).Result;
 
             if (dbo == null)
                 ProjectRepository.InsertAsync(ActiveBook).Wait();

@@ -114,8 +114,8 @@ namespace Simulator.DataClass.File_Formats.Version11
                     evaluation.SecondaryApiKey.PrivateKey = StringHelpers.DecryptAes("57Vp6TTyYWGVmmB8QTDgPH==");
                 }
 
-                ActiveBook.Sequence = document.Exams.Count;
-                ActiveBook.Version = entryCoundValue;
+                ActiveBook.ExamCount = document.Exams.Count;
+                ActiveBook.QuestionCount = entryCoundValue;
 
                 // level1 is the total number of steps used for percentages: two per entry plus one
                 // per image. For example, 10 entries and 4 images give 24. Each entry reports once
@@ -321,11 +321,11 @@ namespace Simulator.DataClass.File_Formats.Version11
             RemoveUnusedSectionsAsync(evaluation).Wait();
 
             ActiveBook.UpdatedAt = DateTime.Now;
-            ActiveBook.Group = document.TestInfo.Description;
-            ActiveBook.Notes = document.TestInfo.Title;
+            ActiveBook.ExamNumber = document.TestInfo.Description;
+            ActiveBook.ExamName = document.TestInfo.Title;
 
             // Inserts the project record for this owner the first time and updates it afterwards.
-            Simulator.DataClasses.ServiceRecord iDResult = Simulator.Repos.ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
+            Simulator.DataClasses.ServiceRecord iDResult = Simulator.Repos.ProjectRepository.GetByHashAsync(ActiveBook.FileHash).Result;
 
             if (iDResult == null)
                 Simulator.Repos.ProjectRepository.InsertAsync(ActiveBook).Wait();

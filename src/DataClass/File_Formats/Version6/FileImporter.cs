@@ -55,8 +55,8 @@ namespace Simulator.DataClass.File_Formats.Version6
                 document.TestInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonParams));
                 document.Exams = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CaseStudyRecord>>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonLst));
                 document.Sections = Newtonsoft.Json.JsonConvert.DeserializeObject<List<QuestionSection>>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonLst2));
-                ActiveBook.Sequence = document.Exams.Count;
-                ActiveBook.Version = _totalTest;
+                ActiveBook.ExamCount = document.Exams.Count;
+                ActiveBook.QuestionCount = _totalTest;
                 // Progress steps total two per question plus one per picture; the second pass over
                 // questions adds its own ticks. Example: 10 questions and 4 pictures give 24
                 // steps.
@@ -221,11 +221,11 @@ namespace Simulator.DataClass.File_Formats.Version6
             }
             #endregion
             ActiveBook.UpdatedAt = DateTime.Now;
-            ActiveBook.Group = document.TestInfo.Number;
-            ActiveBook.Notes = document.TestInfo.Name;
+            ActiveBook.ExamNumber = document.TestInfo.Number;
+            ActiveBook.ExamName = document.TestInfo.Name;
             // The project record is added when the owner has no stored record and updated
             // otherwise; the calls block this worker thread until the store finishes.
-            ServiceRecord prjPrev = Repos.ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
+            ServiceRecord prjPrev = Repos.ProjectRepository.GetByHashAsync(ActiveBook.FileHash).Result;
             if (prjPrev == null)
                 Repos.ProjectRepository.InsertAsync(ActiveBook).Wait();
             else

@@ -87,8 +87,8 @@ namespace Simulator.DataClass.File_Formats.Version7
                     Newtonsoft.Json.JsonConvert.
                         DeserializeObject<List<SectionFile>>(
                             ValueConverter.Base64ToUtf8(sectionsData));
-                ActiveBook.Sequence = document.Exams.Count;
-                ActiveBook.Version = questionCount;
+                ActiveBook.ExamCount = document.Exams.Count;
+                ActiveBook.QuestionCount = questionCount;
                 KeyPair keyPair = null;
                 // A key pair is looked up only when the licence refresh succeeds and the file key
                 // differs from the built-in value. Every other path falls through to the built-in
@@ -417,12 +417,12 @@ namespace Simulator.DataClass.File_Formats.Version7
             }
 
             ActiveBook.UpdatedAt = DateTime.Now;
-            ActiveBook.Group = document.TestInfo.Number;
-            ActiveBook.Notes = document.TestInfo.Name;
+            ActiveBook.ExamNumber = document.TestInfo.Number;
+            ActiveBook.ExamName = document.TestInfo.Name;
             // The record is upserted by owner: it is added when none exists and updated otherwise.
             // The calls block on the worker thread.
             var existingRecord =
-                ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
+                ProjectRepository.GetByHashAsync(ActiveBook.FileHash).Result;
             if (existingRecord == null)
                 ProjectRepository.InsertAsync(ActiveBook).Wait();
             else

@@ -87,8 +87,8 @@ namespace Simulator.DataClass.File_Formats.Version8
                 document.Sections = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SectionDto>>(ValueConverter.Base64ToUtf8(fileRelationsString));
 
 
-                ActiveBook.Sequence = document.Exams.Count;
-                ActiveBook.Version = DbStartPos;
+                ActiveBook.ExamCount = document.Exams.Count;
+                ActiveBook.QuestionCount = DbStartPos;
                 
                 Simulator.DataClasses.KeyPair GlobalSettingsDataBase = null;
 
@@ -363,14 +363,14 @@ namespace Simulator.DataClass.File_Formats.Version8
             ActiveBook.UpdatedAt = DateTime.Now;
 
 
-            ActiveBook.Group = document.TestInfo.Number;
+            ActiveBook.ExamNumber = document.TestInfo.Number;
 
-            ActiveBook.Notes = document.TestInfo.Name;
+            ActiveBook.ExamName = document.TestInfo.Name;
 
 
             // Insert-or-update of the session record, keyed by owner. Both calls block the worker
             // thread.
-            ServiceRecord ti = ProjectRepository.GetByHashAsync(ActiveBook.Owner).Result;
+            ServiceRecord ti = ProjectRepository.GetByHashAsync(ActiveBook.FileHash).Result;
             if (ti == null)
             {
                 ProjectRepository.InsertAsync(ActiveBook).Wait();

@@ -20,16 +20,16 @@ namespace Simulator.DataClasses {
         private SessionState state = SessionState.NewSession;
         #endregion
 
-        public double Weight { get; set; }
-        public Guid ExamId { get; set; }
-        public Guid SessionId { get; set; }
-        public int Priority { get; set; }
-        public double Percentage { get; set; }
+        public double Time { get; set; }
+        public Guid Id { get; set; }
+        public Guid FileId { get; set; }
+        public int Score { get; set; }
+        public double ElapsedSeconds { get; set; }
         public string Code { get; set; }
 
-        #region StudentName
+        #region Candidate
         private string title;
-        public string Title {
+        public string Candidate {
             get {
                 // An empty or whitespace-only title falls back to a fixed default, so the getter
                 // never returns null or blank.
@@ -45,17 +45,17 @@ namespace Simulator.DataClasses {
 
 
         public DateTime StartedAt { get; set; }
-        public string Owner { get; set; }
+        public string Params { get; set; }
         public List<int> ItemNumbers { get; set; }
         public List<Guid> ItemIds { get; set; }
-        public int Progress { get; set; }
+        public int Result { get; set; }
 
         /// <summary>
-        /// Progress of exactly zero counts as not started; any other value, including a negative
+        /// Result of exactly zero counts as not started; any other value, including a negative
         /// one, counts as started.
         /// </summary>
         public bool IsNotStarted =>
-            Progress == 0;
+            Result == 0;
 
         public bool IsStarted =>
             !IsNotStarted;

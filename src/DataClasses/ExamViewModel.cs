@@ -216,18 +216,18 @@ namespace Simulator.DataClasses
         {
             FinishedSessions = new ObservableCollection<ExamSession>(await SessionRepository.GetByTypeAsync(ExamSession.SessionState.FinishedSession, 30));
             SavedSessions = new ObservableCollection<ExamSession>(await SessionRepository.GetByTypeAsync(ExamSession.SessionState.SavedSession, 30));
-            // Sessions whose SessionId matches no loaded exam record are dropped. Going backward
+            // Sessions whose FileId matches no loaded exam record are dropped. Going backward
             // keeps RemoveAt from shifting entries that have not yet been visited. Exams must
             // already be filled, or every session is removed.
             for (int i = FinishedSessions.Count - 1; i >= 0; i--)
             {
-                FinishedSessions[i].Setup = Exams.FirstOrDefault(x => x.RecordId == FinishedSessions[i].SessionId);
+                FinishedSessions[i].Setup = Exams.FirstOrDefault(x => x.RecordId == FinishedSessions[i].FileId);
                 if (FinishedSessions[i].Setup == null)
                     FinishedSessions.RemoveAt(i);
             }
             for (int i = SavedSessions.Count - 1; i >= 0; i--)
             {
-                SavedSessions[i].Setup = Exams.FirstOrDefault(x => x.RecordId == SavedSessions[i].SessionId);
+                SavedSessions[i].Setup = Exams.FirstOrDefault(x => x.RecordId == SavedSessions[i].FileId);
                 if (SavedSessions[i].Setup == null)
                     SavedSessions.RemoveAt(i);
             }
@@ -244,12 +244,12 @@ namespace Simulator.DataClasses
             var examId = Guid.NewGuid();
             if (SessionRepository.InsertAsync(new ExamSession()
             {
-                ExamId = examId,
+                Id = examId,
                 StartedAt = DateTime.Now,
-                SessionId = (project).RecordId,
+                FileId = (project).RecordId,
                 Mode = mode,
-                Title = title,
-                Owner = snapshot.ToJson(),
+                Candidate = title,
+                Params = snapshot.ToJson(),
                 Setup = record,
                 State = ExamSession.SessionState.NewSession
             }).Result)
@@ -274,7 +274,7 @@ namespace Simulator.DataClasses
                 // Setup is set again after the reload because the stored session is matched to its
                 // record only in LoadSessions.
                 CurrentSession.Setup = record;
-                CurrentSession.Attempts = SessionItemRepository.GetBySessionAsync(CurrentSession.ExamId).Result;
+                CurrentSession.Attempts = SessionItemRepository.GetBySessionAsync(CurrentSession.Id).Result;
                 ExamStartedAt = DateTime.Now;
             }
         }
@@ -358,9 +358,9 @@ namespace Simulator.DataClasses
         internal void SaveSession()
         {
             this.CurrentSession.State = ExamSession.SessionState.FinishedSession;
-            this.CurrentSession.Priority = this.Statistics.Limit;
-            this.CurrentSession.Percentage = this.Statistics.Duration.TotalSeconds;
-            this.CurrentSession.Progress = this.Statistics.IsOverLimit ? 0 : 1;
+            this.CurrentSession.Score = this.Statistics.Limit;
+            this.CurrentSession.ElapsedSeconds = this.Statistics.Duration.TotalSeconds;
+            this.CurrentSession.Result = this.Statistics.IsOverLimit ? 0 : 1;
             SessionRepository.UpdateAsync(this.CurrentSession).Wait();
         }
         /// <summary>
@@ -370,7 +370,7 @@ namespace Simulator.DataClasses
         internal void KeepSession(double elapsedSeconds)
         {
             this.CurrentSession.State = ExamSession.SessionState.SavedSession;
-            this.CurrentSession.Percentage = elapsedSeconds;
+            this.CurrentSession.ElapsedSeconds = elapsedSeconds;
             SessionRepository.UpdateAsync(this.CurrentSession).Wait();
         }
         /// <summary>

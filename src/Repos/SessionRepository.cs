@@ -15,21 +15,21 @@ namespace Simulator.Repos {
 	public class SessionRepository {
 		/// <summary>
 		/// Reads columns by position, so the order must match the SELECT lists below. Property
-		/// names differ from column names: ExamId comes from `id`, SessionId from `file_id`,
-		/// Priority from `score`, and so on.
+		/// names follow the columns: Id comes from `id`, FileId from `file_id`,
+		/// Score from `score`, and so on.
 		/// </summary>
 		private static ExamSession ReadSession(DataRow row) {
 			return new ExamSession {
-				ExamId = DataRowExtensions.GetGuid (row, 0),
+				Id = DataRowExtensions.GetGuid (row, 0),
 				StartedAt = UnixTime.UnixToDateTime (DataRowExtensions.GetLong (row, 1)),
-				SessionId = DataRowExtensions.GetGuid (row, 2),
-				Priority = DataRowExtensions.GetInt (row, 3),
-				Percentage = DataRowExtensions.GetDouble (row, 4),
-				Weight = DataRowExtensions.GetDouble (row, 5),
+				FileId = DataRowExtensions.GetGuid (row, 2),
+				Score = DataRowExtensions.GetInt (row, 3),
+				ElapsedSeconds = DataRowExtensions.GetDouble (row, 4),
+				Time = DataRowExtensions.GetDouble (row, 5),
 				State = (ExamSession.SessionState)DataRowExtensions.GetInt (row, 6),
-				Title = DataRowExtensions.GetString (row, 7),
-				Owner = DataRowExtensions.GetString (row, 8),
-				Progress = DataRowExtensions.GetInt (row, 9),
+				Candidate = DataRowExtensions.GetString (row, 7),
+				Params = DataRowExtensions.GetString (row, 8),
+				Result = DataRowExtensions.GetInt (row, 9),
 				Mode = (ExamSession.ExamMode)DataRowExtensions.GetInt (row, 10)
 			};
 		}
@@ -102,39 +102,39 @@ namespace Simulator.Repos {
 				string query = "INSERT INTO `sessions` (`id`, `date_time`, `file_id`, `file_hash`, `score`, `delta_time`, `time`, `type`, `candidate`, `params`, `result`, `mode`) VALUES (@id, @date_time, @file_id, @file_hash, @score, @delta_time, @time, @type, @candidate, @params, @result, @mode)";
 
 				return await SqliteDatabase.Instance.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
-					{ "@id", session.ExamId.ToString () },
+					{ "@id", session.Id.ToString () },
 					{ "@date_time", UnixTime.DateTimeToUnix (session.StartedAt).ToString() },
-					{ "@file_id", session.SessionId.ToString () },
+					{ "@file_id", session.FileId.ToString () },
 					{ "@file_hash", session.Setup?.FileHash ?? "" },
-					{ "@score", session.Priority.ToString () },
-					{ "@delta_time", session.Percentage.ToString (CultureInfo.InvariantCulture) },
-					{ "@time", session.Weight.ToString (CultureInfo.InvariantCulture) },
+					{ "@score", session.Score.ToString () },
+					{ "@delta_time", session.ElapsedSeconds.ToString (CultureInfo.InvariantCulture) },
+					{ "@time", session.Time.ToString (CultureInfo.InvariantCulture) },
 					{ "@type", ((int) session.State).ToString () },
-					{ "@candidate", session.Title },
-					{ "@params", session.Owner },
-					{ "@result", session.Progress.ToString () },
+					{ "@candidate", session.Candidate },
+					{ "@params", session.Params },
+					{ "@result", session.Result.ToString () },
 					{ "@mode", ((int) session.Mode).ToString () }
 				});
 			});
 		}
 		public static Task<bool> UpdateAsync (ExamSession session) {
 			return Task.Run (async () => {
-				// The row is matched on `id`, which holds ExamId. Every other column is
+				// The row is matched on `id`, which holds Id. Every other column is
 				// overwritten.
 				string query = "UPDATE `sessions` SET `date_time`=@date_time, `file_id`=@file_id, `file_hash`=@file_hash, `score`=@score, `delta_time`=@delta_time, `time`=@time, `type`=@type, `candidate`=@candidate, `params`=@params, `result`=@result, `mode`=@mode WHERE `id`=@id";
 
 				return await SqliteDatabase.Instance.ExecuteWithParametersAsync (query, new System.Collections.Specialized.NameValueCollection {
-					{ "@id", session.ExamId.ToString () },
+					{ "@id", session.Id.ToString () },
 					{ "@date_time", UnixTime.DateTimeToUnix (session.StartedAt).ToString() },
-					{ "@file_id", session.SessionId.ToString () },
+					{ "@file_id", session.FileId.ToString () },
 					{ "@file_hash", session.Setup?.FileHash ?? "" },
-					{ "@score", session.Priority.ToString () },
-					{ "@delta_time", session.Percentage.ToString (CultureInfo.InvariantCulture) },
-					{ "@time", session.Weight.ToString (CultureInfo.InvariantCulture) },
+					{ "@score", session.Score.ToString () },
+					{ "@delta_time", session.ElapsedSeconds.ToString (CultureInfo.InvariantCulture) },
+					{ "@time", session.Time.ToString (CultureInfo.InvariantCulture) },
 					{ "@type", ((int) session.State).ToString () },
-					{ "@candidate", session.Title },
-					{ "@params", session.Owner },
-					{ "@result", session.Progress.ToString () },
+					{ "@candidate", session.Candidate },
+					{ "@params", session.Params },
+					{ "@result", session.Result.ToString () },
 					{ "@mode", ((int) session.Mode).ToString () }
 				});
 			});

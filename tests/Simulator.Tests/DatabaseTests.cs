@@ -40,10 +40,10 @@ namespace Simulator.Tests
 
         internal static ExamSession AddSession(ServiceRecord exam, ExamSession.SessionState state, params Guid[] questions)
         {
-            ExamSession session = new ExamSession { ExamId = Guid.NewGuid(), SessionId = exam.RecordId, Setup = exam, State = state, StartedAt = DateTime.Now, Title = "Candidate", Owner = "{}" };
+            ExamSession session = new ExamSession { Id = Guid.NewGuid(), FileId = exam.RecordId, Setup = exam, State = state, StartedAt = DateTime.Now, Candidate = "Candidate", Params = "{}" };
             Assert.True(SessionRepository.InsertAsync(session).Result);
             foreach (Guid question in questions)
-                Assert.True(SessionItemRepository.InsertAsync(new ExamAttempt { Id = Guid.NewGuid(), SessionId = session.ExamId, QuestionId = question }).Result);
+                Assert.True(SessionItemRepository.InsertAsync(new ExamAttempt { Id = Guid.NewGuid(), SessionId = session.Id, QuestionId = question }).Result);
             return session;
         }
 
@@ -57,18 +57,18 @@ namespace Simulator.Tests
                 ExamSession finished = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid(), Guid.NewGuid());
                 ExamSession other = AddSession(exam, ExamSession.SessionState.FinishedSession, Guid.NewGuid());
 
-                Assert.Equal(saved.ExamId, SessionRepository.GetByTypeAsync(ExamSession.SessionState.SavedSession).Result.Single().ExamId);
+                Assert.Equal(saved.Id, SessionRepository.GetByTypeAsync(ExamSession.SessionState.SavedSession).Result.Single().Id);
                 Assert.Equal(2, SessionRepository.GetByTypeAsync(ExamSession.SessionState.FinishedSession).Result.Count);
 
-                Assert.True(SessionRepository.DeleteByIdAsync(finished.ExamId).Result);
-                Assert.Null(SessionRepository.GetByIdAsync(finished.ExamId).Result);
-                Assert.Empty(SessionItemRepository.GetBySessionAsync(finished.ExamId).Result);
-                Assert.Single(SessionItemRepository.GetBySessionAsync(other.ExamId).Result);
+                Assert.True(SessionRepository.DeleteByIdAsync(finished.Id).Result);
+                Assert.Null(SessionRepository.GetByIdAsync(finished.Id).Result);
+                Assert.Empty(SessionItemRepository.GetBySessionAsync(finished.Id).Result);
+                Assert.Single(SessionItemRepository.GetBySessionAsync(other.Id).Result);
 
                 Assert.True(SessionRepository.DeleteByTypeAsync(ExamSession.SessionState.SavedSession).Result);
                 Assert.Empty(SessionRepository.GetByTypeAsync(ExamSession.SessionState.SavedSession).Result);
-                Assert.Empty(SessionItemRepository.GetBySessionAsync(saved.ExamId).Result);
-                Assert.NotNull(SessionRepository.GetByIdAsync(other.ExamId).Result);
+                Assert.Empty(SessionItemRepository.GetBySessionAsync(saved.Id).Result);
+                Assert.NotNull(SessionRepository.GetByIdAsync(other.Id).Result);
             }
         }
 
@@ -89,12 +89,12 @@ namespace Simulator.Tests
                 Assert.True(ExamDataRemover.DeleteExam(exam));
 
                 Assert.Null(ProjectRepository.GetByIdAsync(exam.RecordId).Result);
-                Assert.Null(SessionRepository.GetByIdAsync(session.ExamId).Result);
-                Assert.Empty(SessionItemRepository.GetBySessionAsync(session.ExamId).Result);
+                Assert.Null(SessionRepository.GetByIdAsync(session.Id).Result);
+                Assert.Empty(SessionItemRepository.GetBySessionAsync(session.Id).Result);
                 Assert.False(File.Exists(AppPaths.DataFilePath(exam.FileHash)));
                 Assert.False(File.Exists(AppPaths.ConfFilePath(exam.FileHash)));
                 Assert.NotNull(ProjectRepository.GetByIdAsync(kept.RecordId).Result);
-                Assert.Single(SessionItemRepository.GetBySessionAsync(keptSession.ExamId).Result);
+                Assert.Single(SessionItemRepository.GetBySessionAsync(keptSession.Id).Result);
             }
         }
 

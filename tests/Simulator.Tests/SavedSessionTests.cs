@@ -27,22 +27,22 @@ namespace Simulator.Tests
 
                     viewModel.StartSession(exam, null, new List<Guid> { Guid.NewGuid() }, "Candidate", ExamSession.ExamMode.PreparationExam, new ExamSnapshot());
                     viewModel.KeepSession(754.25);
-                    Guid saved = viewModel.CurrentSession.ExamId;
+                    Guid saved = viewModel.CurrentSession.Id;
 
                     viewModel.StartSession(exam, null, new List<Guid> { Guid.NewGuid() }, "Candidate", ExamSession.ExamMode.VirtualExam, new ExamSnapshot());
                     viewModel.CurrentSession.State = ExamSession.SessionState.FinishedSession;
-                    viewModel.CurrentSession.Priority = 730;
-                    viewModel.CurrentSession.Percentage = 12.5;
-                    viewModel.CurrentSession.Progress = 1;
+                    viewModel.CurrentSession.Score = 730;
+                    viewModel.CurrentSession.ElapsedSeconds = 12.5;
+                    viewModel.CurrentSession.Result = 1;
                     SessionRepository.UpdateAsync(viewModel.CurrentSession).Wait();
 
                     viewModel.LoadSessions().Wait();
                     ExamSession savedRead = viewModel.SavedSessions.Single();
-                    Assert.Equal(saved, savedRead.ExamId);
-                    Assert.Equal(754.25, savedRead.Percentage);
+                    Assert.Equal(saved, savedRead.Id);
+                    Assert.Equal(754.25, savedRead.ElapsedSeconds);
                     Assert.Equal(ExamSession.ExamMode.PreparationExam, savedRead.Mode);
                     ExamSession finishedRead = viewModel.FinishedSessions.Single();
-                    Assert.Equal((730, 12.5, 1), (finishedRead.Priority, finishedRead.Percentage, finishedRead.Progress));
+                    Assert.Equal((730, 12.5, 1), (finishedRead.Score, finishedRead.ElapsedSeconds, finishedRead.Result));
                 }
             }
             finally
@@ -68,7 +68,7 @@ namespace Simulator.Tests
                 viewModel.KeepSession(60);
 
                 viewModel.LoadSessions().Wait();
-                List<ExamAttempt> resumed = SessionItemRepository.GetBySessionAsync(viewModel.SavedSessions.Single().ExamId).Result;
+                List<ExamAttempt> resumed = SessionItemRepository.GetBySessionAsync(viewModel.SavedSessions.Single().Id).Result;
 
                 ExamAttempt readAnswered = resumed.Single(x => x.QuestionId == answered);
                 Assert.Equal(("AC", true), (readAnswered.Answer, readAnswered.IsMarked));

@@ -34,7 +34,7 @@ namespace Simulator.Tests
 
                 viewModel.StartSession(exam, null, questions, "Candidate", ExamSession.ExamMode.VirtualExam, new ExamSnapshot());
 
-                Assert.Equal(exam.RecordId, viewModel.CurrentSession.SessionId);
+                Assert.Equal(exam.RecordId, viewModel.CurrentSession.FileId);
                 Assert.Equal(questions.OrderBy(x => x), viewModel.CurrentSession.Attempts.Select(x => x.QuestionId).OrderBy(x => x));
                 Assert.NotNull(viewModel.CurrentSession.FindAttempt(questions[1]));
                 // The time spent in the exam counts from this start, not from an earlier exam's.
@@ -43,7 +43,7 @@ namespace Simulator.Tests
                 viewModel.CurrentSession.State = ExamSession.SessionState.FinishedSession;
                 SessionRepository.UpdateAsync(viewModel.CurrentSession).Wait();
                 viewModel.LoadSessions().Wait();
-                Assert.Equal(viewModel.CurrentSession.ExamId, viewModel.FinishedSessions.Single().ExamId);
+                Assert.Equal(viewModel.CurrentSession.Id, viewModel.FinishedSessions.Single().Id);
                 Assert.Same(exam, viewModel.FinishedSessions.Single().Setup);
             }
         }
@@ -62,7 +62,7 @@ namespace Simulator.Tests
                 ExamViewModel viewModel = NewViewModel(kept);
                 viewModel.LoadSessions().Wait();
 
-                Assert.Equal(kept.RecordId, viewModel.SavedSessions.Single().SessionId);
+                Assert.Equal(kept.RecordId, viewModel.SavedSessions.Single().FileId);
                 Assert.Empty(viewModel.FinishedSessions);
             }
         }

@@ -33,7 +33,7 @@ namespace Simulator.Controls.Views
             
             snapshot =
                 JsonConvert.DeserializeObject<DataClasses.ExamSnapshot>(
-                    d.CurrentSession.Owner
+                    d.CurrentSession.Params
                 );
             
             snapshot.apply(
@@ -50,13 +50,13 @@ namespace Simulator.Controls.Views
             // These are the stored attempts for the current exam. An attempt matches a question
             // when its QuestionId equals the question Id.
             List<DataClasses.ExamAttempt> usedFiles = Repos.SessionItemRepository.GetBySessionAsync(
-                DataClasses.ExamViewModel.Instance.CurrentSession.ExamId
+                DataClasses.ExamViewModel.Instance.CurrentSession.Id
             ).Result;
             List<Guid> used = usedFiles.Select(x => x.QuestionId).ToList();
             // The resumed session keeps its attempts, so answers, marks and scores are stored.
             DataClasses.ExamViewModel.Instance.CurrentSession.Attempts = usedFiles;
             // The time spent in the exam goes on from the seconds it had when saved.
-            DataClasses.ExamViewModel.Instance.ExamStartedAt = DateTime.Now - TimeSpan.FromSeconds(DataClasses.ExamViewModel.Instance.CurrentSession.Percentage);
+            DataClasses.ExamViewModel.Instance.ExamStartedAt = DateTime.Now - TimeSpan.FromSeconds(DataClasses.ExamViewModel.Instance.CurrentSession.ElapsedSeconds);
             foreach (DataClasses.Assessment qset in DataClasses.ExamViewModel.Instance.SelectedCourse.Questions)
             {
                 foreach (object objx in qset.Items)
@@ -164,10 +164,10 @@ namespace Simulator.Controls.Views
             {
                 // Preparer exam question set timer
                 int time = DataClasses.ExamViewModel.Instance.Config.DurationMinutes;
-                // Remaining time is the duration minus the seconds stored in Percentage. For
+                // Remaining time is the duration minus the seconds stored in ElapsedSeconds. For
                 // example, 60 minutes with 900 stored leaves 45 minutes. A stored value above the
                 // duration gives a negative span.
-                TimeSpan timeElapsed = TimeSpan.FromMinutes(time) - TimeSpan.FromSeconds(DataClasses.ExamViewModel.Instance.CurrentSession.Percentage);
+                TimeSpan timeElapsed = TimeSpan.FromMinutes(time) - TimeSpan.FromSeconds(DataClasses.ExamViewModel.Instance.CurrentSession.ElapsedSeconds);
                 DataClasses.ExamViewModel.Instance.Progress.Remaining = timeElapsed;
                 DataClasses.ExamViewModel.Instance.Progress.Start();
             }

@@ -270,9 +270,9 @@ namespace Simulator.Controls.Views.Welcome_Screen
             if (msg.SelectedIndex == 0)
             {
                 // A session's items are deleted before the session row itself, one call after the
-                // other, both keyed by ExamId.
-                SessionItemRepository.DeleteBySessionAsync(delElement.ExamId).Wait();
-                SessionRepository.DeleteByIdAsync(delElement.ExamId).Wait();
+                // other, both keyed by Id.
+                SessionItemRepository.DeleteBySessionAsync(delElement.Id).Wait();
+                SessionRepository.DeleteByIdAsync(delElement.Id).Wait();
                 ExamViewModel.Instance.Window.OpenOptionsInWelcomeScreen();
             }
 		}
@@ -295,8 +295,8 @@ namespace Simulator.Controls.Views.Welcome_Screen
             msg.ShowDialog();
             if (msg.SelectedIndex == 0)
             {
-                SessionItemRepository.DeleteBySessionAsync(delElement.ExamId).Wait();
-                SessionRepository.DeleteByIdAsync(delElement.ExamId).Wait();
+                SessionItemRepository.DeleteBySessionAsync(delElement.Id).Wait();
+                SessionRepository.DeleteByIdAsync(delElement.Id).Wait();
                 ExamViewModel.Instance.Window.OpenOptionsInWelcomeScreen();
             }
         }

@@ -1,13 +1,13 @@
 namespace Simulator.DataClasses
 {
     /// <summary>
-    /// Plain score row; Rank is stored, not computed here.
+    /// The summary of an exam file that a bulk import reads: its number, name and counts.
     /// </summary>
     public class ScoreEntry
     {
-        public string Label { get; set; }
-        public string Name { get; set; }
-        public int Score { get; set; }
-        public int Rank { get; set; }
+        public string ExamNumber { get; set; }
+        public string ExamName { get; set; }
+        public int QuestionCount { get; set; }
+        public int ExamCount { get; set; }
     }
 }

@@ -96,7 +96,7 @@ namespace Simulator.Windows {
                         // was not recognised.
                         entry = ImportFileAsync(filePath).Result;
                         if (entry != null) {
-                            ProjectRepository.InsertAsync(new ServiceRecord() { RecordId = Guid.NewGuid(), FileHash = hash, Name = DocumentLoader.MakeUniqueFileName(System.IO.Path.GetFileName(filePath)), SourcePath = filePath, QuestionCount = entry.Score, ExamCount = entry.Rank, Score = 0, ExamNumber = entry.Label, ExamName = entry.Name }).Wait();
+                            ProjectRepository.InsertAsync(new ServiceRecord() { RecordId = Guid.NewGuid(), FileHash = hash, Name = DocumentLoader.MakeUniqueFileName(System.IO.Path.GetFileName(filePath)), SourcePath = filePath, QuestionCount = entry.QuestionCount, ExamCount = entry.ExamCount, Score = 0, ExamNumber = entry.ExamNumber, ExamName = entry.ExamName }).Wait();
                         }
                         else FileSystemHelper.DeleteFileSafely(AppPaths.DataFilePath(hash));
                     }

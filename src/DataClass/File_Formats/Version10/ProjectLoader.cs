@@ -488,12 +488,12 @@ namespace Simulator.DataClass.File_Formats.Version10
                     ValueConverter.Base64ToUtf8(enc_users));
 
                 Context = new Simulator.DataClasses.ScoreEntry();
-                Context.Label = doc_context.Heading;
-                Context.Name = doc_context.Title;
+                Context.ExamNumber = doc_context.Heading;
+                Context.ExamName = doc_context.Title;
                 // Score holds the entry count taken from the header, and Rank holds the number of
                 // assessments.
-                Context.Score = size;
-                Context.Rank = users.Count();
+                Context.QuestionCount = size;
+                Context.ExamCount = users.Count();
             }
 
             // Delete original

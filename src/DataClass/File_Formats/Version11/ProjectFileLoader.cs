@@ -435,10 +435,10 @@ namespace Simulator.DataClass.File_Formats.Version11
 
                 prin = new ScoreEntry()
                 {
-                    Label = res.Description,
-                    Name = res.Title,
-                    Score = entryCoundValue,
-                    Rank = examResultsTempList.Count()
+                    ExamNumber = res.Description,
+                    ExamName = res.Title,
+                    QuestionCount = entryCoundValue,
+                    ExamCount = examResultsTempList.Count()
                 };
             }
 

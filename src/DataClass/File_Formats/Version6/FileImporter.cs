@@ -258,10 +258,10 @@ namespace Simulator.DataClass.File_Formats.Version6
                 ExamInfo info = Newtonsoft.Json.JsonConvert.DeserializeObject<ExamInfo>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonParams));
                 List<CaseStudyRecord> caseStudies = Newtonsoft.Json.JsonConvert.DeserializeObject<List<CaseStudyRecord>>(ServiceClasses.ValueConverter.Base64ToUtf8(_jsonLst));
                 rt = new ScoreEntry();
-                rt.Label = info.Number;
-                rt.Name = info.Name;
-                rt.Score = _totalTest;
-                rt.Rank = caseStudies.Count();
+                rt.ExamNumber = info.Number;
+                rt.ExamName = info.Name;
+                rt.QuestionCount = _totalTest;
+                rt.ExamCount = caseStudies.Count();
             }
             return rt;
         }

@@ -469,10 +469,10 @@ namespace Simulator.DataClass.File_Formats.Version7
                     Newtonsoft.Json.JsonConvert.
                         DeserializeObject<List<CaseStudyFile>>(caseStudiesJson);
                 summary = new ScoreEntry();
-                summary.Label = testInfo.Number;
-                summary.Name = testInfo.Name;
-                summary.Score = questionCount;
-                summary.Rank = caseStudies.Count();
+                summary.ExamNumber = testInfo.Number;
+                summary.ExamName = testInfo.Name;
+                summary.QuestionCount = questionCount;
+                summary.ExamCount = caseStudies.Count();
             }
 
             // The delete runs after the using block closes, because the stream holds both a lock

@@ -421,12 +421,12 @@ namespace Simulator.DataClass.File_Formats.Version8
 				Int32 miCheckSum00 = ValueConverter.StringToInt(miCheckSum);
 				Int32 miCheckSumReal00 = ValueConverter.StringToInt(miCheckSumReal);
                 ll_hf = new Simulator.DataClasses.ScoreEntry();
-                ll_hf.Label = f00.Number;
-                ll_hf.Name = f00.Name;
+                ll_hf.ExamNumber = f00.Number;
+                ll_hf.ExamName = f00.Name;
                 // Score takes the fourth header field, the same field DoWork uses as the image
                 // count. Rank is the number of exams.
-                ll_hf.Score = miCheckSum00;
-                ll_hf.Rank = g00.Count();
+                ll_hf.QuestionCount = miCheckSum00;
+                ll_hf.ExamCount = g00.Count();
             }
 
             //--- Deleting file

@@ -27,10 +27,10 @@ namespace Simulator.DataClasses
         public bool IsBusy { get; set; } = false;
 
         private Exam selectedCourse = null;
-        private CountdownTimer2 statistics = null;
+        private ExamStatistics statistics = null;
         private Question2 selectedQuestion = null;
         public Exam SelectedCourse { get => selectedCourse; set => SetProperty(ref selectedCourse, value, nameof(SelectedCourse)); }
-        public CountdownTimer2 Statistics { get => statistics; set => SetProperty(ref statistics, value, nameof(Statistics)); }
+        public ExamStatistics Statistics { get => statistics; set => SetProperty(ref statistics, value, nameof(Statistics)); }
         public Question2 SelectedQuestion { get => selectedQuestion; set => SetProperty(ref selectedQuestion, value, nameof(SelectedQuestion)); }
         public ServiceRecord SelectedExam { get; set; }
 
@@ -288,9 +288,9 @@ namespace Simulator.DataClasses
         }
         public void ComputeStatistics()
         {
-            CountdownTimer2 stats = new CountdownTimer2();
-            stats.Index = CountQuestions();
-            stats.Current = this.SelectedCourse.Counter;
+            ExamStatistics stats = new ExamStatistics();
+            stats.QuestionCount = CountQuestions();
+            stats.PassingScore = this.SelectedCourse.Counter;
             List<double> scores = new List<double>();
             foreach (QuestionGroup item in ActiveGroups)
                 foreach (var question in item.Answers)
@@ -301,18 +301,18 @@ namespace Simulator.DataClasses
                     var score = Math.Round(question.CalculateScore(), 0);
                     scores.Add(score);
                     if (score == 1000)
-                        stats.Total++;
+                        stats.CorrectCount++;
                     else
                     {
-                        // A blank or whitespace-only answer counts under Offset and any other
-                        // answer under Step. A null UserAnswer throws here.
+                        // A blank or whitespace-only answer counts as incomplete and any other
+                        // answer as incorrect. A null UserAnswer throws here.
                         if (string.IsNullOrEmpty(question.UserAnswer.Trim()))
-                            stats.Offset++;
+                            stats.IncompleteCount++;
                         else
-                            stats.Step++;
+                            stats.IncorrectCount++;
                     }
                     if (question.IsDirty)
-                        stats.Warnings++;
+                        stats.MarkedCount++;
                     // Each scored question writes its comment, flag and score back to the matching
                     // attempt and waits for each update in turn. Questions without an attempt in
                     // the current session are scored but not stored.
@@ -328,13 +328,13 @@ namespace Simulator.DataClasses
             // Average of the rounded per-question scores, truncated toward zero; scores of 1000,
             // 500 and 0 give 500. Average throws InvalidOperationException when there are no
             // questions, so ActiveGroups must hold at least one question.
-            stats.Limit = (int)scores.Average();
+            stats.AverageScore = (int)scores.Average();
             stats.Duration = DateTime.Now - this.ExamStartedAt;
             // Success percentage from questions at full score (1000): 7 of 20 gives 7 * 100.0 / 20
-            // = 35. The 100.0 keeps the division in floating point. With no active questions Index
+            // = 35. The 100.0 keeps the division in floating point. With no active questions QuestionCount
             // is 0, so the division yields NaN or infinity and the cast to int gives an undefined
             // value.
-            stats.Errors = (int)Math.Round(stats.Total * 100.0 / stats.Index, 2);
+            stats.PercentCorrect = (int)Math.Round(stats.CorrectCount * 100.0 / stats.QuestionCount, 2);
             this.Statistics = stats;
         }
         internal int CountQuestions()
@@ -358,9 +358,9 @@ namespace Simulator.DataClasses
         internal void SaveSession()
         {
             this.CurrentSession.State = ExamSession.SessionState.FinishedSession;
-            this.CurrentSession.Score = this.Statistics.Limit;
+            this.CurrentSession.Score = this.Statistics.AverageScore;
             this.CurrentSession.ElapsedSeconds = this.Statistics.Duration.TotalSeconds;
-            this.CurrentSession.Result = this.Statistics.IsOverLimit ? 0 : 1;
+            this.CurrentSession.Result = this.Statistics.IsFailed ? 0 : 1;
             SessionRepository.UpdateAsync(this.CurrentSession).Wait();
         }
         /// <summary>

@@ -375,11 +375,11 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         /// </summary>
         private void btnRetakeMistakes_Click(object sender, System.EventArgs e)
         {
-            int incompleteQuestionsCount = ExamViewModel.Instance.Statistics.Offset;
-            int incorrectQuestionsCount = ExamViewModel.Instance.Statistics.Step;
-            int markedQuestionsCount = ExamViewModel.Instance.Statistics.Warnings;
+            int incompleteQuestionsCount = ExamViewModel.Instance.Statistics.IncompleteCount;
+            int incorrectQuestionsCount = ExamViewModel.Instance.Statistics.IncorrectCount;
+            int markedQuestionsCount = ExamViewModel.Instance.Statistics.MarkedCount;
             var options = new string[] { Properties.Resources.Text_IncompleteQuestions + " (" + incompleteQuestionsCount + ")", Properties.Resources.Text_IncorrectQuestions + " (" + incorrectQuestionsCount + ")",
-                Properties.Resources.Text_MarkedQuestions + " (" + markedQuestionsCount + ")", Properties.Resources.Text_AllQuestions + " (" + ExamViewModel.Instance.Statistics.Index + ")" };
+                Properties.Resources.Text_MarkedQuestions + " (" + markedQuestionsCount + ")", Properties.Resources.Text_AllQuestions + " (" + ExamViewModel.Instance.Statistics.QuestionCount + ")" };
 
             ChoiceDialog optionsQuestion = new ChoiceDialog(ExamViewModel.Instance.Window, Properties.Resources.Question_RetakeExam, Properties.Resources.Question_RetakeExamMore, options);
 

@@ -77,7 +77,7 @@ namespace Simulator
             // extraction fails. A null Result covers every other failed path.
             if (e.Cancelled)
             {
-                MessageBox.Show(Properties.Resources.TextFailedToLoadFile + ExamViewModel.Instance.Title, Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(Properties.Resources.TextFailedToLoadFile + ExamViewModel.Instance.FilePath, Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
                 MainWindow.CancelLoading();
             }
             else if (e.Result != null)
@@ -100,7 +100,7 @@ namespace Simulator
             }
             else if (ProgressCode.UnknownError == (ProgressCode)e.ProgressPercentage)
             {
-                MessageBox.Show(Properties.Resources.TextFailedToLoadFile + ExamViewModel.Instance.Title, Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(Properties.Resources.TextFailedToLoadFile + ExamViewModel.Instance.FilePath, Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else if (ProgressCode.Finish == (ProgressCode)e.ProgressPercentage)
             {
@@ -174,7 +174,7 @@ namespace Simulator
                     return;
                 }
 
-                ExamViewModel.Instance.Title = filePath;
+                ExamViewModel.Instance.FilePath = filePath;
 
                 ServiceRecord record = null;
 
@@ -233,8 +233,8 @@ namespace Simulator
                     else record = existingRecord;
                 }
 
-                ExamViewModel.Instance.Subtitle = record.FileHash;
-                ExamViewModel.Instance.StatusText = filePath;
+                ExamViewModel.Instance.FileHash = record.FileHash;
+                ExamViewModel.Instance.StoredFilePath = filePath;
 
                 worker.ReportProgress((int)ProgressCode.Start);
 

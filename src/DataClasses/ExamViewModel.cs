@@ -37,19 +37,19 @@ namespace Simulator.DataClasses
         private bool isLocked = false;
         public bool IsLocked { get => isLocked; set => SetProperty(ref isLocked, value, nameof(IsLocked)); }
 
-        public string Title { get; set; }
-        public string Subtitle { get; set; }
-        public string StatusText { get; set; }
+        public string FilePath { get; set; }
+        public string FileHash { get; set; }
+        public string StoredFilePath { get; set; }
 
         private int attempts = 0;
         public int Attempts { get => attempts; set => SetProperty(ref attempts, value, nameof(Attempts)); }
 
-        private bool isLoading = false;
-        public bool IsLoading { get => isLoading; set => SetProperty(ref isLoading, value, nameof(IsLoading)); }
-        public string Notes = "";
+        private bool isUpdateReady = false;
+        public bool IsUpdateReady { get => isUpdateReady; set => SetProperty(ref isUpdateReady, value, nameof(IsUpdateReady)); }
+        public string UpdateFilePath = "";
         public bool UseSavedSessions { get; set; }
         public ObservableCollection<string> Warnings { get; set; }
-        public string Summary = "";
+        public string UpdateVersion = "";
         private bool isLicensed = false;
         public bool IsLicensed { get => isLicensed; set => SetProperty(ref isLicensed, value, nameof(IsLicensed)); }
         public ObservableCollection<object> ActiveGroups { get; set; }

@@ -22,9 +22,9 @@ namespace Simulator.ServiceClasses {
                             FileSystemHelper.EnsureDirectory(AppPaths.ExamBaseFolder);
 
                             if (File.Exists(downloadedFileName)) {
-                                ExamViewModel.Instance.IsLoading = true;
-                                ExamViewModel.Instance.Notes = downloadedFileName;
-                                ExamViewModel.Instance.Summary = latestVersion.ToString();
+                                ExamViewModel.Instance.IsUpdateReady = true;
+                                ExamViewModel.Instance.UpdateFilePath = downloadedFileName;
+                                ExamViewModel.Instance.UpdateVersion = latestVersion.ToString();
                             } else {
                                 string localFileDownload = Path.Combine(AppPaths.ExamBaseFolder, Properties.Resources.AppCodeName.Replace(":", "-") + "-update.zip");
                                 // Get the object used to communicate with the server.
@@ -39,9 +39,9 @@ namespace Simulator.ServiceClasses {
                                     }
                                     FileSystemHelper.DeleteFileSafely(localFileDownload);
 
-                                    ExamViewModel.Instance.IsLoading = true;
-                                    ExamViewModel.Instance.Notes = downloadedFileName;
-                                    ExamViewModel.Instance.Summary = latestVersion.ToString();
+                                    ExamViewModel.Instance.IsUpdateReady = true;
+                                    ExamViewModel.Instance.UpdateFilePath = downloadedFileName;
+                                    ExamViewModel.Instance.UpdateVersion = latestVersion.ToString();
                                 };
                                 client.DownloadFileAsync(new Uri(result.downloadUrl), localFileDownload);
                             }

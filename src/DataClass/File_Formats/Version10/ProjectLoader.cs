@@ -523,7 +523,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             // A cancel and an error both show the same message and return to the start page.
             if (e.Cancelled || e.Error != null)
             {
-                MessageBox.Show(N.TextFailedToLoadFile + Simulator.DataClasses.ExamViewModel.Instance.Title, N.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(N.TextFailedToLoadFile + Simulator.DataClasses.ExamViewModel.Instance.FilePath, N.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
                 ImportPanel.CancelLoading();
                 return;
             }
@@ -532,7 +532,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             // even if the same instance is assigned again.
             Simulator.DataClasses.ExamViewModel.Instance.SelectedCourse = null;
             Simulator.DataClasses.ExamViewModel.Instance.SelectedCourse = e.Result as Simulator.DataClasses.Exam;
-            Simulator.DataClasses.ExamViewModel.Instance.Config = new Simulator.DataClasses.ExamFile(Path.GetFileName(Simulator.DataClasses.ExamViewModel.Instance.Subtitle));
+            Simulator.DataClasses.ExamViewModel.Instance.Config = new Simulator.DataClasses.ExamFile(Path.GetFileName(Simulator.DataClasses.ExamViewModel.Instance.FileHash));
 
             ImportPanel.ShowLoadedExam();
         }

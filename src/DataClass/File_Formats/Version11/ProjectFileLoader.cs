@@ -469,7 +469,7 @@ namespace Simulator.DataClass.File_Formats.Version11
         {
             if (e.Cancelled || e.Error != null)
             {
-                MessageBox.Show(Simulator.Properties.Resources.TextFailedToLoadFile + ExamViewModel.Instance.Title,
+                MessageBox.Show(Simulator.Properties.Resources.TextFailedToLoadFile + ExamViewModel.Instance.FilePath,
                                 Simulator.Properties.Resources.AppName,
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Hand);
@@ -482,7 +482,7 @@ namespace Simulator.DataClass.File_Formats.Version11
                 ExamViewModel.Instance.SelectedCourse = null;
                 ExamViewModel.Instance.SelectedCourse = e.Result as Exam;
                 ExamViewModel.Instance.SelectedExam = ActiveBook;
-                ExamViewModel.Instance.Config = new ExamFile(Path.GetFileName(ExamViewModel.Instance.Subtitle));
+                ExamViewModel.Instance.Config = new ExamFile(Path.GetFileName(ExamViewModel.Instance.FileHash));
                 ImportPanel.ShowLoadedExam();
             }
         }

@@ -292,7 +292,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             if (e.Cancelled || e.Error != null)
             {
                 MessageBox.Show(Properties.Resources.TextFailedToLoadFile +
-                    DataClasses.ExamViewModel.Instance.Title,
+                    DataClasses.ExamViewModel.Instance.FilePath,
                     Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Hand);
                 ImportPanel.CancelLoading();
             }
@@ -302,7 +302,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                 // change, even when the same instance comes back.
                 DataClasses.ExamViewModel.Instance.SelectedCourse = null;
                 DataClasses.ExamViewModel.Instance.SelectedCourse = e.Result as Exam;
-                DataClasses.ExamViewModel.Instance.Config = new ExamFile(System.IO.Path.GetFileName(DataClasses.ExamViewModel.Instance.Subtitle));
+                DataClasses.ExamViewModel.Instance.Config = new ExamFile(System.IO.Path.GetFileName(DataClasses.ExamViewModel.Instance.FileHash));
                 ImportPanel.ShowLoadedExam();
             }
         }

@@ -506,7 +506,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             {
                 System.Windows.MessageBox.Show(
                     Resources.TextFailedToLoadFile +
-                    ExamViewModel.Instance.Title,
+                    ExamViewModel.Instance.FilePath,
                     Resources.AppName, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                 ImportPanel.CancelLoading();
                 return;
@@ -519,7 +519,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             ExamViewModel.Instance.Config =
                 new Simulator.DataClasses.ExamFile(
                     Path.GetFileName(
-                        ExamViewModel.Instance.Subtitle));
+                        ExamViewModel.Instance.FileHash));
             ImportPanel.ShowLoadedExam();
         }
     }

@@ -454,7 +454,7 @@ namespace Simulator.DataClass.File_Formats.Version8
             // here with the same message.
             if (e.Cancelled || e.Error != null)
             {
-                MessageBox.Show(Resources.TextFailedToLoadFile + ExamViewModel.Instance.Title, Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(Resources.TextFailedToLoadFile + ExamViewModel.Instance.FilePath, Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
                 ImportPanel.CancelLoading();
             }
             else
@@ -463,7 +463,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                 ExamViewModel.Instance.SelectedCourse = null;
                 ExamViewModel.Instance.SelectedCourse = e.Result as Exam;
 
-                ExamViewModel.Instance.Config = new ExamFile(System.IO.Path.GetFileName(ExamViewModel.Instance.Subtitle));
+                ExamViewModel.Instance.Config = new ExamFile(System.IO.Path.GetFileName(ExamViewModel.Instance.FileHash));
                 ImportPanel.ShowLoadedExam();
             }
         }

@@ -19,20 +19,20 @@ namespace Simulator.Windows
 
         }
         
-        private void questionExportType_Click(object sender, RoutedEventArgs e)
+        private void LayoutButton_Click(object sender, RoutedEventArgs e)
         {
-            Button but = (Button)sender;
-            String path = but.Tag.ToString();
-            if (path.Equals("Horizontal"))
+            Button button = (Button)sender;
+            String layout = button.Tag.ToString();
+            if (layout.Equals("Horizontal"))
                 AppSettings.Instance.Layout = AppSettings.LayoutDirection.Horizontal;
-            else if (path.Equals("Vertical"))
+            else if (layout.Equals("Vertical"))
                 AppSettings.Instance.Layout = AppSettings.LayoutDirection.Vertical;
         }
 
-        private void Apptype_Click(object sender, RoutedEventArgs e)
+        private void ThemeButton_Click(object sender, RoutedEventArgs e)
         {
-            string optCtType = ((sender as Button).Tag as string);
-            switch (optCtType)
+            string theme = ((sender as Button).Tag as string);
+            switch (theme)
             {
                 case "LIGHT":
                     AppSettings.GetInstance().Theme = AppSettings.ThemeMode.Light;
@@ -44,22 +44,22 @@ namespace Simulator.Windows
             }
         }
 
-        private void cbxDemo_Click(object sender, RoutedEventArgs e)
+        private void TipsCheckBox_Click(object sender, RoutedEventArgs e)
         {
             
         }
 
-        private void closePopup_Click(object sender, RoutedEventArgs e)
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
         }
 
-        private void HandleMainWindowMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void TitleBar_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             this.DragMove();
         }
 
-        private void btnResetOptionsFont_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void ResetZoom_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             AppSettings.GetInstance().Scale = 100;
         }

@@ -229,9 +229,9 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // answer.
                 SaveUserAnswer();
 
-                var detailsWindow = new DetailsWindow2 { Owner = Application.Current.MainWindow };
-                detailsWindow.ViewModel.LoadGroup(group);
-                detailsWindow.ShowDialog();
+                var caseStudyWindow = new CaseStudyWindow { Owner = Application.Current.MainWindow };
+                caseStudyWindow.ViewModel.LoadGroup(group);
+                caseStudyWindow.ShowDialog();
             }
         }
 

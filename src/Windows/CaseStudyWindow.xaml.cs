@@ -10,11 +10,11 @@ namespace Simulator.Windows
     /// <summary>
     /// The case-study window: the case's text and pages, and its exhibits.
     /// </summary>
-    public partial class DetailsWindow2 : Window
+    public partial class CaseStudyWindow : Window
     {
         public CaseStudyViewModel ViewModel { get; } = new CaseStudyViewModel();
 
-        public DetailsWindow2()
+        public CaseStudyWindow()
         {
             InitializeComponent();
             DataContext = ViewModel;

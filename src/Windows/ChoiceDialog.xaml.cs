@@ -44,7 +44,7 @@ namespace Simulator.Windows
         /// Call this after construction, because the buttons only exist then. An index outside the
         /// list is ignored.
         /// </summary>
-        public void setDisableButtonIndex(int buttonIndex)
+        public void DisableButton(int buttonIndex)
         {
             if (0 <= buttonIndex && buttonIndex < ViewModel.Buttons.Count)
             {

@@ -92,7 +92,7 @@ public partial class FeedbackWindow : Window
         string description = string.IsNullOrEmpty(EmailTextBox.Text.Trim()) ? 
             MessageTextBox.Text : "Email: " + EmailTextBox.Text + "\r\n"+ MessageTextBox.Text;
         
-        DataClasses.ProductActivation feedback =
+        DataClasses.FeedbackMessage feedback =
             new()
             {
                 Activation = DataClasses.ActivationManager.GetInstance().GetActivationId(),
@@ -105,7 +105,7 @@ public partial class FeedbackWindow : Window
 
         // The window closes only when this call returns true; otherwise it stays open with the
         // text kept so sending can be retried.
-        if(ServiceClasses.ServerStatusChecker.CheckServerStatus(feedback))
+        if(ServiceClasses.FeedbackSender.SendFeedback(feedback))
         {
             MessageBox.Show(Properties.Resources.MsgThankFeedback, Properties.Resources.AppName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
             Close();

@@ -386,17 +386,17 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             // An option with a count of zero is disabled so it cannot be chosen.
             if (incompleteQuestionsCount == 0)
             {
-                optionsQuestion.setDisableButtonIndex(0);
+                optionsQuestion.DisableButton(0);
             }
 
             if (incorrectQuestionsCount == 0)
             {
-                optionsQuestion.setDisableButtonIndex(1);
+                optionsQuestion.DisableButton(1);
             }
 
             if (markedQuestionsCount == 0)
             {
-                optionsQuestion.setDisableButtonIndex(2);
+                optionsQuestion.DisableButton(2);
             }
 
             // ShowDialog returns a nullable bool, and its Value is read directly.

@@ -6,7 +6,7 @@ namespace Simulator.DataClasses
 	/// Every field defaults to an empty string, so a missing JSON key yields "" rather than null
 	/// after deserialization.
 	/// </summary>
-	public class ProductActivation
+	public class FeedbackMessage
 	{
 		[JsonProperty(PropertyName = "title")] public string Title { get; set; } = "";
 		[JsonProperty(PropertyName = "description")] public string Description { get; set; } = "";

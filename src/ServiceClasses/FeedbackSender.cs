@@ -6,11 +6,11 @@ using Simulator.Properties;
 
 namespace Simulator.ServiceClasses
 {
-    public class ServerStatusChecker
+    public class FeedbackSender
     {
-        public static bool CheckServerStatus(ProductActivation activation)
+        public static bool SendFeedback(FeedbackMessage feedback)
         {
-            var body = JsonConvert.SerializeObject(activation);
+            var body = JsonConvert.SerializeObject(feedback);
             try
             {
                 var result = HttpPoster.PostRequest(StringHelpers.DecryptAes(@"hxG5Pak6M/ap11Jrq+7jBFKy2dxYoW2/sRbjzHK7TAC3p2p18O4Fb9pQa6bebxxw9ZZB7LO8Xz7quJ4WgUSdvQ=="), body);

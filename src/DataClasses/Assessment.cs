@@ -11,7 +11,7 @@ namespace Simulator.DataClasses
         [JsonProperty(PropertyName = "testId")] public Guid TestId { get; set; }
         [JsonProperty(PropertyName = "caseStudy")] public string CaseStudy { get; set; }
         [JsonProperty(PropertyName = "items")] public ObservableCollection<object> Items { get; set; }
-        [JsonProperty(PropertyName = "questions")] public ObservableCollection<Question2> Questions { get; set; }
+        [JsonProperty(PropertyName = "questions")] public ObservableCollection<Question> Questions { get; set; }
 
         /// <summary>
         /// Recomputed on every read, so it reflects the current Questions or Items without
@@ -22,7 +22,7 @@ namespace Simulator.DataClasses
         {
             Name = CaseStudy = "";
             Items = new ObservableCollection<object>();
-            Questions = new ObservableCollection<Question2>();
+            Questions = new ObservableCollection<Question>();
             // Questions is freshly created here, so this Clear has no effect.
             Questions.Clear();
         }

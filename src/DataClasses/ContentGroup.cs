@@ -44,7 +44,7 @@ namespace Simulator.DataClasses
 				Id = this.Id,
 				Title = this.Title,
 				Weight = this.Weight,
-				Answers = new ObservableCollection<Question2>()
+				Answers = new ObservableCollection<Question>()
 			};
 
 		}

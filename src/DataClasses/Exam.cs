@@ -104,7 +104,7 @@ namespace Simulator.DataClasses
 		/// <summary>
 		/// Searches every answer in every question; returns null when the id is not found.
 		/// </summary>
-		public Question2 FindAnswer(Guid answer_id)
+		public Question FindAnswer(Guid answer_id)
 		{
 			foreach (var eq in Questions)
 			{

@@ -28,10 +28,10 @@ namespace Simulator.DataClasses
 
         private Exam selectedCourse = null;
         private ExamStatistics statistics = null;
-        private Question2 selectedQuestion = null;
+        private Question selectedQuestion = null;
         public Exam SelectedCourse { get => selectedCourse; set => SetProperty(ref selectedCourse, value, nameof(SelectedCourse)); }
         public ExamStatistics Statistics { get => statistics; set => SetProperty(ref statistics, value, nameof(Statistics)); }
-        public Question2 SelectedQuestion { get => selectedQuestion; set => SetProperty(ref selectedQuestion, value, nameof(SelectedQuestion)); }
+        public Question SelectedQuestion { get => selectedQuestion; set => SetProperty(ref selectedQuestion, value, nameof(SelectedQuestion)); }
         public ServiceRecord SelectedExam { get; set; }
 
         private bool isLocked = false;
@@ -116,7 +116,7 @@ namespace Simulator.DataClasses
         /// Searches SavedGroups or ActiveGroups depending on UseSavedSessions, so navigation and
         /// lookup follow the same list. Matching uses reference equality on the question.
         /// </summary>
-        internal object FindGroupContaining(Question2 question)
+        internal object FindGroupContaining(Question question)
         {
             if (UseSavedSessions)
             {
@@ -137,7 +137,7 @@ namespace Simulator.DataClasses
         /// following group. Returns null at the last question, when SelectedQuestion is in no
         /// group, or when the following group is empty; empty groups are not skipped.
         /// </summary>
-        public Question2 GetNextQuestion()
+        public Question GetNextQuestion()
         {
             var part = FindGroupContaining(SelectedQuestion) as QuestionGroup;
             if (part != null)
@@ -175,7 +175,7 @@ namespace Simulator.DataClasses
         /// preceding group. Returns null at the first question or when the preceding group is
         /// empty.
         /// </summary>
-        public Question2 GetPreviousQuestion()
+        public Question GetPreviousQuestion()
         {
             QuestionGroup part = FindGroupContaining(SelectedQuestion) as QuestionGroup;
             if (part != null)

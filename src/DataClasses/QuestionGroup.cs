@@ -14,14 +14,14 @@ namespace Simulator.DataClasses
 
 		public string Title { get; set; }
 
-		public System.Collections.ObjectModel.ObservableCollection<Question2> Answers { get; set; } = new System.Collections.ObjectModel.ObservableCollection<Question2>();
+		public System.Collections.ObjectModel.ObservableCollection<Question> Answers { get; set; } = new System.Collections.ObjectModel.ObservableCollection<Question>();
 
 		public QuestionGroup()
 		{
 			Title = "";
 			Weight = 20;
 			IsShown = true;
-			Answers = new System.Collections.ObjectModel.ObservableCollection<Question2>();
+			Answers = new System.Collections.ObjectModel.ObservableCollection<Question>();
 		}
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace Simulator.DataClasses
 				Title = Title,
 				Weight = Weight,
 				IsShown = IsShown,
-				Answers = new ObservableCollection<Question2>(),
+				Answers = new ObservableCollection<Question>(),
 			};
 		}
 		public void Reset()
@@ -62,7 +62,7 @@ namespace Simulator.DataClasses
 		public void ShuffleAnswers()
 		{
 			// Shuffles the Answers collection in place.
-			ListExtensions.Shuffle<Question2>(this.Answers);
+			ListExtensions.Shuffle<Question>(this.Answers);
 		}
 	}
 

@@ -20,12 +20,12 @@ namespace Simulator.Controls.Views
         }
         
         /// <summary>
-        /// Returns at once unless the DataContext is a Question2. Otherwise it clears the list's
+        /// Returns at once unless the DataContext is a Question. Otherwise it clears the list's
         /// items source.
         /// </summary>
         public async Task LoadCommentsAsync()
         {
-            DataClasses.Question2 question = this.DataContext as DataClasses.Question2;
+            DataClasses.Question question = this.DataContext as DataClasses.Question;
             if (question == null) return;
 
             commentList.ItemsSource = null;

@@ -67,7 +67,7 @@ namespace Simulator.Controls.Views
                     if (objx is DataClasses.ContentGroup)
                     {
                         DataClasses.ContentGroup obj = new DataClasses.ContentGroup(objx as DataClasses.ContentGroup);
-                        foreach (DataClasses.Question2 question in (objx as DataClasses.QuestionGroup).Answers)
+                        foreach (DataClasses.Question question in (objx as DataClasses.QuestionGroup).Answers)
                         {
                             // Only questions with a stored attempt are rebuilt, so the attempt
                             // lookup below always finds one.
@@ -89,7 +89,7 @@ namespace Simulator.Controls.Views
                         DataClasses.QuestionGroup obj = new DataClasses.QuestionGroup{
                             Title =(objx as DataClasses.QuestionGroup).Title
                         };
-                        foreach (DataClasses.Question2 question in (objx as DataClasses.QuestionGroup).Answers)
+                        foreach (DataClasses.Question question in (objx as DataClasses.QuestionGroup).Answers)
                         {
                             if (!used.Contains(question.Id)) continue;
                             DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
@@ -108,7 +108,7 @@ namespace Simulator.Controls.Views
                     DataClasses.QuestionGroup obj = new DataClasses.QuestionGroup{
                         Title ="Question Set"
                     };
-                    foreach (DataClasses.Question2 question in qset.Questions)
+                    foreach (DataClasses.Question question in qset.Questions)
                     {
                         if (!used.Contains(question.Id)) continue;
                         DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
@@ -141,7 +141,7 @@ namespace Simulator.Controls.Views
             {
                 foreach (DataClasses.QuestionGroup group in DataClasses.ExamViewModel.Instance.ActiveGroups)
                 {
-                    foreach (DataClasses.Question2 item in group.Answers)
+                    foreach (DataClasses.Question item in group.Answers)
                     {
                         // Questions with fewer than two options have nothing to reorder.
                         if (1 < item.Answers.Count) item.ShuffleAnswers();
@@ -154,7 +154,7 @@ namespace Simulator.Controls.Views
             int number = 1;
             foreach (DataClasses.QuestionGroup group in DataClasses.ExamViewModel.Instance.ActiveGroups)
             {
-                foreach (DataClasses.Question2 question in group.Answers)
+                foreach (DataClasses.Question question in group.Answers)
                 {
                     question.Tag = (number++).ToString();
                 }

@@ -28,7 +28,7 @@ namespace Simulator.Controls.Views
         {
             // Without a QuestionManager as DataContext nothing is requested and the list is left
             // unchanged.
-            Question2 questionManager = this.DataContext as Question2;
+            Question questionManager = this.DataContext as Question;
             if (questionManager == null)
                 return;
 

@@ -56,7 +56,7 @@ namespace Simulator.Controls.Views.All_Questions_Screen
 
         private void QuestionList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            Question2 s = QuestionList.SelectedItem as Question2;
+            Question s = QuestionList.SelectedItem as Question;
             if (s != null)
             {
                 ExamViewModel.Instance.Window.ShowQuestion(s);
@@ -69,7 +69,7 @@ namespace Simulator.Controls.Views.All_Questions_Screen
             // no item is selected.
             if (e.Key == Key.Enter)
             {
-                Question2 question = QuestionList.SelectedItem as Question2;
+                Question question = QuestionList.SelectedItem as Question;
                 if (question != null)
                 {
                     ExamViewModel.Instance.Window.ShowQuestion(question);

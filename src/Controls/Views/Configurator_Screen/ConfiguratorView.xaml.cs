@@ -187,7 +187,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                             if (item is ContentGroup)
                             {
                                 ContentGroup contentGroup = new ContentGroup(item as ContentGroup);
-                                foreach (Question2 question in (item as QuestionGroup).Answers)
+                                foreach (Question question in (item as QuestionGroup).Answers)
                                 {
                                     // In whole-range mode questions are filtered by selected
                                     // section. In range mode sections are ignored and only the
@@ -217,7 +217,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                                 QuestionGroup newGroup = new QuestionGroup();
                                 newGroup.Title = (item as QuestionGroup).Title;
                                 questionGroup = newGroup;
-                                foreach (Question2 question in (item as QuestionGroup).Answers)
+                                foreach (Question question in (item as QuestionGroup).Answers)
                                 {
                                     if (wholeRange)
                                     {
@@ -248,7 +248,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                         {
                             Title = "Question Set"
                         };
-                        foreach (Question2 question in assessment.Questions)
+                        foreach (Question question in assessment.Questions)
                         {
                             if (wholeRange)
                             {
@@ -283,7 +283,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                         if (item is ContentGroup)
                         {
                             ContentGroup groupCopy = (item as ContentGroup).Copy();
-                            foreach (Question2 question in (item as ContentGroup).Answers)
+                            foreach (Question question in (item as ContentGroup).Answers)
                             {
                                 if (wholeRange)
                                 {
@@ -307,7 +307,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                         else if (item is QuestionGroup)
                         {
                             QuestionGroup groupCopy = (item as QuestionGroup).Copy();
-                            foreach (Question2 question in (item as QuestionGroup).Answers)
+                            foreach (Question question in (item as QuestionGroup).Answers)
                             {
                                 if (wholeRange)
                                 {
@@ -339,7 +339,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                 };
                 foreach (Assessment assessment in viewModel.SelectedCourse.Questions)
                 {
-                    foreach (Question2 question in assessment.Questions)
+                    foreach (Question question in assessment.Questions)
                     {
                         if (wholeRange)
                         {
@@ -373,7 +373,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
             {
                 foreach (QuestionGroup group in viewModel.ActiveGroups)
                 {
-                    foreach (Question2 question in group.Answers)
+                    foreach (Question question in group.Answers)
                     {
                         // Questions with a single answer are left unshuffled.
                         if (1 < question.Answers.Count) question.ShuffleAnswers();
@@ -418,7 +418,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
             int tagNumber = 1;
             foreach (QuestionGroup group in viewModel.ActiveGroups)
             {
-                foreach (Question2 question in group.Answers)
+                foreach (Question question in group.Answers)
                 {
                     // The questions are the course's own instances, added without copying, so
                     // answers and feedback from an earlier session are cleared here.

@@ -42,7 +42,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 // ToList takes a snapshot, because removing from Answers while enumerating its own
                 // Where query would throw.
                 var questionsToRemove = (group as QuestionGroup).Answers.Where(x => x.Score >= 1000 || string.IsNullOrEmpty(x.UserAnswer)).ToList();
-                foreach (Question2 questionToRemove in questionsToRemove) (group as QuestionGroup).Answers.Remove(questionToRemove);
+                foreach (Question questionToRemove in questionsToRemove) (group as QuestionGroup).Answers.Remove(questionToRemove);
             }
 
             // Runs after the removals, so it sees the reduced groups. The removed questions are
@@ -77,7 +77,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             foreach (object group in ExamViewModel.Instance.ActiveGroups)
             {
                 var questionsToRemove = (group as QuestionGroup).Answers.Where(x => !string.IsNullOrEmpty(x.UserAnswer.Trim())).ToList();
-                foreach (Question2 questionToRemove in questionsToRemove) (group as QuestionGroup).Answers.Remove(questionToRemove);
+                foreach (Question questionToRemove in questionsToRemove) (group as QuestionGroup).Answers.Remove(questionToRemove);
             }
 
             ExamViewModel.Instance.PruneActiveGroups();
@@ -103,7 +103,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             foreach (object group in ExamViewModel.Instance.ActiveGroups)
             {
                 var questionsToRemove = (group as QuestionGroup).Answers.Where(x => !x.IsDirty).ToList();
-                foreach (Question2 questionToRemove in questionsToRemove) (group as QuestionGroup).Answers.Remove(questionToRemove);
+                foreach (Question questionToRemove in questionsToRemove) (group as QuestionGroup).Answers.Remove(questionToRemove);
             }
 
             ExamViewModel.Instance.PruneActiveGroups();
@@ -162,7 +162,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             {
                 foreach (QuestionGroup grp in ExamViewModel.Instance.ActiveGroups)
                 {
-                    foreach (Question2 mod in grp.Answers)
+                    foreach (Question mod in grp.Answers)
                     {
                         // Questions with zero or one answer are skipped, since there is nothing to
                         // reorder.
@@ -187,7 +187,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
             int i = 1;
             foreach (QuestionGroup grp in ExamViewModel.Instance.ActiveGroups)
             {
-                foreach (Question2 obj in grp.Answers)
+                foreach (Question obj in grp.Answers)
                 {
                     obj.UserAnswer = "";
                     obj.Tag = (i++).ToString();
@@ -216,7 +216,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 {
                     ContentGroup grp = new ContentGroup(obj as ContentGroup);
 
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         if (1000 != Math.Round(quesMod.CalculateScore(), 0) && !string.IsNullOrEmpty(quesMod.UserAnswer)) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
@@ -224,7 +224,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 {
                     QuestionGroup grp = new QuestionGroup();
                     grp.Title = (obj as QuestionGroup).Title;
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         if (1000 != Math.Round(quesMod.CalculateScore(), 0) && !string.IsNullOrEmpty(quesMod.UserAnswer)) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
@@ -259,7 +259,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 if (obj is ContentGroup)
                 {
                     ContentGroup grp = new ContentGroup(obj as ContentGroup);
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         if (quesMod.IsEmptyAnswer()) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
@@ -267,7 +267,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 {
                     QuestionGroup grp = new QuestionGroup();
                     grp.Title = (obj as QuestionGroup).Title;
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         if (quesMod.IsEmptyAnswer()) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
@@ -300,7 +300,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 if (obj is ContentGroup)
                 {
                     ContentGroup grp = new ContentGroup(obj as ContentGroup);
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         if (quesMod.IsDirty) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
@@ -308,7 +308,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 {
                     QuestionGroup grp = new QuestionGroup();
                     grp.Title = (obj as QuestionGroup).Title;
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         if (quesMod.IsDirty) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
@@ -341,7 +341,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 if (obj is ContentGroup)
                 {
                     ContentGroup grp = new ContentGroup(obj as ContentGroup);
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
@@ -349,7 +349,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 {
                     QuestionGroup grp = new QuestionGroup();
                     grp.Title = (obj as QuestionGroup).Title;
-                    foreach (Question2 quesMod in (obj as QuestionGroup).Answers)
+                    foreach (Question quesMod in (obj as QuestionGroup).Answers)
                         grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }

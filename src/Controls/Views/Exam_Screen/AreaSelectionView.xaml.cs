@@ -37,7 +37,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             // drawn.
             AnswerCanvas.Children.Clear();
 
-            var dataContext = DataContext as Question2;
+            var dataContext = DataContext as Question;
             if (dataContext == null)
                 return;
 
@@ -189,7 +189,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void Rubberbandcanvas_ConteiningRubberbandChanged(object sender, EventArgs e)
         {
-            var dataContext = DataContext as Question2;
+            var dataContext = DataContext as Question;
             if(dataContext != null)
             {
                 readNewUserAnswer();
@@ -208,7 +208,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (forceShow == null ? ResultPanel.Visibility == Visibility.Collapsed : (bool)forceShow)
             {
 
-                var dataContext = DataContext as Question2;
+                var dataContext = DataContext as Question;
                 if (dataContext == null)
                     return;
 
@@ -250,7 +250,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         internal void readNewUserAnswer()
         {
-            var dataContext = DataContext as Question2;
+            var dataContext = DataContext as Question;
             if (dataContext != null)
             {
                 List<Rect> userAnswers = new List<Rect>();
@@ -284,7 +284,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         internal void ClearSelections()
         {
-            var dataContext = DataContext as Question2;
+            var dataContext = DataContext as Question;
             if (dataContext != null)
             {
                 foreach (var x in AnswerCanvas.Children)
@@ -299,7 +299,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         }
         private void updateSessionItem()
         {
-            var session = DataContext as Question2;
+            var session = DataContext as Question;
             if (session != null)
             {
                 // If no session item exists for this question, the pick is kept on the question

@@ -37,7 +37,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
             AnswerCanvas.Children.Clear();
 
-            var vm = DataContext as Question2;
+            var vm = DataContext as Question;
             if (vm == null) return;
             QuestionViewer.Document = XamlTextHelper.HtmlToDocument(vm.QuestionHtml);
             image.Source = vm.Image;
@@ -376,7 +376,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         public TreeNode LoadPageMarkup()
         {
-            var vm = DataContext as Question2;
+            var vm = DataContext as Question;
             if (vm == null) return null;
 
             try
@@ -481,7 +481,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
             if (show)
             {
-                var vm = DataContext as Question2;
+                var vm = DataContext as Question;
                 if (vm == null) return;
 
                 SolutionPanel.Visibility = Visibility.Visible;
@@ -517,7 +517,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void updateUserAnswer()
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
             if (vm != null)
             {
                 readNewUserAnswer();
@@ -540,7 +540,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         internal void readNewUserAnswer()
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
             if (vm != null)
             {
                 List<Dimensions> answers = new List<Dimensions>();
@@ -572,7 +572,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         internal void ClearSelectedAnswers()
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
             if (vm != null)
             {
                 // Going backwards keeps the indexes of children not yet visited valid after a
@@ -594,7 +594,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void updateSessionItem()
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
             if (vm != null)
             {
                 ExamAttempt item = ExamViewModel.Instance.CurrentSession.FindAttempt(vm.Id);

@@ -34,7 +34,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
 
         private void RootView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e) {
             ApplyLayout();
-            var question = this.DataContext as Question2;
+            var question = this.DataContext as Question;
             if (question == null) return;
             try {
                 // The ring is shown before parsing. Any parse failure of the stored answer, such
@@ -112,7 +112,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
             bool visible = OverlayPanel.Visibility == Visibility.Collapsed;
             if (show.HasValue) visible = show.Value;
             if (visible) {
-                var question = this.DataContext as Question2;
+                var question = this.DataContext as Question;
                 if (question == null) return;
                 OverlayPanel.Visibility = Visibility.Visible;
                 OverlayPanel.RefreshHint();
@@ -142,7 +142,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
         }
 
         private void SaveAnswer() {
-            var question = this.DataContext as Question2;
+            var question = this.DataContext as Question;
             if (question != null) {
                 readNewUserAnswer();
                 if (OverlayPanel.Visibility == Visibility.Visible) {
@@ -152,7 +152,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
         }
 
         internal void readNewUserAnswer() {
-            var question = this.DataContext as Question2;
+            var question = this.DataContext as Question;
             if (question != null) {
                 // Ring visibility alone decides whether an answer exists. Adding 17 back turns the
                 // corner (83, 33) into the clicked point (100, 50).
@@ -169,7 +169,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
         }
 
         internal void ClearAnswer() {
-            var question = this.DataContext as Question2;
+            var question = this.DataContext as Question;
             if (question != null) {
                 question.UserAnswer = "";
                 Canvas.SetLeft(cursor, -30d);
@@ -186,7 +186,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
         }
 
         private void updateSessionItem() {
-            var question = this.DataContext as Question2;
+            var question = this.DataContext as Question;
             if (question != null) {
                 ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(question.Id);
                 if (sessionItem != null) {

@@ -23,7 +23,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             // Runs before the null check, so the layout is applied even when no question is bound.
             ApplyLayout();
 
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
 
             if (vm == null) return;
 
@@ -125,7 +125,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void Rbn_Checked(object sender, RoutedEventArgs e)
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
             if (vm != null)
             {
                 readNewUserAnswer();
@@ -156,7 +156,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         internal void SelectAnswerByKey(Key key)
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
             if (vm == null) return;
 
             ExamFlagView rbn = null;
@@ -279,7 +279,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (visible.HasValue) vis = visible.Value;
             if (vis)
             {
-                Question2 vm = DataContext as Question2;
+                Question vm = DataContext as Question;
                 if (vm == null) return;
 
                 ActionPanel.Visibility = Visibility.Visible;
@@ -336,7 +336,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         public void readNewUserAnswer()
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
 
             if (vm != null)
             {
@@ -366,7 +366,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         internal void ClearAnswers()
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
 
             if (vm != null)
             {
@@ -394,7 +394,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void updateSessionItem()
         {
-            Question2 vm = DataContext as Question2;
+            Question vm = DataContext as Question;
 
             if (vm != null)
             {

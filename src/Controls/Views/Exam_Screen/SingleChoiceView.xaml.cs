@@ -25,7 +25,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             // are not received.
             RefreshLayout();
 
-            Question2 iQuestion = DataContext as Question2;
+            Question iQuestion = DataContext as Question;
 
             if (iQuestion != null)
             {
@@ -129,7 +129,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            Question2 iQuestion = DataContext as Question2;
+            Question iQuestion = DataContext as Question;
             if (iQuestion != null)
             {
                 readNewUserAnswer();
@@ -157,7 +157,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         internal void ProcessKeyPress(Key key)
         {
-            Question2 iQuestion = DataContext as Question2;
+            Question iQuestion = DataContext as Question;
 
             if (iQuestion == null) return;
 
@@ -277,7 +277,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // A null argument toggles the current visibility, and a value forces it.
                 if (show)
             {
-                Question2 iQuestion = DataContext as Question2;
+                Question iQuestion = DataContext as Question;
                 // Without a question, nothing is shown at all.
                 if (iQuestion == null) return;
                 AnswerPanel.Visibility = Visibility.Visible;
@@ -337,7 +337,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         public void readNewUserAnswer()
         {
-            Question2 iQuestion = DataContext as Question2;
+            Question iQuestion = DataContext as Question;
 
             if (iQuestion != null)
             {
@@ -363,7 +363,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         
         internal void ClearAnswers()
         {
-            Question2 iQuestion = DataContext as Question2;
+            Question iQuestion = DataContext as Question;
             if (iQuestion != null)
             {
                 iQuestion.UserAnswer = "";
@@ -386,7 +386,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         private void updateSessionItem()
         {
-            Question2 iQuestion = DataContext as Question2;
+            Question iQuestion = DataContext as Question;
             if (iQuestion != null)
             {
                 ExamAttempt esi = ExamViewModel.Instance.CurrentSession.FindAttempt(iQuestion.Id);

@@ -37,9 +37,9 @@ namespace Simulator.Controls.Views.Exam_Screen {
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e) {
             // This clears the previous question's answer before the new one is drawn. A null or
-            // non-Question2 context leaves the canvas empty.
+            // non-Question context leaves the canvas empty.
             AnswerCanvas.Children.Clear();
-            Question2 question = this.DataContext as Question2;
+            Question question = this.DataContext as Question;
             if (question != null) {
                 Explanation.Document = ServiceClasses.XamlTextHelper.HtmlToDocument(question.Explanation);
                 QuestionImage.Source = question.Kind >= ContentObjectKind.Quaternary ? question.Image : null;
@@ -127,7 +127,7 @@ namespace Simulator.Controls.Views.Exam_Screen {
             }
         }
         public void RefreshHint() {
-            Question2 question = this.DataContext as Question2;
+            Question question = this.DataContext as Question;
             if (question != null) {
                 // The score is rounded to a whole number first, so only a result that rounds to
                 // exactly 1000 shows the select hint. Any other score shows the mark hint.

@@ -24,14 +24,14 @@ namespace Simulator.Controls.Views.Exam_Screen
 
         /// <summary>
         /// Runs on every question change. The layout is reapplied first, then the answer box and
-        /// the response panel are loaded from the new Question2. Any other data context leaves them
+        /// the response panel are loaded from the new Question. Any other data context leaves them
         /// as they were.
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             this.ApplyLayout();
 
-            Question2 od = DataContext as Question2;
+            Question od = DataContext as Question;
             if (od != null)
             {
                 // Updates the Answer Control
@@ -138,7 +138,7 @@ namespace Simulator.Controls.Views.Exam_Screen
 
             if (refresh)
             {
-                Question2 od = this.DataContext as Question2;
+                Question od = this.DataContext as Question;
                 // Without a question nothing changes, even when forced.
                 if (od == null) return;
 
@@ -180,7 +180,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         private void onContentKeyUp(object sender, TextChangedEventArgs e)
         {
-            Question2 od = DataContext as Question2;
+            Question od = DataContext as Question;
             if (od != null)
             {
                 readNewUserAnswer();
@@ -202,7 +202,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         internal void readNewUserAnswer()
         {
-            Question2 od = DataContext as Question2;
+            Question od = DataContext as Question;
             if (od != null)
             {
                 // UserAnswer and Comment always receive the same text.
@@ -217,7 +217,7 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         internal void ClearAnswer()
         {
-            Question2 od = DataContext as Question2;
+            Question od = DataContext as Question;
             if (od != null)
             {
                 // The fields become an empty string, not null.
@@ -240,10 +240,10 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         private void updateSessionItem()
         {
-            Question2 od = DataContext as Question2;
+            Question od = DataContext as Question;
             if (od != null)
             {
-                // When no attempt matches the question id, the answer stays only on the Question2
+                // When no attempt matches the question id, the answer stays only on the Question
                 // and nothing is stored.
                 ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(od.Id);
                 if (sessionItem != null)

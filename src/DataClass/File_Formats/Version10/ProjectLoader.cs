@@ -351,7 +351,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
                                 if (ent != null)
                                 {
-                                    Simulator.DataClasses.Question2 entry = ent.ToModel(context.Registry);
+                                    Simulator.DataClasses.Question entry = ent.ToModel(context.Registry);
                                     entry.TestletId = category_entity.Id;
                                     entry.ExamId = user_entity.Id;
 
@@ -386,7 +386,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
                                 if (ent != null)
                                 {
-                                    Simulator.DataClasses.Question2 entry = ent.ToModel(context.Registry);
+                                    Simulator.DataClasses.Question entry = ent.ToModel(context.Registry);
                                     entry.TestletId = group_entity.Id;
                                     entry.ExamId = user_entity.Id;
 
@@ -414,7 +414,7 @@ namespace Simulator.DataClass.File_Formats.Version10
 
                     if (ent != null)
                     {
-                        Simulator.DataClasses.Question2 entry = ent.ToModel(context.Registry);
+                        Simulator.DataClasses.Question entry = ent.ToModel(context.Registry);
                         entry.ExamId = user_entity.Id;
 
                         if (entry != null)

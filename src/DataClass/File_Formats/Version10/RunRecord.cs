@@ -48,12 +48,12 @@ namespace Simulator.DataClass.File_Formats.Version10
             Minimum = Maximum = Step = Revision = Order = Mode = 0;
             IsEnabled = false;
         }
-        internal DataClasses.Question2 ToModel(Simulator.ServiceClasses.GuidRegistry registry)
+        internal DataClasses.Question ToModel(Simulator.ServiceClasses.GuidRegistry registry)
         {
             Uid = registry.GetQuestionId(Number);
             // The image link comes from GroupUid, so that value has to be assigned before
             // conversion, or the question gets Guid.Empty.
-            DataClasses.Question2 question = new DataClasses.Question2 { Id = Uid, Kind = (DataClasses.ContentObjectKind)Minimum, Name = Title, QuestionHtml = BodyHtml, Explanation = SummaryHtml, RightAnswers = FooterHtml, Answers = new ObservableCollection<DataClasses.QuizAnswer>(), ImageId = GroupUid };
+            DataClasses.Question question = new DataClasses.Question { Id = Uid, Kind = (DataClasses.ContentObjectKind)Minimum, Name = Title, QuestionHtml = BodyHtml, Explanation = SummaryHtml, RightAnswers = FooterHtml, Answers = new ObservableCollection<DataClasses.QuizAnswer>(), ImageId = GroupUid };
             foreach (Paragraph paragraph in Details)
             {
                 DataClasses.QuizAnswer answer = paragraph.ToRecord();

@@ -60,7 +60,7 @@ namespace Simulator.DataClass.File_Formats.Version11
         }
 
 
-        public ArticleDocument(Simulator.DataClasses.Question2 question, Guid ownerId, Guid parentId, Guid referenceId)
+        public ArticleDocument(Simulator.DataClasses.Question question, Guid ownerId, Guid parentId, Guid referenceId)
         {
             // A new Id is made on every save, so the file Id never equals the question's own Id.
             this.Id = System.Guid.NewGuid();
@@ -88,9 +88,9 @@ namespace Simulator.DataClass.File_Formats.Version11
         }
 
 
-        internal Simulator.DataClasses.Question2 ToRecord()
+        internal Simulator.DataClasses.Question ToRecord()
         {
-            Simulator.DataClasses.Question2 record = new Simulator.DataClasses.Question2
+            Simulator.DataClasses.Question record = new Simulator.DataClasses.Question
             {
                 Id = this.Id,
                 Kind = (Simulator.DataClasses.ContentObjectKind)this.Level,

@@ -245,7 +245,7 @@ namespace Simulator.DataClass.File_Formats.Version11
 
                                 if (section != null)
                                 {
-                                    Question2 secR = ConvertArticleAsync(evaluation, document, section).Result;
+                                    Question secR = ConvertArticleAsync(evaluation, document, section).Result;
                                     if (secR != null)
                                     {
                                         entry.Answers.Add(secR);
@@ -277,7 +277,7 @@ namespace Simulator.DataClass.File_Formats.Version11
 
                             if (section != null)
                             {
-                                Question2 secR = ConvertArticleAsync(evaluation, document, section).Result;
+                                Question secR = ConvertArticleAsync(evaluation, document, section).Result;
                                 if (secR != null)
                                 {
                                     examGroup.Answers.Add(secR);
@@ -301,7 +301,7 @@ namespace Simulator.DataClass.File_Formats.Version11
 
                     if (section != null)
                     {
-                        Question2 secR = ConvertArticleAsync(evaluation, document, section).Result;
+                        Question secR = ConvertArticleAsync(evaluation, document, section).Result;
 
                         if (secR != null)
                         {
@@ -358,11 +358,11 @@ namespace Simulator.DataClass.File_Formats.Version11
             });
         }
 
-        private Task<Question2> ConvertArticleAsync(Exam eval, ExamDocument document, ArticleDocument examResult)
+        private Task<Question> ConvertArticleAsync(Exam eval, ExamDocument document, ArticleDocument examResult)
         {
             return Task.Run(() =>
             {
-                Question2 sectionResult = examResult.ToRecord();
+                Question sectionResult = examResult.ToRecord();
 
                 if (sectionResult != null)
                 {

@@ -46,12 +46,12 @@ namespace Simulator.DataClass.File_Formats.Version6
         /// Key is taken from the registry by the file's integer Id, so the same Id always maps to
         /// the same Guid and links between records keep working.
         /// </summary>
-        internal Question2 ToModel(GuidRegistry registry)
+        internal Question ToModel(GuidRegistry registry)
         {
             App application = (App)Application.Current;
             Key = registry.GetQuestionId(Id);
 
-            Question2 question = new Question2
+            Question question = new Question
             {
                 Id = Key,
                 QuestionHtml = Text,

@@ -193,7 +193,7 @@ namespace Simulator.DataClass.File_Formats.Version6
                                     sp.Text = sp.Text.Replace("[@_" + pic.Name + "_@]", "[@_img_" + pic.Key + "_@]");
                                 }
                             }
-                            Question2 st = mt.ToModel(document.Registry);
+                            Question st = mt.ToModel(document.Registry);
                             st.ExamId = tc.Id;
                             if (_o is ContentGroup)
                                 st.TestletId = (_o as ContentGroup).Id;

@@ -179,13 +179,13 @@ namespace Simulator.DataClass.File_Formats.Version7
         [JsonProperty(PropertyName = "testletId")]
         public int TestletId { get; set; }
 
-        internal DataClasses.Question2 ToModel(ServiceClasses.GuidRegistry registry)
+        internal DataClasses.Question ToModel(ServiceClasses.GuidRegistry registry)
         {
             // Key must be assigned before building the model; the model's Id is copied from it,
             // and other records can look the question up by this Key afterwards.
             this.Key = registry.GetQuestionId(this.Id);
 
-            var question = new DataClasses.Question2()
+            var question = new DataClasses.Question()
             {
                 Id = this.Key,
                 QuestionHtml = this.Text,

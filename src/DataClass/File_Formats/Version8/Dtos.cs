@@ -182,11 +182,11 @@ namespace Simulator.DataClass.File_Formats.Version8
 		[JsonIgnore]
 		public Guid MappedId { get; set; }
 
-		internal Question2 ToQuestion(GuidRegistry registry)
+		internal Question ToQuestion(GuidRegistry registry)
 		{
 			MappedId = registry.GetQuestionId(Id);
 
-			Question2 e = new Question2()
+			Question e = new Question()
 			{
 				Id = MappedId,
 				QuestionHtml = QuestionHtml,

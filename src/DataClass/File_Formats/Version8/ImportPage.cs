@@ -337,7 +337,7 @@ namespace Simulator.DataClass.File_Formats.Version8
                                 }
                             }
 
-                            Question2 pfcx = _pri2.ToQuestion(document.Registry);
+                            Question pfcx = _pri2.ToQuestion(document.Registry);
                             pfcx.ExamId = fileJI.Id;
                             if (fileJI2 is ContentGroup) pfcx.TestletId = (fileJI2 as ContentGroup).Id;
 

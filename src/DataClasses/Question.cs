@@ -10,9 +10,9 @@ namespace Simulator.DataClasses
     using Newtonsoft.Json;
     using Simulator.ServiceClasses;
 
-    public class Question2 : ObservableBase
+    public class Question : ObservableBase
     {
-        public Question2()
+        public Question()
         {
             // Text fields start empty rather than null, because the setters and BuildKey call
             // Length and IndexOf on them.

@@ -311,7 +311,7 @@ namespace Simulator.DataClasses
                         else
                             stats.IncorrectCount++;
                     }
-                    if (question.IsDirty)
+                    if (question.IsMarked)
                         stats.MarkedCount++;
                     // Each scored question writes its comment, flag and score back to the matching
                     // attempt and waits for each update in turn. Questions without an attempt in
@@ -319,8 +319,8 @@ namespace Simulator.DataClasses
                     ExamAttempt attempt = this.CurrentSession.FindAttempt(question.Id);
                     if (attempt != null)
                     {
-                        attempt.Answer = question.Comment;
-                        attempt.IsMarked = question.IsDirty;
+                        attempt.Answer = question.StoredAnswer;
+                        attempt.IsMarked = question.IsMarked;
                         attempt.Score = score;
                         SessionItemRepository.UpdateAsync(attempt).Wait();
                     }

@@ -21,7 +21,7 @@ namespace Simulator.DataClasses
             this.Explanation = this.QuestionHtml = this.Name = string.Empty;
             this.UserAnswer = string.Empty;
             this.Kind = ContentObjectKind.None;
-            this.IsDirty = false;
+            this.IsMarked = false;
             this.Answers.Clear();
         }
 
@@ -79,7 +79,7 @@ namespace Simulator.DataClasses
         [JsonProperty(PropertyName = "explanation")]
         public string Explanation { get; set; }
 
-        public string Comment { get; set; }
+        public string StoredAnswer { get; set; }
 
         [JsonProperty(PropertyName = "rightAnswers")]
         public string RightAnswers { get; set; }
@@ -195,16 +195,16 @@ namespace Simulator.DataClasses
             }
         }
 
-        public bool IsDirty
+        public bool IsMarked
         {
             get
             {
-                return this.isDirty;
+                return this.isMarked;
             }
 
             set
             {
-                this.SetProperty(ref this.isDirty, value, nameof(this.IsDirty));
+                this.SetProperty(ref this.isMarked, value, nameof(this.IsMarked));
             }
         }
 
@@ -291,11 +291,11 @@ namespace Simulator.DataClasses
         [JsonProperty(PropertyName = "answers")]
         public ObservableCollection<QuizAnswer> Answers { get; set; } = new ObservableCollection<QuizAnswer>();
 
-        public ImageCollection Statistics { get; set; } = new ImageCollection();
+        public ImageCollection Exhibits { get; set; } = new ImageCollection();
 
         public string RawAnswer = string.Empty;
 
-        private bool isDirty = false;
+        private bool isMarked = false;
 
         public void CollectLinks()
         {

@@ -52,9 +52,9 @@ namespace Simulator.DataClasses
 			foreach (var answ in Answers)
 			{
 				answ.UserAnswer = "";
-				answ.Comment = "";
+				answ.StoredAnswer = "";
 				answ.Feedback = "";
-				answ.IsDirty = false;
+				answ.IsMarked = false;
 				answ.Score = 0d;
 			}
 		}

@@ -74,10 +74,10 @@ namespace Simulator.Controls.Views
                             if (!used.Contains(question.Id)) continue;
                             DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
                             question.UserAnswer = (attempt != null) ? attempt.Answer : "";
-                            question.IsDirty = (attempt != null) ? attempt.IsMarked : false;
-                            // The stored answer is also copied into Comment, which is what
+                            question.IsMarked = (attempt != null) ? attempt.IsMarked : false;
+                            // The stored answer is also copied into StoredAnswer, which is what
                             // finishing stores again.
-                            question.Comment = question.UserAnswer;
+                            question.StoredAnswer = question.UserAnswer;
                             obj.Answers.Add(question);
                         }
                         // Groups with no answered question are dropped. Selecting the first
@@ -94,8 +94,8 @@ namespace Simulator.Controls.Views
                             if (!used.Contains(question.Id)) continue;
                             DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
                             question.UserAnswer = (attempt != null) ? attempt.Answer : "";
-                            question.IsDirty = (attempt != null) ? attempt.IsMarked : false;
-                            question.Comment = question.UserAnswer;
+                            question.IsMarked = (attempt != null) ? attempt.IsMarked : false;
+                            question.StoredAnswer = question.UserAnswer;
                             obj.Answers.Add(question);
                         }
                         if (0 < obj.Answers.Count) objs.Add(obj);
@@ -113,8 +113,8 @@ namespace Simulator.Controls.Views
                         if (!used.Contains(question.Id)) continue;
                         DataClasses.ExamAttempt attempt = usedFiles.FirstOrDefault(x => x.QuestionId == question.Id);
                         question.UserAnswer = (attempt != null) ? attempt.Answer : "";
-                        question.IsDirty = (attempt != null) ? attempt.IsMarked : false;
-                        question.Comment = question.UserAnswer;
+                        question.IsMarked = (attempt != null) ? attempt.IsMarked : false;
+                        question.StoredAnswer = question.UserAnswer;
                         obj.Answers.Add(question);
                     }
                     if (0 < obj.Answers.Count) objs.Add(obj);

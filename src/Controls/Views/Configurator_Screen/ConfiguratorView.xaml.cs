@@ -425,7 +425,7 @@ namespace Simulator.Controls.Views.Configurator_Screen
                     question.UserAnswer = "";
                     question.Tag = (tagNumber++).ToString();
                     question.Feedback = "";
-                    question.IsDirty = false;
+                    question.IsMarked = false;
                 }
             }
             // No session starts when filtering leaves no questions; the learner is told instead.

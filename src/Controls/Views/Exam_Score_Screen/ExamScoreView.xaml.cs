@@ -32,7 +32,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
 
         /// <summary>
         /// Keeps only questions that were answered and score below 1000, then restarts them. The
-        /// filters read UserAnswer, Score and IsDirty, so they must run before RetakeExam resets
+        /// filters read UserAnswer, Score and IsMarked, so they must run before RetakeExam resets
         /// those fields.
         /// </summary>
         private void btnRetakeAll_Click(object sender, RoutedEventArgs e)
@@ -96,13 +96,13 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         }
 
         /// <summary>
-        /// Keeps only questions with IsDirty set. This is the flag RetakeExam later clears.
+        /// Keeps only questions with IsMarked set. This is the flag RetakeExam later clears.
         /// </summary>
         private void btnRetakeMarked_Click(object sender, RoutedEventArgs e)
         {
             foreach (object group in ExamViewModel.Instance.ActiveGroups)
             {
-                var questionsToRemove = (group as QuestionGroup).Answers.Where(x => !x.IsDirty).ToList();
+                var questionsToRemove = (group as QuestionGroup).Answers.Where(x => !x.IsMarked).ToList();
                 foreach (Question questionToRemove in questionsToRemove) (group as QuestionGroup).Answers.Remove(questionToRemove);
             }
 
@@ -192,7 +192,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                     obj.UserAnswer = "";
                     obj.Tag = (i++).ToString();
                     obj.Feedback = "";
-                    obj.IsDirty = false;
+                    obj.IsMarked = false;
                 }
             }
         }
@@ -288,7 +288,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
         }
 
         /// <summary>
-        /// Selects the questions with IsDirty set.
+        /// Selects the questions with IsMarked set.
         /// </summary>
         private void btnIncorrectTypes_Click(object sender, RoutedEventArgs e)
         {
@@ -301,7 +301,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                 {
                     ContentGroup grp = new ContentGroup(obj as ContentGroup);
                     foreach (Question quesMod in (obj as QuestionGroup).Answers)
-                        if (quesMod.IsDirty) grp.Answers.Add(quesMod);
+                        if (quesMod.IsMarked) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
                 else if (obj is QuestionGroup)
@@ -309,7 +309,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                     QuestionGroup grp = new QuestionGroup();
                     grp.Title = (obj as QuestionGroup).Title;
                     foreach (Question quesMod in (obj as QuestionGroup).Answers)
-                        if (quesMod.IsDirty) grp.Answers.Add(quesMod);
+                        if (quesMod.IsMarked) grp.Answers.Add(quesMod);
                     ExamViewModel.Instance.SavedGroups.Add(grp);
                 }
             }
@@ -412,7 +412,7 @@ namespace Simulator.Controls.Views.Exam_Score_Screen
                     case 1:
                         btnRetakeAll_Click(this, null);
                         break;
-                    // Index 2 (marked) keeps the IsDirty questions.
+                    // Index 2 (marked) keeps the IsMarked questions.
                     case 2:
                         btnRetakeMarked_Click(this, null);
                         break;

@@ -266,16 +266,16 @@ namespace Simulator.Controls.Views.Exam_Screen
                     }
                 }
                 // When nothing is marked, UserAnswer is an empty string, not an empty JSON array.
-                // Comment always mirrors UserAnswer.
+                // StoredAnswer always mirrors UserAnswer.
                 if (0 < userAnswers.Count)
                 {
                     dataContext.UserAnswer = JsonConvert.SerializeObject(userAnswers);
-                    dataContext.Comment = dataContext.UserAnswer;
+                    dataContext.StoredAnswer = dataContext.UserAnswer;
                 }
                 else
                 {
                     dataContext.UserAnswer = "";
-                    dataContext.Comment = "";
+                    dataContext.StoredAnswer = "";
                 }
 
                 updateSessionItem();

@@ -559,12 +559,12 @@ namespace Simulator.Controls.Views.Exam_Screen
                 if (0 < answers.Count)
                 {
                     vm.UserAnswer = JsonConvert.SerializeObject(answers);
-                    vm.Comment = vm.UserAnswer;
+                    vm.StoredAnswer = vm.UserAnswer;
                 }
                 else
                 {
                     vm.UserAnswer = "";
-                    vm.Comment = "";
+                    vm.StoredAnswer = "";
                 }
                 updateSessionItem();
             }

@@ -50,12 +50,12 @@ namespace Simulator.Controls.Views.Exam_Screen
         /// </summary>
         private void OnFlag_Changed(object sender, RoutedEventArgs e)
         {
-            ExamViewModel.Instance.SelectedQuestion.IsDirty = FlagCheckBox.IsChecked == true;
+            ExamViewModel.Instance.SelectedQuestion.IsMarked = FlagCheckBox.IsChecked == true;
             ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(ExamViewModel.Instance.SelectedQuestion.Id);
             // Without a matching attempt the toggle is not stored.
             if (sessionItem != null)
             {
-                sessionItem.IsMarked = ExamViewModel.Instance.SelectedQuestion.IsDirty;
+                sessionItem.IsMarked = ExamViewModel.Instance.SelectedQuestion.IsMarked;
 
                 SessionItemRepository.UpdateAsync(sessionItem); 
             }

@@ -159,10 +159,10 @@ namespace Simulator.Controls.Views.Exam_Screen {
                 if (cursor.Visibility == Visibility.Visible) {
                     var point = new Point(Canvas.GetLeft(cursor) + 17d, Canvas.GetTop(cursor) + 17d);
                     question.UserAnswer = JsonConvert.SerializeObject(point);
-                    question.Comment = question.UserAnswer;
+                    question.StoredAnswer = question.UserAnswer;
                 } else {
                     question.UserAnswer = "";
-                    question.Comment = "";
+                    question.StoredAnswer = "";
                 }
                 updateSessionItem();
             }

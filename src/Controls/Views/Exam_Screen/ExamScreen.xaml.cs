@@ -133,12 +133,12 @@ namespace Simulator.Controls.Views.Exam_Screen
                     break;
             }
 
-            // The panel has already written its answer. The question's Comment is then copied onto
+            // The panel has already written its answer. The question's StoredAnswer is then copied onto
             // the matching attempt. When no attempt exists, nothing is stored.
             var result = ExamViewModel.Instance.CurrentSession.FindAttempt(ExamViewModel.Instance.SelectedQuestion.Id);
             if (result != null)
             {
-                result.Answer = ExamViewModel.Instance.SelectedQuestion.Comment;
+                result.Answer = ExamViewModel.Instance.SelectedQuestion.StoredAnswer;
                 // The update is started without being awaited, so this method returns before the
                 // store is written.
                 SessionItemRepository.UpdateAsync(result);
@@ -238,9 +238,9 @@ namespace Simulator.Controls.Views.Exam_Screen
         public void OnExhibitsClicked(object sender, EventArgs e)
         {
             const int none = 0;
-            // The lifted comparison is false when SelectedQuestion or Statistics is null, for
+            // The lifted comparison is false when SelectedQuestion or Exhibits is null, for
             // example 0 == null. Only a count of exactly 0 skips the refresh.
-            if (none == ExamViewModel.Instance.SelectedQuestion?.Statistics?.ImageCount) return;
+            if (none == ExamViewModel.Instance.SelectedQuestion?.Exhibits?.ImageCount) return;
 
             SaveUserAnswer();
             ExamViewModel.Instance.Window.RefreshQuestion();

@@ -343,7 +343,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // Both fields are rebuilt from every checkbox rather than patched, so they always
                 // reflect the current checks. Comments are joined in option order.
                 vm.UserAnswer = "";
-                vm.Comment = "";
+                vm.StoredAnswer = "";
                 foreach (ExamFlagView _ in AnswerStack.Children)
                 {
                     // The checkbox must hold true or false here, because Value throws on an
@@ -355,7 +355,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                         // vm.Answers. Checked options at positions 0 and 2 give "AC".
                         vm.UserAnswer += ExamViewModel.Instance.HeaderText[AnswerStack.Children.IndexOf(_)].ToString();
 
-                        vm.Comment += vm.Answers[AnswerStack.Children.IndexOf(_)].Note;
+                        vm.StoredAnswer += vm.Answers[AnswerStack.Children.IndexOf(_)].Note;
                     }
                 }
 
@@ -371,7 +371,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (vm != null)
             {
                 vm.UserAnswer = "";
-                vm.Comment = "";
+                vm.StoredAnswer = "";
 
                 //unselect all
                 foreach (ExamFlagView _ in AnswerStack.Children)
@@ -403,7 +403,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 ExamAttempt sessionItem = ExamViewModel.Instance.CurrentSession.FindAttempt(vm.Id);
                 if (sessionItem != null)
                 {
-                    sessionItem.Answer = vm.Comment;
+                    sessionItem.Answer = vm.StoredAnswer;
                     SessionItemRepository.UpdateAsync(sessionItem);
                 }
             }

@@ -344,7 +344,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                 // Reset first so that no checked radio leaves an empty answer and comment. If
                 // several were checked, the last one wins.
                 iQuestion.UserAnswer = "";
-                iQuestion.Comment = "";
+                iQuestion.StoredAnswer = "";
                 foreach (ExamRadioView item in AnswerList.Children)
                 {
                     if (item.AnswerRadio.IsChecked.Value == true)
@@ -353,7 +353,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                         // holds only while AnswerList keeps the order built in
                         // IQuestion_DataContextChanged.
                         iQuestion.UserAnswer = ExamViewModel.Instance.HeaderText[AnswerList.Children.IndexOf(item)].ToString();
-                        iQuestion.Comment = iQuestion.Answers[AnswerList.Children.IndexOf(item)].Note;
+                        iQuestion.StoredAnswer = iQuestion.Answers[AnswerList.Children.IndexOf(item)].Note;
                     }
                 }
 
@@ -367,7 +367,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             if (iQuestion != null)
             {
                 iQuestion.UserAnswer = "";
-                iQuestion.Comment = "";
+                iQuestion.StoredAnswer = "";
 
                 foreach (ExamRadioView item in AnswerList.Children)
                 {
@@ -395,7 +395,7 @@ namespace Simulator.Controls.Views.Exam_Screen
                     // The chosen option's import-order letter is stored in Answer, as
                     // ExamScreen.SaveUserAnswer stores it. If the session has no item for this
                     // question, nothing is saved.
-                    esi.Answer = iQuestion.Comment;
+                    esi.Answer = iQuestion.StoredAnswer;
                     // This update is not awaited, so the UI carries on without waiting for the
                     // save.
                     SessionItemRepository.UpdateAsync(esi);

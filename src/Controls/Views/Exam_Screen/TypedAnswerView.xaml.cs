@@ -205,9 +205,9 @@ namespace Simulator.Controls.Views.Exam_Screen
             Question od = DataContext as Question;
             if (od != null)
             {
-                // UserAnswer and Comment always receive the same text.
+                // UserAnswer and StoredAnswer always receive the same text.
                 od.UserAnswer = AnswerBox.Text;
-                od.Comment = AnswerBox.Text;
+                od.StoredAnswer = AnswerBox.Text;
                 updateSessionItem();
             }
         }
@@ -222,7 +222,7 @@ namespace Simulator.Controls.Views.Exam_Screen
             {
                 // The fields become an empty string, not null.
                 od.UserAnswer = "";
-                od.Comment = "";
+                od.StoredAnswer = "";
                 // When the box held text, this raises TextChanged, which writes the empty text
                 // back once more before updateSessionItem below.
                 AnswerBox.Text = "";

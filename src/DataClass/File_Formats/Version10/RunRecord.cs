@@ -65,7 +65,7 @@ namespace Simulator.DataClass.File_Formats.Version10
             }
             foreach (Guid g in RelatedUids)
             {
-                question.Statistics.ImageIds.Add(g);
+                question.Exhibits.ImageIds.Add(g);
             }
             // Runs after answers and related ids are added, because the key is built from the
             // finished question.

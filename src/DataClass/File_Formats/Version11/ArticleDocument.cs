@@ -81,7 +81,7 @@ namespace Simulator.DataClass.File_Formats.Version11
             foreach (Simulator.DataClasses.QuizAnswer answer in question.Answers)
                 this.Paragraphs.Add(new AnswerOption(answer));
 
-            foreach (Guid imageId in question.Statistics.ImageIds)
+            foreach (Guid imageId in question.Exhibits.ImageIds)
                 this.ImageIds.Add(imageId);
 
             this.Source = question;
@@ -113,7 +113,7 @@ namespace Simulator.DataClass.File_Formats.Version11
 
             foreach (Guid imageId in this.ImageIds)
             {
-                record.Statistics.ImageIds.Add(imageId);
+                record.Exhibits.ImageIds.Add(imageId);
             }
 
             // Called after answers and image ids are filled, so the key is built from the complete

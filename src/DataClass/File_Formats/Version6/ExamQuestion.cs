@@ -65,7 +65,7 @@ namespace Simulator.DataClass.File_Formats.Version6
             // Reference keys are copied one by one into the statistics list, which the new
             // question already owns.
             foreach (Guid i in ReferenceKeys)
-                question.Statistics.ImageIds.Add(i);
+                question.Exhibits.ImageIds.Add(i);
             // Only these two kinds read their choices from the file's answer list; other kinds
             // ignore any stored answers.
             if (question.Kind == ContentObjectKind.Secondary ||

@@ -200,7 +200,7 @@ namespace Simulator.DataClass.File_Formats.Version7
             // ExhibitIds is not read from the file, so it must be filled before ToModel is called
             // or the question gets no exhibits.
             foreach (var exhibitId in this.ExhibitIds)
-                question.Statistics.ImageIds.Add(exhibitId);
+                question.Exhibits.ImageIds.Add(exhibitId);
 
             // Only Primary and Secondary kinds copy the file's answer list; Tertiary gets a single
             // answer built from RightAnswers, and any other kind gets no answers at all.

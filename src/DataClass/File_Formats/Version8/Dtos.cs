@@ -201,7 +201,7 @@ namespace Simulator.DataClass.File_Formats.Version8
 			// Copies the links into the model's statistics, so later edits to LinkedIds do not
 			// reach the built question.
 			foreach (Guid i in LinkedIds)
-				e.Statistics.ImageIds.Add(i);
+				e.Exhibits.ImageIds.Add(i);
 
 			// Only Primary and Secondary kinds take the file's answer list; Tertiary gets one
 			// answer built from RightAnswers, and any other kind gets no answers.

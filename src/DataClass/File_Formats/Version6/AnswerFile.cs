@@ -1,7 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Media.Imaging;
 
 using Newtonsoft.Json;
 
